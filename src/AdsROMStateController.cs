@@ -1,0 +1,122 @@
+using UnityEngine;
+
+public enum InterstitialType {
+  Normal,
+  Video
+}
+
+public enum InterstitialCallbackType {
+  SHOWED,
+  FAILED,
+  DISMISS
+}
+
+public delegate void InterstitialCallback(InterstitialCallbackType callbackType);
+
+/// <summary>
+/// Singleton set in Awake; Instance is null until this component has awoken, and a second instance
+/// replaces the first.
+/// </summary>
+public class AdsROMStateController : MonoBehaviour {
+  private static AdsROMStateController m_Instance = null;
+  public static AdsROMStateController Instance {
+    get {
+      return m_Instance;
+    }
+  }
+
+  private void Awake() {
+    m_Instance = this;
+  }
+
+  //Init
+  private PlayGameScene m_PlayGameScene;
+  public void Init(PlayGameScene playGameScene) {
+    m_PlayGameScene = playGameScene;
+  }
+
+  void Start() {
+
+  }
+
+  void Update() {
+
+  }
+
+  /// <summary>
+  /// The ad is requested before pausing, so a FAILED callback resumes first and the pause that
+  /// follows then stays in place. States other than the three listed show nothing but still pause
+  /// when pauseGame is true.
+  /// </summary>
+  public void ShowInterstitial(ROMState romState, bool pauseGame = true) {
+    switch (romState) {
+      case ROMState.GAME_START:
+        ShowInterstitial(InterstitialType.Normal, new InterstitialCallback(InterstitialCallback));
+        break;
+      case ROMState.LEVEL_ENDED:
+        ShowInterstitial(InterstitialType.Normal, new InterstitialCallback(InterstitialCallback));
+        break;
+      case ROMState.GAME_OVER:
+        ShowInterstitial(InterstitialType.Normal, new InterstitialCallback(InterstitialCallback));
+        break;
+    }
+
+    if (pauseGame) {
+      PauseGame();
+    }
+  }
+
+  private void ShowInterstitial(InterstitialType type, InterstitialCallback callback) {
+    switch (type) {
+      case InterstitialType.Normal:
+        if (m_PlayGameScene.GameSceneComponent.GetAdsManager().IsInterstitialLoaded) {
+          m_PlayGameScene.GameSceneComponent.GetAdsManager().ShowInterstitial();
+          callback.Invoke(InterstitialCallbackType.SHOWED);
+        }
+        else {
+          callback.Invoke(InterstitialCallbackType.FAILED);
+        }
+        break;
+      case InterstitialType.Video:
+        if (m_PlayGameScene.GameSceneComponent.GetAdsManager().IsInterstitialLoaded) {
+          m_PlayGameScene.GameSceneComponent.GetAdsManager().ShowInterstitial();
+          callback.Invoke(InterstitialCallbackType.SHOWED);
+        }
+        else {
+          callback.Invoke(InterstitialCallbackType.FAILED);
+        }
+        break;
+    }
+  }
+
+  /// <summary>
+  /// SHOWED leaves the game paused; only FAILED or an explicit InterstitialDismiss resumes play.
+  /// </summary>
+  private void InterstitialCallback(InterstitialCallbackType callbackType) {
+    switch (callbackType) {
+      case InterstitialCallbackType.SHOWED:
+        break;
+      case InterstitialCallbackType.FAILED:
+        ResumeGame();
+        break;
+      case InterstitialCallbackType.DISMISS:
+        ResumeGame();
+        break;
+    }
+  }
+
+  /// <summary>
+  /// Must be called when the ad closes, otherwise the game stays paused after a shown interstitial.
+  /// </summary>
+  public void InterstitialDismiss() {
+    InterstitialCallback(InterstitialCallbackType.DISMISS);
+  }
+
+  private void PauseGame() {
+    m_PlayGameScene.phoenixManager.PauseGame();
+  }
+
+  private void ResumeGame() {
+    m_PlayGameScene.phoenixManager.ResumeGame();
+  }
+}

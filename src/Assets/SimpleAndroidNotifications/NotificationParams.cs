@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+
+namespace Assets.SimpleAndroidNotifications
+{
+    /// <summary>
+    /// Settings for one notification. Sound, vibration and light are on unless turned off.
+    /// </summary>
+    public class NotificationParams
+    {
+        public int Id;
+
+        public TimeSpan Delay;
+
+        public string Title;
+
+        public string Message;
+
+        public string Ticker;
+
+        public NotificationIcon SmallIcon;
+
+        public Color SmallIconColor;
+
+        public string LargeIcon;
+
+        public bool Sound = true;
+
+        public bool Vibrate = true;
+
+        public bool Light = true;
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Placeholder counterpart; it always returns an empty string.
+/// </summary>
+public class CountryDetectoriOS : MonoBehaviour {
+	
+	public static string GetCountryCode ()
+	{
+		string ret = string.Empty;
+		return ret;
+	}
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Interstitial callback.
+/// </summary>
+public delegate void InterstitialCallback(InterstitialCallbackType callbackType);

@@ -1,0 +1,12 @@
+/// <summary>
+/// Mopub location awareness.
+/// </summary>
+public enum MoPubLocationAwareness
+{
+    /// <summary>
+    /// These are location-awareness modes.
+    /// </summary>
+    TRUNCATED,
+    DISABLED,
+    NORMAL
+}
