@@ -1,18 +1,5 @@
 using UnityEngine;
 
-public enum InterstitialType {
-  Normal,
-  Video
-}
-
-public enum InterstitialCallbackType {
-  SHOWED,
-  FAILED,
-  DISMISS
-}
-
-public delegate void InterstitialCallback(InterstitialCallbackType callbackType);
-
 /// <summary>
 /// Singleton set in Awake; Instance is null until this component has awoken, and a second instance
 /// replaces the first.

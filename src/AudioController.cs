@@ -3,23 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
 
-public interface IAudioController {
-
-  // Sound music
-  void PlayMusic(AudioClip audioClip);
-  void StopMusic();
-
-  // Sound effect  
-  void PlaySfx(AudioClip audioClip);
-
-  // Control function that the A User can change
-  void TurnOn();
-  void TurnOff();
-  bool IsTurnOn();
-  void SetMusicValue(float value);
-  float GetValue();
-}
-
 public class AudioController : MonoBehaviour, IAudioController {  
 
   public static string MUS_KEY = "music_on";  

@@ -56,7 +56,7 @@ public abstract class BaseGameDialog : BaseGameScene
     /// Closes first, then runs the back-button callback, then plays the sound. "NO_SFX" anywhere in
     /// data skips only the sound.
     /// </summary>
-    public virtual void OnCloseClicked(string data)
+    public virtual void OnCloseClicked(string data = null)
     {
         sceneController.CurrentGameScene.CloseDialog(this, data);
 

@@ -390,7 +390,7 @@ public abstract class BaseGameScene : MonoBehaviour {
 	/// This only runs when the given dialog is the top one. Dialogs below it that are not
 	/// CanBeClosedIndirectly survive, and they are pushed back in their original stacking order.
 	/// </summary>
-	public void CloseAllDialog(BaseGameDialog dialog, string data) {
+	public void CloseAllDialog(BaseGameDialog dialog, string data = null) {
 
 		if(gameManager.SOUND_ENABLE)
 			this.AudioController.PlaySfx (SFX_ID.CLOSE);

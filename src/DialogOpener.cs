@@ -44,7 +44,7 @@ public class DialogOpener : MonoBehaviour
 		return gameDialog;
     }
 
-    public virtual BaseGameDialog OpenDialog(BaseGameDialog customPrefab, string customData)
+    public virtual BaseGameDialog OpenDialog(BaseGameDialog customPrefab, string customData = null)
     {
         // Overwrites the stored prefab and data, so later parameterless calls reopen this dialog.
         this.dialogPrefab = customPrefab;

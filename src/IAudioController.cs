@@ -28,4 +28,14 @@ public interface IAudioController
     /// </summary>
     /// <param name="clip">Clip.</param>
     void PlaySfx(AudioClip clip);
+
+  // Sound music
+  void StopMusic();
+
+  // Control function that the A User can change
+  void TurnOn();
+  void TurnOff();
+  bool IsTurnOn();
+  void SetMusicValue(float value);
+  float GetValue();
 }

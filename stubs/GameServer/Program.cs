@@ -7,7 +7,7 @@ public static class Program
     public static int Main(string[] args)
     {
         int port = 8085;
-        string p = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+        string p = args.Length > 0 && args[0] != "" ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
         if (!string.IsNullOrEmpty(p) && !int.TryParse(p, out port)) { Console.Error.WriteLine("bad port: " + p); return 2; }
         var server = new Server(args.Length > 1 ? args[1] : null);
         Console.WriteLine("[server] listening on " + server.Start(port));

@@ -21,6 +21,7 @@ using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 
 namespace GameServer;
 
@@ -41,6 +42,7 @@ public sealed class Server : IDisposable
     public string Start(int port)
     {
         var b = WebApplication.CreateEmptyBuilder(new WebApplicationOptions());
+        b.Services.AddSingleton<IHostLifetime, HostLifetime>();   // leave process signals (Ctrl+C, SIGTERM) to the caller
         b.WebHost.UseKestrelCore().ConfigureKestrel(o => o.Listen(IPAddress.Loopback, port));
         app = b.Build();
         app.Run(Handle);
@@ -58,6 +60,12 @@ public sealed class Server : IDisposable
     }
 
     public void Dispose() => Stop();
+
+    sealed class HostLifetime : IHostLifetime
+    {
+        public Task WaitForStartAsync(CancellationToken c) => Task.CompletedTask;
+        public Task StopAsync(CancellationToken c) => Task.CompletedTask;
+    }
 
     public static DateTime Now() { var n = DateTime.UtcNow; return n.AddTicks(-(n.Ticks % TimeSpan.TicksPerSecond)); }
     static string D(DateTime t) => t.ToString(DateFormat, CultureInfo.InvariantCulture);
@@ -117,6 +125,10 @@ public sealed class Server : IDisposable
         {
             reply = Err(400, 400, "Bad request: " + e.Message, 400);
         }
+        catch (Exception e)
+        {
+            reply = Err(500, 500, "Server error: " + e.Message, 500);
+        }
         Console.WriteLine($"[server] {r.Method} {rq.Path}{rq.QueryString} -> {reply.Http}{(reply.Note == null ? "" : " " + reply.Note)}");
         ctx.Response.StatusCode = reply.Http;
         if (reply.Bytes != null)
@@ -142,7 +154,7 @@ public sealed class Server : IDisposable
 
         // --- gosso (auth server): https://prd.server.example/gosso/
         if (Is("POST", "gosso", "api", "auth", "*")) return SignIn(r, s[3].ToLowerInvariant());
-        if (Is("POST", "gosso", "api", "payments", "*", "*") && s[4] is "product" or "subscription")
+        if (Is("POST", "gosso", "api", "payments", "*", "*") && s[3] is "google" or "apple" && s[4] is "product" or "subscription")
             return Authed(r, p => Err(404, 404, "Payment not found"));     // the billing stand-in never pays
         if (Is("POST", "gosso", "api", "payments", "apple", "restore")) return Authed(r, p => Ok(Array.Empty<object>()));
         if (Is("GET", "gosso", "api", "payments", "google", "items")) return Authed(r, p => Ok(Array.Empty<object>()));
@@ -215,7 +227,7 @@ public sealed class Server : IDisposable
         if (Is("POST", "api", "games", "cloud", "cells")) return Authed(r, p => Ok(V2(Store.NewCell(p, r.GameKey, null, r.F("platform")))));
         if (Is("GET", "api", "games", "cloud", "upload", "header", "cells", "*")) return Authed(r, p =>
         {
-            if (MyCell(p, s[7]) is not { } c) return CellNotFound();
+            if (MyCell(p, s[6]) is not { } c) return CellNotFound();
             c.UploadToken = Store.NewId(16);    // the storage form fields: posted back with the file, without auth headers
             return Ok(new { actionUrl = r.Base + "/storage/upload", key = c.Id, uploadToken = c.UploadToken });
         });
