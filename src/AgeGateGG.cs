@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Sgn.IAPAnalytics;
 using MyClasses;
 using Zenject;
 using System.Collections.Generic;

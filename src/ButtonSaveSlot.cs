@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using MyClasses;
-using GameLanguage;
 
 public class ButtonSaveSlot : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using PhoenixLogs;
 using System.Collections.Generic;
 using UnityEngine;
 

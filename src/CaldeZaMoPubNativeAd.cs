@@ -1,5 +1,4 @@
 using UnityEngine;
-using Phoenix.Chrono;
 
 /// <summary>
 /// Bridges to Java plugin classes. With m_UseNativeAd true calls go to the native-ad plugin,

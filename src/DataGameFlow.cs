@@ -1,8 +1,4 @@
-using gameConfig;
-using GameLanguage;
 using MyClasses;
-using MySceneManager;
-using Melderex.Common;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-using CaldeZa.Common;
 /// <summary>
 /// Single-action confirmation dialog with an optional close button and hideable header.
 /// </summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CaldeZa2;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using CaldeZa2;
 using UnityEngine;
 using UnityEngine.UI;
 

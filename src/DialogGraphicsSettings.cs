@@ -1,5 +1,4 @@
 using UnityEngine;
-using CaldeZa2;
 using MyClasses;
 using UnityEngine.UI;
 

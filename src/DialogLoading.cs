@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
 using MoPubInternal.ThirdParty.MiniJSON;
-using CaldeZa.Common;
 /// <summary>
 /// Loading overlay. Its title can come from the JSON data passed to the opener or from the caller.
 /// </summary>

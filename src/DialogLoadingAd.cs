@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameLanguage;
 using MyClasses;
-using MySceneManager;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using UnityEngine;
-using Melderex.Common;
 using MyClasses;
-using GameLanguage;
 
 public class DialogLogin : BaseGameDialog
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Melderex.Common;
 
 /// <summary>
 /// Multiplayer menu; the quick-join button is hidden each time the dialog is enabled.

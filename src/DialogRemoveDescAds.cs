@@ -1,5 +1,4 @@
 using UnityEngine;
-using Melderex.Common;
 
 public class DialogRemoveDescAds : BaseGameDialog
 {

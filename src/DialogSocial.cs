@@ -1,8 +1,6 @@
 using Facebook.Unity;
-using GameLanguage;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using Melderex.Common;
 using MyClasses;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;

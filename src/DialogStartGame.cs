@@ -1,15 +1,9 @@
-using gameConfig;
-using GameLanguage;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using Melderex.LZMA;
 using MyClasses;
-using MySceneManager;
-using Melderex.Common;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SocialPlatforms;
-using Melderex.PUN;
 
 public class DialogStartGame : BaseGameDialog
 {

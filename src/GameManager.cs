@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Com.CaldeZa.PBCopHD;
-using CaldeZa.Extension;
-using CaldeZa.Common;
 using MyClasses;
 using Zenject;
 using MoPubInternal.ThirdParty.MiniJSON;

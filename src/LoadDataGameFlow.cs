@@ -1,4 +1,3 @@
-using PhoenixLogs;
 
 /// <summary>
 /// Load flow: checks the network and sign-in, optionally shows an interstitial, then starts the

@@ -2,7 +2,6 @@ using MyClasses;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Tacticsoft;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

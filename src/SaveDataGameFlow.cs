@@ -1,5 +1,4 @@
 using System;
-using PhoenixLogs;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using PhoenixLogs;
 using UnityEngine;
 
 /// <summary>
