@@ -78,7 +78,7 @@ namespace UnityEngine
             objects.Where(g => !g.destroyed && !g.isRootAsset && (g.scene.IsValid() && (g.scene == DontDestroyScene || loaded.Contains(g.scene)))).ToList();
         internal static IEnumerable<Component> LiveComponents(Type type) =>
             LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => !c.destroyed && type.IsInstanceOfType(c));
-        internal static void Walk(Transform t, Func<Transform, bool> filter, Action<Transform> act)
+        public static void Walk(Transform t, Func<Transform, bool> filter, Action<Transform> act)
         {
             if (t == null || t.destroyed || !filter(t)) return;
             act(t);

@@ -14,6 +14,9 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), GameObject> prefabs = new Dictionary<(Type, string), GameObject>();
         static readonly HashSet<Component> filled = new HashSet<Component>();
 
+        /// <summary>The start's own answer for a field the rule cannot guess (null: use the rule).</summary>
+        public static Func<Component, FieldInfo, object> Preset;
+
         internal static void Reset() { prefabs.Clear(); filled.Clear(); }
 
         /// <summary>Fills every component of the object and its children, once each.</summary>
@@ -30,7 +33,7 @@ namespace UnityEngine
             for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(AnyInstance | BindingFlags.DeclaredOnly))
                     if (Engine.IsSerialized(f) && f.GetValue(c) == null)
-                        f.SetValue(c, Make(c, f.FieldType, f.Name, depth));
+                        f.SetValue(c, Preset?.Invoke(c, f) ?? Make(c, f.FieldType, f.Name, depth));
         }
 
         static object Make(Component owner, Type type, string field, int depth)
@@ -40,7 +43,8 @@ namespace UnityEngine
             if (typeof(IList).IsAssignableFrom(type) && type.IsGenericType && !type.IsAbstract) return Activator.CreateInstance(type);
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                if (type.IsAbstract || type.IsInterface) return null;
+                if (type.IsAbstract || type.IsInterface)
+                    return owner.gameObject.GetComponent(type) ?? owner.transform.root.gameObject.GetComponent(type);
                 var lower = field.ToLowerInvariant();
                 if (lower.Contains("prefab") || lower.Contains("template") || IsDialog(type))
                     return Prefab(owner.GetType(), field, type, depth);

@@ -1,0 +1,162 @@
+// The start: does the Unity host's part and no more. It declares the build's scenes (the stand-in
+// of scene data), makes the GameCore prefab and the project context, then runs the player loop.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using Zenject;
+
+namespace Player
+{
+    public static class GameHost
+    {
+        /// <summary>The managers PhoenixInstaller binds plus the ones the code looks up on "GameCore(Clone)".</summary>
+        static readonly Type[] GameCoreComponents =
+        {
+            typeof(NetworkManager), typeof(AccountManager), typeof(GameManager), typeof(SceneController),
+            typeof(AudioController), typeof(AdsManager), typeof(AnalyticsManager), typeof(GameInputController),
+            typeof(CaldeZa.PhoenixSDK), typeof(SaveManager), typeof(CloudSaveManager), typeof(FacebookManager),
+            typeof(WebviewManager), typeof(IAPManager), typeof(PushNotificationManager), typeof(ServicesManager),
+            typeof(AndroidPermissionGranter),
+        };
+
+        /// <summary>Prefab fields typed as the abstract dialog base: which dialog each names, as the scenes set them.</summary>
+        static readonly Dictionary<string, Type> DialogPrefabs = new Dictionary<string, Type>
+        {
+            { "prefabAgeGate", typeof(AgeGateGG) }, { "prefabSetting", typeof(DialogSettings) },
+            { "prefabDialogSettings", typeof(DialogSettings) }, { "prefabEmail", typeof(DialogSendMessage) },
+            { "prefabLeaderBoard", typeof(DialogLeaderBoards) }, { "prefabStartGame", typeof(DialogStartGame) },
+            { "prefabSaveLoad", typeof(DialogSaveLoad) }, { "prefabDialogSaveLoad", typeof(DialogSaveLoad) },
+            { "prefabLoadingAd", typeof(DialogLoadingAd) }, { "mPrefabDialogLoadingAd", typeof(DialogLoadingAd) },
+            { "prefabSignIn", typeof(DialogLogin) }, { "prefabRemoveAds", typeof(DialogRemoveAds) },
+            { "prefabDorbetorForever", typeof(DialogDorbetorForever) }, { "prefabSubscribeNews", typeof(DialogSubscribeNews) },
+            { "prefabDialogControl", typeof(DialogControls) }, { "prefabDialog2Buttons", typeof(Dialog2Buttons) },
+            { "prefabDialogPause", typeof(DialogPause) }, { "prefabDialogMultiplayer", typeof(DialogMultiplayer) },
+            { "prefabDialogCreateJoin", typeof(DiaLogCreateJoinHost) }, { "prefabRemoveAdsDescDialog", typeof(DialogRemoveDescAds) },
+            { "mPrefabRemoveAdsDescDialog", typeof(DialogRemoveDescAds) },
+        };
+        static readonly Dictionary<Type, GameObject> dialogAssets = new Dictionary<Type, GameObject>();
+
+        public static GameObject GameCorePrefab { get; private set; }
+
+        /// <summary>Starts the game as the device would: project context, then the first scene.</summary>
+        public static void Boot()
+        {
+            Engine.Reset();
+            ProjectContext.Reset();
+            dialogAssets.Clear();
+            SceneFiller.Preset = Preset;
+            Engine.AddScene("Splash", BuildSplash);
+            Engine.AddScene("MainMenu", BuildMainMenu);
+            Engine.AddScene("Loading", () => new GameObject("Loading", typeof(LoadingScene)));
+            Engine.AddScene("Game", BuildGame);
+
+            GameCorePrefab = Engine.MakePrefab("GameCore", GameCoreComponents);
+            SceneFiller.Fill(GameCorePrefab);
+            var context = new GameObject("ProjectContext");
+            UnityEngine.Object.DontDestroyOnLoad(context);
+            var installer = context.AddComponent<PhoenixInstaller>();
+            installer.gameCore = GameCorePrefab;
+            ProjectContext.Install(installer);
+            Engine.LoadNow(0);
+            Engine.Frame();
+        }
+
+        static object Preset(Component owner, FieldInfo field)
+        {
+            if (!DialogPrefabs.TryGetValue(field.Name, out var type) || !field.FieldType.IsAssignableFrom(type)) return null;
+            if (!dialogAssets.TryGetValue(type, out var asset))
+            {
+                asset = dialogAssets[type] = Engine.MakePrefab(type.Name, type);
+                SceneFiller.Fill(asset);
+            }
+            return asset.GetComponent(type);
+        }
+
+        /// <summary>A scene's root canvas, tagged as the code expects.</summary>
+        static GameObject Canvas(params Type[] components)
+        {
+            var root = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+            root.tag = "Canvas";
+            foreach (var c in components) root.AddComponent(c);
+            return root;
+        }
+
+        static void BuildSplash()
+        {
+            var root = Canvas(typeof(SplashScene), typeof(SceneOpener), typeof(DialogOpener));
+            var logo = Engine.AddChild(root, "Logo", typeof(Logo)).GetComponent<Logo>();
+            var splash = root.GetComponent<SplashScene>();
+            splash.logo = logo;
+            logo.SplashScene = splash;
+        }
+
+        static void BuildMainMenu()
+        {
+            var root = Canvas(typeof(MainMenuScene), typeof(SceneOpener), typeof(DialogOpener), typeof(MainMenuAnimator));
+            var menu = root.GetComponent<MainMenuScene>();
+            menu.sceneOpener = root.GetComponent<SceneOpener>();
+            var slides = Engine.AddChild(root, "SlideShow", typeof(SlideShowController), typeof(VideoController), typeof(MediaPlayerCtrl));
+            var video = slides.GetComponent<VideoController>();
+            video.scene = menu;
+            video.mediaPlayer = slides.GetComponent<MediaPlayerCtrl>();
+            slides.GetComponent<SlideShowController>().videoController = video;
+            var animator = root.GetComponent<MainMenuAnimator>();
+            animator.mainMenu = menu;
+            animator.slideShow = slides.GetComponent<SlideShowController>();
+        }
+
+        static void BuildGame()
+        {
+            var root = Canvas(typeof(PlayGameScene), typeof(SceneOpener), typeof(DialogOpener));
+            var play = root.GetComponent<PlayGameScene>();
+            play.sceneOpener = root.GetComponent<SceneOpener>();
+            var phoenix = Engine.AddChild(root, "PhoenixManager", typeof(PhoenixManager));
+            play.phoenixManager = phoenix.GetComponent<PhoenixManager>();
+            play.phoenixManager.mainTexture = Engine.AddChild(phoenix, "Screen", typeof(RawImage)).GetComponent<RawImage>();
+            play.phoenixManager.txtFPS = Engine.AddChild(phoenix, "FPS", typeof(Text)).GetComponent<Text>();
+            var controls = Engine.AddChild(root, "Controls", typeof(ControlLayoutManager), typeof(InControl.TouchManager));
+            play.controlLayoutManager = controls.GetComponent<ControlLayoutManager>();
+            play.dialogRewind = Engine.AddChild(root, "DialogRewind", typeof(DialogRewind)).GetComponent<DialogRewind>();
+        }
+
+        // ---------- what the player prints ----------
+        /// <summary>The active UI of every loaded scene and DontDestroyOnLoad, and the open dialog stack.</summary>
+        public static string Screen()
+        {
+            var sb = new StringBuilder();
+            sb.AppendLine("== scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            foreach (var root in Engine.Roots().Where(r => r.activeInHierarchy)) Print(sb, root.transform, 0);
+            var scene = UnityEngine.Object.FindObjectOfType<SceneController>()?.CurrentGameScene;
+            var stack = scene == null ? null : typeof(BaseGameScene).GetField("dStack", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(scene) as Stack<BaseGameDialog>;
+            sb.AppendLine("dialogs: " + (stack == null || stack.Count == 0 ? "(none)" : string.Join(" > ", stack.Reverse().Select(d => d ? d.name : "?"))));
+            return sb.ToString();
+        }
+
+        static void Print(StringBuilder sb, Transform t, int depth)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            var parts = t.gameObject.GetComponents<Component>().Select(UI.Describe).Where(s => !string.IsNullOrEmpty(s));
+            sb.Append(' ', depth * 2).Append(t.gameObject.name);
+            var games = t.gameObject.GetComponents<MonoBehaviour>().Where(m => m.GetType().Namespace == null).Select(m => m.GetType().Name).ToList();
+            if (games.Count > 0) sb.Append(" <").Append(string.Join(",", games)).Append('>');
+            foreach (var p in parts) sb.Append(' ').Append(p);
+            sb.AppendLine();
+            foreach (Transform c in t) Print(sb, c, depth + 1);
+        }
+
+        /// <summary>An active object by path or by name anywhere in the loaded scenes.</summary>
+        public static GameObject FindActive(string nameOrPath)
+        {
+            var go = GameObject.Find(nameOrPath);
+            if (go != null) return go;
+            GameObject found = null;
+            foreach (var root in Engine.Roots())
+                Engine.Walk(root.transform, t => t.gameObject.activeInHierarchy, t => { if (t.gameObject.name == nameOrPath) found = t.gameObject; });
+            return found;
+        }
+    }
+}
