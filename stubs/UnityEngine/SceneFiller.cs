@@ -32,7 +32,7 @@ namespace UnityEngine
             if (c.destroyed || !filled.Add(c) || IsEngine(c.GetType()) || depth > 6) return;
             for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(AnyInstance | BindingFlags.DeclaredOnly))
-                    if (Engine.IsSerialized(f) && f.GetValue(c) == null)
+                    if (Engine.IsSerialized(f) && f.GetValue(c) == null && !f.IsDefined(typeof(Zenject.InjectAttributeBase), true))
                         f.SetValue(c, Preset?.Invoke(c, f) ?? Make(c, f.FieldType, f.Name, depth));
         }
 
