@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using Zenject;
 
 namespace Player
@@ -139,7 +140,7 @@ namespace Player
         static void Print(StringBuilder sb, Transform t, int depth)
         {
             if (!t.gameObject.activeInHierarchy) return;
-            var parts = t.gameObject.GetComponents<Component>().Select(UI.Describe).Where(s => !string.IsNullOrEmpty(s));
+            var parts = t.gameObject.GetComponents<Component>().Select(UIHost.Describe).Where(s => !string.IsNullOrEmpty(s));
             sb.Append(' ', depth * 2).Append(t.gameObject.name);
             var games = t.gameObject.GetComponents<MonoBehaviour>().Where(m => m.GetType().Namespace == null).Select(m => m.GetType().Name).ToList();
             if (games.Count > 0) sb.Append(" <").Append(string.Join(",", games)).Append('>');

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Player
 {
@@ -46,7 +47,7 @@ namespace Player
                     case "tap":
                         var target = GameHost.FindActive(rest);
                         if (target == null) Console.WriteLine("[player] no active object " + rest);
-                        else if (!UI.Tap(target)) Console.WriteLine("[player] nothing on " + rest + " takes a tap");
+                        else if (!UIHost.Tap(target)) Console.WriteLine("[player] nothing on " + rest + " takes a tap");
                         Engine.Run(Settle);
                         break;
                     case "call": Call(words[1], words.Skip(2).ToArray()); Engine.Run(Settle); break;
