@@ -27,8 +27,8 @@ namespace OnePF
 
         public static void queryInventory(string[] skus)
         {
-            Console.WriteLine("[standin] billing query " + string.Join(",", skus ?? new string[0]) + ": empty inventory");
-            Engine.Post(() => OpenIABEventManager.OnQueryInventorySucceeded(new Inventory()));
+            Console.WriteLine("[standin] billing query " + string.Join(",", skus ?? new string[0]) + ": no purchases");
+            Engine.Post(() => OpenIABEventManager.OnQueryInventorySucceeded(new Inventory(skus)));
         }
 
         public static void purchaseProduct(string sku)
@@ -95,9 +95,13 @@ namespace OnePF
     /// <summary>Always empty here: no purchase is owned and no SKU has details.</summary>
     public class Inventory
     {
+        // The store lists the queried products with a price; the player owns none of them.
+        readonly string[] skus;
+        internal Inventory(string[] skus = null) { this.skus = skus ?? new string[0]; }
         public Purchase GetPurchase(string sku) => null;
-        public SkuDetails GetSkuDetails(string sku) => null;
-        public override string ToString() => "{purchaseMap:{},skuMap:{}}";
+        public SkuDetails GetSkuDetails(string sku) =>
+            Array.IndexOf(skus, sku) < 0 ? null : new SkuDetails { Sku = sku, Price = "$0.99", CurrencyCode = "USD" };
+        public override string ToString() => "{purchaseMap:{},skuMap:{" + string.Join(",", skus) + "}}";
     }
 
     public class Purchase
