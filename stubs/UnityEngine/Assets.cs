@@ -74,15 +74,24 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The file for a path without extension (any extension on disk), or null.</summary>
+        /// <summary>The file for a path without extension (any extension on disk; names match in any case, as in Unity), or null.</summary>
         static string FindFile(string path)
         {
-            var full = Path.Combine(Root, path.Replace('\\', '/'));
-            var dir = Path.GetDirectoryName(full);
+            var parts = path.Replace('\\', '/').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return null;
+            var dir = Root;
+            foreach (var part in parts.Take(parts.Length - 1))
+            {
+                if (!Directory.Exists(dir)) return null;
+                dir = Directory.Exists(Path.Combine(dir, part)) ? Path.Combine(dir, part)
+                    : Directory.GetDirectories(dir).FirstOrDefault(d => string.Equals(Path.GetFileName(d), part, StringComparison.OrdinalIgnoreCase));
+                if (dir == null) return null;
+            }
             if (!Directory.Exists(dir)) return null;
-            var name = Path.GetFileName(full);
-            if (File.Exists(full)) return full;
-            return Directory.GetFiles(dir, name + ".*").Where(f => Path.GetFileNameWithoutExtension(f) == name).OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault();
+            var name = parts[parts.Length - 1];
+            var files = Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal).ToList();
+            return files.FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name)
+                ?? files.FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase));
         }
 
         static TextAsset LoadText(string path)
