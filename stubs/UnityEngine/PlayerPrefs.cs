@@ -27,19 +27,21 @@ namespace UnityEngine
             {
                 if (store != null) return store;
                 var path = FilePath;
-                store = File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) ?? new Store() : new Store();
+                try { store = File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) : null; }
+                catch (JsonException) { Debug.LogWarning("PlayerPrefs: " + path + " is not readable; starting empty"); }
+                store = store ?? new Store();
                 loadedFrom = path;
                 return store;
             }
         }
 
-        static void Put<T>(Dictionary<string, T> into, string key, T value)
+        static void Put<T>(System.Func<Store, Dictionary<string, T>> of, string key, T value)
         {
             lock (gate)
             {
                 var d = Data;
                 d.ints.Remove(key); d.floats.Remove(key); d.strings.Remove(key);
-                into[key] = value;
+                of(d)[key] = value;
             }
         }
         static T Get<T>(System.Func<Store, Dictionary<string, T>> of, string key, T defaultValue)
@@ -47,9 +49,9 @@ namespace UnityEngine
             lock (gate) return of(Data).TryGetValue(key, out var v) ? v : defaultValue;
         }
 
-        public static void SetInt(string key, int value) { lock (gate) Put(Data.ints, key, value); }
-        public static void SetFloat(string key, float value) { lock (gate) Put(Data.floats, key, value); }
-        public static void SetString(string key, string value) { lock (gate) Put(Data.strings, key, value ?? ""); }
+        public static void SetInt(string key, int value) => Put(s => s.ints, key, value);
+        public static void SetFloat(string key, float value) => Put(s => s.floats, key, value);
+        public static void SetString(string key, string value) => Put(s => s.strings, key, value ?? "");
         public static int GetInt(string key, int defaultValue = 0) => Get(s => s.ints, key, defaultValue);
         public static float GetFloat(string key, float defaultValue = 0f) => Get(s => s.floats, key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(s => s.strings, key, defaultValue);
