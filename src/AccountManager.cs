@@ -33,8 +33,8 @@ public class AccountManager : MonoBehaviour
 	#endregion
 
 	#region Consts
-	// Role bits as the server sends them: premium is this game's no-ads product, subscriber the
-	// all-games subscription. 0 is a free player.
+	// Role levels as the server sends them (PhoenixSDK only ever raises the stored role): premium is
+	// this game's no-ads product, subscriber the all-games subscription above it. 0 is a free player.
 	const int ROLE_PREMIUM = 1;
 	const int ROLE_SUBSCRIBER = 2;
 
@@ -108,12 +108,12 @@ public class AccountManager : MonoBehaviour
 
 	public bool IsPremiumUser
 	{
-		get { return (GetUserRole() & ROLE_PREMIUM) != 0; }
+		get { return GetUserRole() == ROLE_PREMIUM; }
 	}
 
 	public bool IsSubscribeUser
 	{
-		get { return (GetUserRole() & ROLE_SUBSCRIBER) != 0; }
+		get { return GetUserRole() >= ROLE_SUBSCRIBER; }
 	}
 
 	public bool IsPaidUser

@@ -100,7 +100,7 @@ namespace OnePF
         internal Inventory(string[] skus = null) { this.skus = skus ?? new string[0]; }
         public Purchase GetPurchase(string sku) => null;
         public SkuDetails GetSkuDetails(string sku) =>
-            Array.IndexOf(skus, sku) < 0 ? null : new SkuDetails { Sku = sku, Price = "$0.99", CurrencyCode = "USD" };
+            Array.IndexOf(skus, sku) < 0 ? null : new SkuDetails { Sku = sku, Price = "$0.99", CurrencyCode = "USD", ItemType = "inapp" };
         public override string ToString() => "{purchaseMap:{},skuMap:{" + string.Join(",", skus) + "}}";
     }
 
@@ -109,6 +109,9 @@ namespace OnePF
         public string Sku { get; internal set; }
         public string OriginalJson { get; internal set; }
         public string Signature { get; internal set; }
+        public string PackageName { get; internal set; }
+        public string Token { get; internal set; }
+        public string OrderId { get; internal set; }
         public override string ToString() => "SKU:" + Sku + ";" + OriginalJson;
     }
 
@@ -117,5 +120,6 @@ namespace OnePF
         public string Sku { get; internal set; }
         public string Price { get; internal set; }
         public string CurrencyCode { get; internal set; }
+        public string ItemType { get; internal set; }
     }
 }
