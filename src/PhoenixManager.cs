@@ -21,6 +21,8 @@ public class PhoenixManager : MonoBehaviour
   public const int TEXTURE_PIXEL_SIZE = 4;
   public const int EMULATOR_WIDTH = 320;
   public const int EMULATOR_HEIGHT = 240;
+  public const int Controller_ButtonLayout_3 = 3;
+  public const int Controller_ButtonLayout_6 = 6;
   private int numUpdateInput = 0;
 
   [DllImport("jEnesisDX")]

@@ -16,5 +16,13 @@ namespace CaldeZa
 		public int code;
 		public string message;
 		public T data;
+
+		/// <summary>
+		/// Reads the server's {status, code, message, data} reply with JsonUtility.
+		/// </summary>
+		public static ResultMessage<T> CreateFromJSON(string jsonString)
+		{
+			return JsonUtility.FromJson<ResultMessage<T>>(jsonString);
+		}
 	}
 }
