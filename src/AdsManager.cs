@@ -994,7 +994,7 @@ public partial class AdsManager : MonoBehaviour
 
     #region App Flyers Callbacks
 
-    public void sendAppsFlyerAdViewEvent(string view_complete, string content_type, string ad_id)
+    public void sendAppsFlyerAdViewEvent(string view_complete, string content_type, string ad_id = "")
     {
         // Keys are fixed and distinct, so Add cannot throw on duplicates. Values are sent as
         // given, including empty strings.

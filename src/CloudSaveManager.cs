@@ -308,7 +308,7 @@ public class CloudSaveManager : MonoBehaviour
                                                     , null
                                                     , 0
                                                     , platform
-                                                    , OnSuccess: delegate (CloudCellUploadResult cloudSaveUploadResult)
+                                                    , succeed: delegate (CloudCellUploadResult cloudSaveUploadResult)
                                                     {
                                                         slotToCellUploadResult[slotIndex] = cloudSaveUploadResult;
                                                         isDownloaded[slotIndex] = true;
@@ -362,7 +362,7 @@ public class CloudSaveManager : MonoBehaviour
                                             , null
                                             , 0
                                              , platform
-                                             , OnSuccess: delegate (CloudCellUploadResult cloudSaveUploadResult)
+                                             , succeed: delegate (CloudCellUploadResult cloudSaveUploadResult)
                                              {
                                                 slotToCellUploadResult[slotIndex] = cloudSaveUploadResult;
                                                 isDownloaded[slotIndex] = true;
@@ -388,7 +388,7 @@ public class CloudSaveManager : MonoBehaviour
                 }
 
             },
-            OnFailed: delegate (int errorCode, string msg)
+            failed: delegate (int errorCode, string msg)
             {
                 PhoenixDebug.Log("[GameSave] ErrorCode: " + errorCode.ToString() + " msg: " + msg, String.Empty);
                 //"Cant get the cell list, there's something wrong with the internet"
@@ -457,7 +457,7 @@ public class CloudSaveManager : MonoBehaviour
                     , id
                     , 0
                     , platform
-                    , OnSuccess: delegate (CloudCellUploadResult data)
+                    , succeed: delegate (CloudCellUploadResult data)
                     {
                         PhoenixDebug.Log("[GameSave] Upload successfully", string.Empty);
 
@@ -469,7 +469,7 @@ public class CloudSaveManager : MonoBehaviour
                         }
                         ResetCarriedVariables();
                     }
-                    , OnFailed: delegate (int errorCode, string msg)
+                    , failed: delegate (int errorCode, string msg)
                     {
                         PhoenixDebug.Log("[GameSave] ErrorCode: " + errorCode.ToString() + " msg: " + msg, string.Empty);
                         ResetCarriedVariables();
@@ -514,7 +514,7 @@ public class CloudSaveManager : MonoBehaviour
             }
             );
         },
-        OnFailed: delegate (int errorCode, string msg)
+        failed: delegate (int errorCode, string msg)
         {
             PhoenixDebug.Log("[GameSave] ErrorCode: " + errorCode.ToString() + " msg: " + msg, String.Empty);
 

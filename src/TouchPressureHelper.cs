@@ -16,7 +16,7 @@ public class TouchPressureHelper : SingletonMonoBehavior<TouchPressureHelper, Mo
 	public float maximumPossiblePressure= 2f;
 
 
-    public static void touch3DVibrate(int value)
+    public static void touch3DVibrate(int value = PEEK)
     {
 		PhoenixDebug.Log("DEVICE VIBRATE");
     }
