@@ -154,3 +154,13 @@ namespace UnityEngine
         public override string ToString() => string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
     }
 }
+
+namespace UnityEngine
+{
+    public static class Random
+    {
+        static readonly System.Random random = new System.Random();
+        /// <summary>An int in [min, max), as Unity's integer Range.</summary>
+        public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
+    }
+}
