@@ -170,7 +170,7 @@ public partial class AdsManager : MonoBehaviour
 
     public void InitAndPreload()
     {
-        
+        StartCoroutine(WaitForInit(0.1f));
     }
 
     /// <summary>
@@ -327,8 +327,23 @@ public partial class AdsManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Shows the loaded ad; the shown and dismissed callbacks set and clear the flags.
+    /// </summary>
     public void ShowInterstitial()
     {
+        PhoenixDebug.LogErrorFormat("#ADS - SHOW INTERSTITIAL - isAdManagerInited = {0} | isInterstitialAvailable = {1}", isAdsManagerInited, isInterstitialAvailable);
+        if (!isAdsManagerInited || !isInterstitialAvailable)
+            return;
+
+        switch (m_InterstitialType)
+        {
+            case IAdType.Mopub:
+                MoPub.showInterstitialAd(GameConfigs.Interstitial_ID[0]);
+                break;
+            case IAdType.AppLovin:
+                break;
+        }
     }
 
     /// <summary>
@@ -482,6 +497,11 @@ public partial class AdsManager : MonoBehaviour
 
     public void ShowNativeAd(int index, bool isShow)
     {
+        if (isAdsManagerInited == false)
+            return;
+
+        if (mCaldeZaMoPubNativeAd != null)
+            mCaldeZaMoPubNativeAd.ShowNativeAds(index, isShow);
     }
 
     #endregion
@@ -641,6 +661,11 @@ public partial class AdsManager : MonoBehaviour
 
     public void ShowMoreApps()
     {
+        if (!isAdsManagerInited)
+            return;
+
+        PhoenixDebug.Log("TAPDAQ SHOW MORE APPS");
+        Tapdaq.AdManager.ShowMoreApps();
     }
 
     public void LoadCrossPromotion()
@@ -696,9 +721,17 @@ public partial class AdsManager : MonoBehaviour
         willShowXPromotionAfterLoading = enabled;
     }
 
+    /// <summary>
+    /// OnTDAdClose clears the showing flag. The shown flag keeps the startup promotion to once.
+    /// </summary>
     public void ShowXPromotion(string tag = "main_menu")
     {
-        
+        if (!IsXPromotionReady(tag))
+            return;
+
+        isTapdaqXPromoShowing = true;
+        isTapdaqXPromoShown = true;
+        Tapdaq.AdManager.ShowInterstitial(tag);
     }
 
     #endregion
@@ -758,8 +791,17 @@ public partial class AdsManager : MonoBehaviour
         willShowFyberRewardVideoAfterLoading = isShow;
     }
 
+    /// <summary>
+    /// OnFyberAdStarted drops the ad object and OnFyberAdFinished clears the showing flag.
+    /// </summary>
     public void ShowFyberRewardVideo()
     {
+        PhoenixDebug.Log("#ADS - FYBER - SHOW REWARD VIDEO");
+        if (!IsFyberRewardVideoLoaded)
+            return;
+
+        isFyberRewardVideoShowing = true;
+        fyberRewardVideoAd.Start();
     }
 
     private void OnFyberNativeExceptionReceivedFromSDK(string message)

@@ -9,6 +9,18 @@ namespace FyberPlugin
     public enum AdFormat { REWARDED_VIDEO, INTERSTITIAL }
     public enum AdStatus { OK, Error }
 
+    /// <summary>The SDK start: Fyber.With(appId).WithSecurityToken(token).Start(); it only prints.</summary>
+    public class Fyber
+    {
+        readonly string appId;
+        string securityToken;
+        Fyber(string appId) { this.appId = appId; }
+
+        public static Fyber With(string appId) => new Fyber(appId);
+        public Fyber WithSecurityToken(string token) { securityToken = token; return this; }
+        public void Start() => Console.WriteLine("[standin] ad fyber start " + appId + (string.IsNullOrEmpty(securityToken) ? "" : " (token set)"));
+    }
+
     public class RewardedVideoRequester
     {
         public static RewardedVideoRequester Create() => new RewardedVideoRequester();
@@ -79,6 +91,9 @@ namespace FyberPlugin
         public static event Action<RequestError> RequestFail;
         public static event Action<Ad> AdStarted;
         public static event Action<AdResult> AdFinished;
+        // Raised by nothing here: a request is either available or fails, and the SDK has no native side.
+        public static event Action<AdFormat> AdNotAvailable;
+        public static event Action<string> NativeError;
 
         internal static void OnAdAvailable(Ad ad) => AdAvailable?.Invoke(ad);
         internal static void OnRequestFail(RequestError error) => RequestFail?.Invoke(error);

@@ -9,6 +9,12 @@ public static class MoPub
 {
     static readonly HashSet<string> loaded = new HashSet<string>();
 
+    /// <summary>The Android plugin's set-up of its interstitial units: nothing to set up here, so it only prints.</summary>
+    public static void loadInterstitialPluginsForAdUnits(string[] adUnitIds)
+    {
+        Console.WriteLine("[standin] ad mopub init interstitial units " + string.Join(",", adUnitIds));
+    }
+
     public static void requestInterstitialAd(string adUnitId)
     {
         Console.WriteLine("[standin] ad mopub request interstitial " + adUnitId);
@@ -55,6 +61,14 @@ public static class MoPubManager
     public static event Action<string> onInterstitialFailedEvent;
     public static event Action<string> onInterstitialShownEvent;
     public static event Action<string> onInterstitialDismissedEvent;
+    // Raised by nothing here: no ad is clicked or expires, and no banner is created.
+    public static event Action<string> onInterstitialClickedEvent;
+    public static event Action<string> onInterstitialExpiredEvent;
+    public static event Action<float> onAdLoadedEvent;
+    public static event Action<string> onAdFailedEvent;
+    public static event Action<string> onAdClickedEvent;
+    public static event Action<string> onAdExpandedEvent;
+    public static event Action<string> onAdCollapsedEvent;
 
     internal static void OnInterstitialLoaded(string adUnitId) => onInterstitialLoadedEvent?.Invoke(adUnitId);
     internal static void OnInterstitialFailed(string errorCode) => onInterstitialFailedEvent?.Invoke(errorCode);
