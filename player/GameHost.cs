@@ -68,6 +68,9 @@ namespace Player
 
         static object Preset(Component owner, FieldInfo field)
         {
+            // The GameCore prefab cannot hold the play scene's objects: those references start empty.
+            if (owner.transform.root.gameObject == GameCorePrefab && (field.FieldType == typeof(PhoenixManager)
+                || typeof(InControl.TouchControl).IsAssignableFrom(field.FieldType))) return SceneFiller.LeaveEmpty;
             if (!DialogPrefabs.TryGetValue(field.Name, out var type) || !field.FieldType.IsAssignableFrom(type)) return null;
             if (!dialogAssets.TryGetValue(type, out var asset))
             {
@@ -141,10 +144,11 @@ namespace Player
         {
             if (!t.gameObject.activeInHierarchy) return;
             var parts = t.gameObject.GetComponents<Component>().Select(UIHost.Describe).Where(s => !string.IsNullOrEmpty(s));
+            if (t.gameObject.hideFlags != HideFlags.None) return;
             sb.Append(' ', depth * 2).Append(t.gameObject.name);
             var games = t.gameObject.GetComponents<MonoBehaviour>().Where(m => m.GetType().Namespace == null).Select(m => m.GetType().Name).ToList();
             if (games.Count > 0) sb.Append(" <").Append(string.Join(",", games)).Append('>');
-            foreach (var p in parts) sb.Append(' ').Append(p);
+            foreach (var p in parts) sb.Append(' ').Append(p.Replace("\n", "\\n"));
             sb.AppendLine();
             foreach (Transform c in t) Print(sb, c, depth + 1);
         }

@@ -16,6 +16,8 @@ namespace UnityEngine
 
         /// <summary>The start's own answer for a field the rule cannot guess (null: use the rule).</summary>
         public static Func<Component, FieldInfo, object> Preset;
+        /// <summary>What Preset answers for a field the scene leaves empty.</summary>
+        public static readonly object LeaveEmpty = new object();
 
         internal static void Reset() { prefabs.Clear(); filled.Clear(); }
 
@@ -33,7 +35,10 @@ namespace UnityEngine
             for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(AnyInstance | BindingFlags.DeclaredOnly))
                     if (Engine.IsSerialized(f) && f.GetValue(c) == null && !f.IsDefined(typeof(Zenject.InjectAttributeBase), true))
-                        f.SetValue(c, Preset?.Invoke(c, f) ?? Make(c, f.FieldType, f.Name, depth));
+                    {
+                        var v = Preset?.Invoke(c, f) ?? Make(c, f.FieldType, f.Name, depth);
+                        if (v != LeaveEmpty) f.SetValue(c, v);
+                    }
         }
 
         static object Make(Component owner, Type type, string field, int depth)
