@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>A fresh device for each test: its own data folder, optionally the backend stand-in, then the game's start.</summary>
+    public static class World
+    {
+        static GameServer.Server server;
+
+        /// <summary>A new empty persistentDataPath, PlayerPrefs read from it.</summary>
+        public static string NewDevice()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_DATA", dir);
+            PlayerPrefs.Reload();
+            Application.NetworkOn = true;
+            return dir;
+        }
+
+        /// <summary>The backend stand-in on a free local port; every request of the game goes there.</summary>
+        public static GameServer.Server Server()
+        {
+            if (server == null)
+            {
+                server = new GameServer.Server();
+                Environment.SetEnvironmentVariable("GAME_SERVER", server.Start(0));
+            }
+            return server;
+        }
+
+        /// <summary>A new device with the game started as the player starts it (first scene loaded, one frame run).</summary>
+        public static void Boot(bool withServer = true)
+        {
+            if (withServer) Server();
+            NewDevice();
+            Player.GameHost.Boot();
+        }
+
+        /// <summary>Runs frames until the condition holds; fails the test after the timeout.</summary>
+        public static void RunUntil(Func<bool> done, float seconds = 10f, string what = "condition")
+        {
+            if (!Engine.RunUntil(done, seconds)) throw new TimeoutException("timed out waiting for " + what);
+        }
+    }
+}
