@@ -71,6 +71,8 @@ namespace Player
             // The GameCore prefab cannot hold the play scene's objects: those references start empty.
             if (owner.transform.root.gameObject == GameCorePrefab && (field.FieldType == typeof(PhoenixManager)
                 || typeof(InControl.TouchControl).IsAssignableFrom(field.FieldType))) return SceneFiller.LeaveEmpty;
+            // AdsManager keeps the dialogs it opens at run time there, not prefabs.
+            if (owner is AdsManager && (field.Name == "dialogLoading" || field.Name == "dialogConfirm")) return SceneFiller.LeaveEmpty;
             if (!DialogPrefabs.TryGetValue(field.Name, out var type) || !field.FieldType.IsAssignableFrom(type)) return null;
             if (!dialogAssets.TryGetValue(type, out var asset))
             {
@@ -103,6 +105,9 @@ namespace Player
             var root = Canvas(typeof(MainMenuScene), typeof(SceneOpener), typeof(DialogOpener), typeof(MainMenuAnimator));
             var menu = root.GetComponent<MainMenuScene>();
             menu.sceneOpener = root.GetComponent<SceneOpener>();
+            menu.webviewNews = Engine.AddChild(root, "webviewNews");
+            Engine.AddChild(menu.webviewNews, "NewsWebview");
+            Engine.AddChild(menu.webviewNews, "IconLoading");
             var slides = Engine.AddChild(root, "SlideShow", typeof(SlideShowController), typeof(VideoController), typeof(MediaPlayerCtrl));
             var video = slides.GetComponent<VideoController>();
             video.scene = menu;
