@@ -108,6 +108,7 @@ namespace Player
             menu.webviewNews = Engine.AddChild(root, "webviewNews");
             Engine.AddChild(menu.webviewNews, "NewsWebview");
             Engine.AddChild(menu.webviewNews, "IconLoading");
+            menu.webviewNews.SetActive(false);
             var slides = Engine.AddChild(root, "SlideShow", typeof(SlideShowController), typeof(VideoController), typeof(MediaPlayerCtrl));
             var video = slides.GetComponent<VideoController>();
             video.scene = menu;
