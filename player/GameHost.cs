@@ -113,7 +113,17 @@ namespace Player
             var video = slides.GetComponent<VideoController>();
             video.scene = menu;
             video.mediaPlayer = slides.GetComponent<MediaPlayerCtrl>();
+            video.movieName = "MainMenu.mp4";
             slides.GetComponent<SlideShowController>().videoController = video;
+            // The Start button and its localized label, wired as the inspector wires it.
+            var start = Engine.AddChild(root, "btnStart", typeof(Button));
+            start.GetComponent<Button>().onClick.AddListener(menu.OnBtnStartClicked);
+            Engine.AddChild(start, "label", typeof(Text), typeof(LocalizedText)).GetComponent<LocalizedText>().keyValue = "_MAIN_MENU_START";
+            // The version label hides the log switch (seven taps); the console logo follows the country.
+            var version = Engine.AddChild(root, "Version", typeof(Text), typeof(buildVersion), typeof(EnableDebugLog), typeof(Button));
+            version.GetComponent<Button>().onClick.AddListener(version.GetComponent<EnableDebugLog>().OnClick);
+            var logo = Engine.AddChild(root, "ConsoleLogo", typeof(Image), typeof(ConsoleLogoLocalizer)).GetComponent<ConsoleLogoLocalizer>();
+            logo.region = new[] { new ConsoleLogoLocalizer.Region { countryCode = "JP", logo = Resources.Load<Sprite>("Logos/logo_jp") } };
             var animator = root.GetComponent<MainMenuAnimator>();
             animator.mainMenu = menu;
             animator.slideShow = slides.GetComponent<SlideShowController>();
