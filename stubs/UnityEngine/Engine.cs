@@ -557,6 +557,7 @@ namespace UnityEngine
         /// <summary>Forgets every object and scene: a fresh world, for tests.</summary>
         public static void Reset()
         {
+            foreach (var root in objects.Where(g => !g.destroyed && g.transform.parent == null).ToList()) DestroyNow(root);
             foreach (var go in objects.ToList()) { go.destroyed = true; foreach (var c in go.components) Kill(c); }
             objects.Clear(); pendingDestroy.Clear(); invokes.Clear(); loaded.Clear(); deferred.Clear(); buildScenes.Clear();
             lock (mainThread) mainThread.Clear();
