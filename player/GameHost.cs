@@ -71,6 +71,8 @@ namespace Player
             // The GameCore prefab cannot hold the play scene's objects: those references start empty.
             if (owner.transform.root.gameObject == GameCorePrefab && (field.FieldType == typeof(PhoenixManager)
                 || typeof(InControl.TouchControl).IsAssignableFrom(field.FieldType))) return SceneFiller.LeaveEmpty;
+            // AdsManager.dialogLoading holds the loading dialog it opens itself (null until then), not a prefab.
+            if (owner is AdsManager && field.Name == nameof(AdsManager.dialogLoading)) return SceneFiller.LeaveEmpty;
             if (!DialogPrefabs.TryGetValue(field.Name, out var type) || !field.FieldType.IsAssignableFrom(type)) return null;
             if (!dialogAssets.TryGetValue(type, out var asset))
             {
