@@ -1,0 +1,59 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The settings the jobs read: the shipped config, the age gate's policy, the saved button layout.</summary>
+    public class ConfigTests : System.IDisposable
+    {
+        public void Dispose() => ServiceTests.EndRun();
+
+        [Fact]
+        public void LoadConfigReadsTheShippedConfig()
+        {
+            World.NewDevice();
+            GameConfigs.hiScoreAddress = 0; GameConfigs.isDecimal = false; GameConfigs.Android_NoAdsItem = GameConfigs.Android_SubscriptionItem = "";
+            GameConfigs.LoadConfig();
+            Assert.Equal(256u, GameConfigs.hiScoreAddress);
+            Assert.True(GameConfigs.isDecimal);
+            Assert.Equal("com.example.game.noads", GameConfigs.Android_NoAdsItem);
+            Assert.Equal("com.example.game.subscription", GameConfigs.Android_SubscriptionItem);
+            Assert.Equal(new[] { "android-fullscreen-phone-1", "android-fullscreen-phone-2" }, GameConfigs.Interstitial_ID);
+            var first = GameConfigs.localNotificationData[0];      // "1-d-17:15:00"
+            Assert.Equal((24 * 3600L, 17, 15), (first.delay, first.hour, first.minute));
+            Assert.Equal("Your adventure is waiting. Come back and play!", first.content);
+            Assert.Equal(30 * 24 * 3600L, GameConfigs.localNotificationData[6].delay);
+        }
+
+        [Fact]
+        public void AgeGateTurnsFeaturesOnFromThresholdAndRefusesOverMax()
+        {
+            World.NewDevice();
+            bool[] Flags() => new[] { AgeGatePolicy.IsPushNotificationsAvailable, AgeGatePolicy.IsSocialNetworksAvailable, AgeGatePolicy.IsAdsAvailable };
+            Assert.True(AgeGatePolicy.IsValidAge(12));
+            Assert.Equal(new[] { false, false, false }, Flags());
+            Assert.True(AgeGatePolicy.IsValidAge(13));
+            Assert.Equal(new[] { true, true, true }, Flags());
+            AgeGatePolicy.SetUserPolicyByAge(5);
+            Assert.True(AgeGatePolicy.IsValidAge(-1));             // age not disclosed: everything on
+            Assert.Equal(new[] { true, true, true }, Flags());
+            AgeGatePolicy.SetUserPolicyByAge(5);
+            Assert.True(AgeGatePolicy.IsValidAge(AgeGatePolicy.MAX_AGE));
+            AgeGatePolicy.SetUserPolicyByAge(5);
+            Assert.False(AgeGatePolicy.IsValidAge(AgeGatePolicy.MAX_AGE + 1));
+            Assert.Equal(new[] { false, false, false }, Flags()); // refused: policy left as it was
+        }
+
+        [Fact]
+        public void SwappedButtonsComeBackAfterRestart()
+        {
+            ServiceTests.EndRun(); World.Boot();
+            GameInputController.Instance.SwapButton(InControl.InputControlType.Action1, InControl.InputControlType.Action2);
+            GameInputController.Instance.SaveInputSettings();
+            ServiceTests.EndRun(); PlayerPrefs.Save(); PlayerPrefs.Reload();
+            Player.GameHost.Boot();
+            Assert.Equal("Jump", GameInputController.Instance.GetNameBtnByCtrlType(InControl.InputControlType.Action1));
+            Assert.Equal("Attack", GameInputController.Instance.GetNameBtnByCtrlType(InControl.InputControlType.Action2));
+        }
+    }
+}

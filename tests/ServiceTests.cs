@@ -1,0 +1,95 @@
+using System.Linq;
+using Assets.SimpleAndroidNotifications;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The service stand-ins as the game's own managers on the GameCore see them.</summary>
+    public class ServiceTests : System.IDisposable
+    {
+        public void Dispose() => EndRun();
+
+        /// <summary>Ends the last test's run as the app's end would (OnDisable/OnDestroy), so its managers let go of the
+        /// SDKs' static events. Engine.Reset does not (reported); until it does, tests end their run here.</summary>
+        internal static void EndRun()
+        {
+            foreach (var root in Engine.Roots().ToList()) Object.DestroyImmediate(root);
+        }
+
+        static void Boot() { EndRun(); World.Boot(); }
+
+        static T Core<T>() where T : Component
+        {
+            World.RunUntil(() => Object.FindObjectOfType<T>() != null, 2, typeof(T).Name);
+            return Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>A started game that the player has taken to the main menu (location question answered before).</summary>
+        static void MainMenu()
+        {
+            EndRun(); World.Server(); World.NewDevice();
+            PlayerPrefs.SetInt(GameConfigs.KEY_SHOULD_ASK_FOR_LOCATION_PERMISSION, 0);
+            Player.GameHost.Boot();
+            World.RunUntil(() => Object.FindObjectOfType<SceneController>()?.CurrentGameScene is MainMenuScene { IsLoaded: true }, 4, "main menu");
+        }
+
+        [Fact]
+        public void PurchaseEndsInTheFailureCallbackUnpaid()
+        {
+            Boot();
+            var iap = Core<IAPManager>();
+            World.RunUntil(() => iap.GetCurrentPurchasingSkuDetails(IAPManager.SKU_REMOVE_ADS_THIS_GAME) != null, 3, "inventory");
+            int code = 0; bool paid = false;
+            iap.purchaseProduct(IAPManager.SKU_REMOVE_ADS_THIS_GAME, p => paid = true, (c, m) => code = c);
+            World.RunUntil(() => code != 0, 2, "purchase answer");
+            Assert.False(paid);
+        }
+
+        [Fact]
+        public void PlayGamesSignInLogsIntoTheBackend()
+        {
+            MainMenu();
+            var services = Core<ServicesManager>();
+            bool signedIn = false;
+            services.PlatformSignin(ok => signedIn = ok);
+            World.RunUntil(() => signedIn, 5, "sign-in");
+            Assert.True(AccountManager.Instance.IsAuthenticated);
+            var token = PlayerPrefs.GetString("phoenix_access_token");
+            Assert.Equal("player1", World.Server().Store.S.Tokens[token].PlayerId);
+        }
+
+        [Fact]
+        public void RegionConfigComesFromTheBackendByItsPath()
+        {
+            Boot();
+            var regions = Core<CaldeZa.PhoenixSDK>().GetUnderAgeAdBlockedRegions();   // GET .../PhoenixStandalone/config.txt over WWW
+            World.RunUntil(() => regions.Contains("US"), 3, "region list from the backend");
+        }
+
+        [Fact]
+        public void ForegroundInterstitialShowsAndEndsDismissed()
+        {
+            MainMenu();
+            var ads = Core<AdsManager>();
+            World.RunUntil(() => ads.IsInterstitialLoaded, 3, "preloaded interstitial");
+            bool dismissed = false;
+            ads.onActionInterstitialDismissedEvent += d => dismissed = true;
+            ads.LoadInterstitialInForeground(true);
+            World.RunUntil(() => dismissed, 5, "dismissed");
+            World.RunUntil(() => !ads.dialogLoading, 2, "loading dialog closed");
+        }
+
+        [Theory]
+        [InlineData(12, 0)]
+        [InlineData(13, 7)]
+        public void LosingFocusSchedulesComebackNotificationsOnlyWhenPushAllowed(int age, int expected)
+        {
+            Boot();
+            Core<PushNotificationManager>();
+            AgeGatePolicy.SetUserPolicyByAge(age);
+            Engine.Broadcast("OnApplicationFocus", false);
+            Assert.Equal(expected, NotificationManager.Scheduled.Count);
+        }
+    }
+}
