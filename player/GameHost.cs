@@ -124,7 +124,13 @@ namespace Player
             play.phoenixManager.txtFPS = Engine.AddChild(phoenix, "FPS", typeof(Text)).GetComponent<Text>();
             var controls = Engine.AddChild(root, "Controls", typeof(ControlLayoutManager), typeof(InControl.TouchManager));
             play.controlLayoutManager = controls.GetComponent<ControlLayoutManager>();
+            // The two controller styles (8-way, modern) the saved style indexes; the rewind pie's mesh holder.
+            play.controlLayoutManager.controllerStyles = new[] { new ControlLayoutManager.ControllerStyle(), new ControlLayoutManager.ControllerStyle() };
             play.dialogRewind = Engine.AddChild(root, "DialogRewind", typeof(DialogRewind)).GetComponent<DialogRewind>();
+            play.dialogRewind.m_CooldownObject = Engine.AddChild(play.dialogRewind.gameObject, "m_CooldownObject", typeof(MeshFilter));
+            // The feedback web view opens only on demand (else the back key closes it instead of pausing).
+            play.webviewFeedback = Engine.AddChild(root, "webviewFeedback");
+            play.webviewFeedback.SetActive(false);
         }
 
         // ---------- what the player prints ----------
