@@ -123,11 +123,12 @@ namespace Player
             Engine.Run(Settle);
         }
 
-        /// <summary>OnApplicationQuit to every behaviour, PlayerPrefs saved.</summary>
+        /// <summary>OnApplicationQuit to every behaviour, PlayerPrefs saved, then every object ends as the app closes.</summary>
         public static void Quit()
         {
             Engine.Broadcast("OnApplicationQuit");
             PlayerPrefs.Save();
+            Engine.Reset();
         }
     }
 }

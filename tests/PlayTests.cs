@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The play scene as the start builds it: PhoenixManager driving the core, input, saves, rewind, score.</summary>
-    public class PlayTests : IDisposable
+    public class PlayTests
     {
         PlayGameScene play;
         PhoenixManager pm;
@@ -40,12 +40,6 @@ namespace Game.Tests
             World.RunUntil(() => FrameX > from + 5, 5, "the cursor moving");
             InputManager.Hold(InputControlType.DPadRight, 0);
             Engine.Run(0.1f);
-        }
-
-        /// <summary>Leaving the scene stops the emulation thread (the engine's reset does not destroy objects).</summary>
-        public void Dispose()
-        {
-            if (pm) { UnityEngine.Object.Destroy(pm.gameObject); Engine.Frame(); }
         }
 
         [Fact]

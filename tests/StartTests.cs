@@ -36,7 +36,8 @@ namespace Game.Tests
         {
             ToMainMenu("PERMISSION_GRANTED");
             var core = GameObject.Find("GameCore(Clone)");
-            Object.FindObjectOfType<DialogDorbetorForever>()?.OnButtonFreePlayClicked();
+            World.RunUntil(() => Object.FindObjectOfType<DialogDorbetorForever>() != null, what: "the first-launch offer");
+            Object.FindObjectOfType<DialogDorbetorForever>().OnButtonFreePlayClicked();
             Object.FindObjectOfType<MainMenuScene>().OnBtnStartClicked();
             World.RunUntil(() => SceneReady("Game") && Object.FindObjectOfType<PhoenixManager>().State == PhoenixManager.ConsoleState.Playing, what: "the game");
 

@@ -16,6 +16,9 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_DATA", dir);
             PlayerPrefs.Reload();
             Application.NetworkOn = true;
+            // A new process: the game's own singletons that keep the old device's folders start empty.
+            foreach (var type in new[] { typeof(GameSave), typeof(ControllerConfig) })
+                type.GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             return dir;
         }
 
@@ -41,7 +44,7 @@ namespace Game.Tests
         /// <summary>Runs frames until the condition holds; fails the test after the timeout.</summary>
         public static void RunUntil(Func<bool> done, float seconds = 10f, string what = "condition")
         {
-            if (!Engine.RunUntil(done, seconds)) throw new TimeoutException("timed out waiting for " + what);
+            if (!Engine.RunUntil(done, seconds)) throw new TimeoutException("timed out waiting for " + what + "\n" + Player.GameHost.Screen());
         }
     }
 }
