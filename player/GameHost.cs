@@ -12,7 +12,7 @@ using Zenject;
 
 namespace Player
 {
-    public static class GameHost
+    public static partial class GameHost
     {
         /// <summary>The managers PhoenixInstaller binds plus the ones the code looks up on "GameCore(Clone)".</summary>
         static readonly Type[] GameCoreComponents =
@@ -73,11 +73,14 @@ namespace Player
                 || typeof(InControl.TouchControl).IsAssignableFrom(field.FieldType))) return SceneFiller.LeaveEmpty;
             // AdsManager keeps the dialogs it opens at run time there, not prefabs.
             if (owner is AdsManager && (field.Name == "dialogLoading" || field.Name == "dialogConfirm")) return SceneFiller.LeaveEmpty;
+            var preset = DialogField(owner, field);
+            if (preset != null) return preset;
             if (!DialogPrefabs.TryGetValue(field.Name, out var type) || !field.FieldType.IsAssignableFrom(type)) return null;
             if (!dialogAssets.TryGetValue(type, out var asset))
             {
                 asset = dialogAssets[type] = Engine.MakePrefab(type.Name, type);
                 SceneFiller.Fill(asset);
+                DialogMade(asset);
             }
             return asset.GetComponent(type);
         }
