@@ -557,7 +557,7 @@ namespace UnityEngine
         /// <summary>Forgets every object and scene: a fresh world, for tests.</summary>
         public static void Reset()
         {
-            foreach (var go in objects.ToList()) go.destroyed = true;
+            foreach (var go in objects.ToList()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             objects.Clear(); pendingDestroy.Clear(); invokes.Clear(); loaded.Clear(); deferred.Clear(); buildScenes.Clear();
             lock (mainThread) mainThread.Clear();
             pendingLoad = null; deferDepth = 0; active = default(Scene); building = default(Scene);
