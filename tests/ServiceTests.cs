@@ -47,7 +47,7 @@ namespace Game.Tests
             World.RunUntil(() => signedIn, 5, "sign-in");
             Assert.True(AccountManager.Instance.IsAuthenticated);
             var token = PlayerPrefs.GetString("phoenix_access_token");
-            Assert.Equal("player1", World.Server().Store.S.Tokens[token].PlayerId);
+            Assert.Equal(Social.localUser.id, World.Server().Store.S.Tokens[token].PlayerId);
         }
 
         [Fact]

@@ -76,7 +76,9 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfFlag = true;
-        internal Scene scene;
+        Scene ownScene;
+        /// <summary>A child belongs to its root's scene.</summary>
+        internal Scene scene { get => transform.parentT == null ? ownScene : transform.root.gameObject.ownScene; set => ownScene = value; }
         /// <summary>An asset (prefab) lives outside every scene: no life cycle, never found.</summary>
         internal bool isAsset;
         string objTag = "Untagged";
@@ -252,15 +254,12 @@ namespace UnityEngine
         {
             if (p == parentT) return;
             var world = position;
+            var oldScene = gameObject.scene;
             var before = Engine.ActiveStates(gameObject);
             parentT?.children.Remove(this);
             parentT = p;
-            if (p != null)
-            {
-                p.children.Add(this);
-                if (!p.gameObject.isRootAsset) gameObject.scene = p.gameObject.scene;
-            }
-            else if (!gameObject.isAsset) gameObject.scene = Engine.CreationScene;
+            if (p != null) p.children.Add(this);
+            else if (!gameObject.isAsset) gameObject.scene = oldScene.IsValid() ? oldScene : Engine.CreationScene;
             if (worldPositionStays) position = world;
             Engine.ApplyActiveChanges(before);
         }
