@@ -19,6 +19,7 @@ namespace Player
             // A field naming a dialog holds that dialog's one prefab (with its data below), as the named prefab fields do.
             if (typeof(BaseGameDialog).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract) return DialogAsset(field.FieldType);
             if (field.FieldType == typeof(Sprite[])) return SpriteArray(owner, name);
+            if (name == "mWebviewDorbetor") return Hidden(Engine.AddChild(owner.gameObject, name)); // shown only with a page
             switch (owner)
             {
                 case DialogSettings settings:
@@ -39,6 +40,14 @@ namespace Player
                     return Label(Engine.AddChild(owner.gameObject, "btnPositive", typeof(Button), typeof(Image)), name, "_DIALOG_BUTTON_OK");
                 case DialogSendMessage _ when name == "btnSend":
                     return Engine.AddChild(owner.gameObject, name, typeof(Button), typeof(Image)).GetComponent<Button>();
+                // Tick marks start off; OK waits for the privacy consent.
+                case ButtonSaveSlot _ when name == "mObjCheck":
+                case DialogSubscribeNews _ when name == "privacyPolicyAgreementCheck":
+                    return Hidden(Engine.AddChild(owner.gameObject, name));
+                case DialogSubscribeNews _ when name == "okButton":
+                    var ok = Engine.AddChild(owner.gameObject, name, typeof(Button), typeof(Image)).GetComponent<Button>();
+                    ok.interactable = false;
+                    return ok;
                 case ButtonSaveSlot slot when name == "mTxtDate":
                     return Label(slot.mObjEnable, name); // a saved slot's look shows its date
                 case AdvancedControlEditor _ when name == "controlLayoutManager":
@@ -175,5 +184,6 @@ namespace Player
             return label.GetComponent<Text>();
         }
         static GameObject Filled(GameObject go) { SceneFiller.Fill(go); return go; }
+        static GameObject Hidden(GameObject go) { go.SetActive(false); return go; }
     }
 }
