@@ -264,9 +264,7 @@ public class IAPManager : MonoBehaviour {
 		{
 			yield return new WaitForSeconds(.5f);
 		}
-		// Only the one-time item is queried, so subscription details stay absent from the
-		// inventory.
-		string[] skus = { SKU_REMOVE_ADS_THIS_GAME};
+		string[] skus = { SKU_REMOVE_ADS_THIS_GAME, SKU_REMOVE_ADS_ALL_GAMES };
 		OpenIAB.queryInventory(skus);
 	}
 	

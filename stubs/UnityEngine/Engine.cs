@@ -332,7 +332,7 @@ namespace UnityEngine
         public static void Post(Action a) { lock (mainThread) mainThread.Enqueue(a); }
 
         // ---------- frames ----------
-        /// <summary>One frame: main-thread work, Start, Update, Invoke, coroutines, LateUpdate, end of frame.</summary>
+        /// <summary>One frame: Start, Update, main-thread work, Invoke, coroutines, LateUpdate, end of frame.</summary>
         public static void Frame()
         {
             if (FramesPerSecond > 0)
@@ -343,15 +343,15 @@ namespace UnityEngine
             var now = DateTime.UtcNow;
             Time.Advance(FramesPerSecond > 0 ? (float)(now - lastFrame).TotalSeconds : 1f / 60f);
             lastFrame = now;
+            Input.NextFrame();
+            foreach (var mb in LiveBehaviours().Where(b => !b.started)) { mb.started = true; Call(mb, "Start"); }
+            foreach (var mb in LiveBehaviours().Where(b => b.started)) Call(mb, "Update");
             while (true)
             {
                 Action a;
                 lock (mainThread) { if (mainThread.Count == 0) break; a = mainThread.Dequeue(); }
                 try { a(); } catch (Exception ex) { Debug.LogException(ex); }
             }
-            Input.NextFrame();
-            foreach (var mb in LiveBehaviours().Where(b => !b.started)) { mb.started = true; Call(mb, "Start"); }
-            foreach (var mb in LiveBehaviours().Where(b => b.started)) Call(mb, "Update");
             RunInvokes();
             RunCoroutines(false);
             foreach (var mb in LiveBehaviours().Where(b => b.started)) Call(mb, "LateUpdate");
