@@ -76,13 +76,7 @@ namespace Player
             var preset = DialogField(owner, field);
             if (preset != null) return preset;
             if (!DialogPrefabs.TryGetValue(field.Name, out var type) || !field.FieldType.IsAssignableFrom(type)) return null;
-            if (!dialogAssets.TryGetValue(type, out var asset))
-            {
-                asset = dialogAssets[type] = Engine.MakePrefab(type.Name, type);
-                SceneFiller.Fill(asset);
-                DialogMade(asset);
-            }
-            return asset.GetComponent(type);
+            return DialogAsset(type);
         }
 
         /// <summary>A scene's root canvas, tagged as the code expects.</summary>

@@ -29,7 +29,7 @@ namespace BestHTTP
                 var reply = new Reply();
                 try
                 {
-                    if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) reply.Body = ReadFile(url);
+                    if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) reply.Body = File.ReadAllBytes(Net.LocalPath(url));
                     else await SendHttp(url, headers, body, reply);
                     if (reply.Status == 0) reply.Status = 200;
                 }
@@ -49,13 +49,6 @@ namespace BestHTTP
                     reply.Body = await response.Content.ReadAsByteArrayAsync();
                 }
             }
-        }
-
-        /// <summary>file:///abs/path, also with a doubled slash ("file:///" + "/abs/path") or a relative path.</summary>
-        static byte[] ReadFile(string url)
-        {
-            var path = url.Substring("file:".Length).TrimStart('/');
-            return File.ReadAllBytes(!File.Exists("/" + path) && File.Exists(path) ? path : "/" + path);
         }
     }
 }

@@ -71,6 +71,13 @@ namespace UnityEngine
             return Client.SendAsync(request, cancel);
         }
 
+        /// <summary>The file a file:// URL names: "file:///abs", also "file:///" + "/abs" or a relative path.</summary>
+        internal static string LocalPath(string url)
+        {
+            var path = Uri.UnescapeDataString(url.Substring("file:".Length)).TrimStart('/');
+            return !File.Exists("/" + path) && File.Exists(path) ? path : "/" + path;
+        }
+
         /// <summary>Unity's error text for a status: null for 2xx, else like "404 Not Found".</summary>
         internal static string StatusError(HttpResponseMessage response)
         {
@@ -108,7 +115,7 @@ namespace UnityEngine
             {
                 if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
                 {
-                    var path = Uri.UnescapeDataString(new Uri(url).LocalPath);
+                    var path = Net.LocalPath(url);
                     if (File.Exists(path)) body = File.ReadAllBytes(path);
                     else err = "Couldn't open file " + path;
                     return;
