@@ -27,7 +27,6 @@ namespace UnityEngine
         static Scene active;
         static Scene building;
         static DateTime lastFrame = DateTime.UtcNow;
-        static Thread mainThreadId;
 
         /// <summary>Called on every scene object after it is built and filled: the project context's injection.</summary>
         public static Action<object> Inject;
@@ -43,7 +42,6 @@ namespace UnityEngine
         // ---------- objects ----------
         internal static void Register(GameObject go)
         {
-            if (mainThreadId == null) mainThreadId = Thread.CurrentThread;
             objects.Add(go);
         }
         internal static void Attach(GameObject go, Component c)
@@ -64,7 +62,6 @@ namespace UnityEngine
                 go.components[0] = rt;
                 return rt;
             }
-            var before = ActiveStates(go);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(go, c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -265,7 +262,7 @@ namespace UnityEngine
         static void Step(Coroutine co)
         {
             co.lastFrame = Time.frameCount;
-            co.waiting = null; co.hasWait = false;
+            co.waiting = null;
             while (!co.stopped && co.stack.Count > 0)
             {
                 var top = co.stack.Peek();
@@ -275,7 +272,6 @@ namespace UnityEngine
                 if (!more) { co.stack.Pop(); continue; }
                 var y = top.Current;
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
-                co.hasWait = true;
                 co.waiting = y;
                 if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
                 if (y is WaitForSecondsRealtime wr) co.resumeAt = Time.realtimeSinceStartup + wr.seconds;
@@ -552,7 +548,6 @@ namespace UnityEngine
         }
         /// <summary>Everything made so far, for the player's screen and tests.</summary>
         public static IEnumerable<GameObject> Roots() => LiveObjects().Where(g => g.transform.parent == null);
-        public static bool IsMainThread => mainThreadId == null || Thread.CurrentThread == mainThreadId;
 
         /// <summary>Forgets every object and scene: a fresh world, for tests.</summary>
         public static void Reset()
@@ -572,7 +567,7 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waiting;
-        internal bool hasWait, stopped, done;
+        internal bool stopped, done;
         internal float resumeAt;
         internal int lastFrame;
         internal string methodName;
@@ -581,7 +576,6 @@ namespace UnityEngine
     }
     public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public class WaitForSecondsRealtime : YieldInstruction { internal readonly float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
     public abstract class CustomYieldInstruction : IEnumerator
     {
