@@ -34,6 +34,9 @@ public sealed class Server : IDisposable
 
     public Store Store { get; }
     public string Url { get; private set; }
+    // The force-update answer: versions (in the game's form, "1.0" = 10) below MinVersion are unsupported; default all supported.
+    public int MinVersion = int.TryParse(Environment.GetEnvironmentVariable("GAME_MIN_VERSION"), out var v) ? v : 0;
+    public string StoreUrl = Environment.GetEnvironmentVariable("GAME_STORE_URL") is { Length: > 0 } u ? u : "https://store.example/app";
     WebApplication app;
 
     public Server(string dataFolder = null) => Store = new Store(dataFolder);
@@ -168,7 +171,7 @@ public sealed class Server : IDisposable
         if (Is("PUT", "api", "games", "players", "me", "age"))
             return Authed(r, p => int.TryParse(r.F("age"), out var a) ? Ok(p.Age = a) : Err(400, 400, "age must be an integer"));
         if (Is("GET", "api", "common", "update", "force", "*", "*"))
-            return int.TryParse(s[5], out var ver) ? Ok(new { supported = true, downloadUrl = "https://store.example/app", version = ver })
+            return int.TryParse(s[5], out var ver) ? Ok(new { supported = ver >= MinVersion, downloadUrl = StoreUrl, version = ver })
                                                   : Err(400, 400, "version must be an integer");
 
         // --- cloud saves v1
@@ -278,6 +281,12 @@ public sealed class Server : IDisposable
             new { title = "FAQ", link = "https://legal.example/faq" },
             new { title = "Credits", link = "https://legal.example/credits" },
         });
+
+        // --- news (AccountManager.LoadNewsUpdate, the "New Articles Check" row): GET <lang>/check, the latest article
+        //     held, bare {id, title, date}
+        if (Is("GET", "*", "check"))
+            return Store.S.Articles.OrderBy(a => a.Date).LastOrDefault() is { } art
+                ? new Reply(200, new { id = art.Id, title = art.Title, date = D(art.Date) }) : NotFound("No articles");
 
         // --- newsletter (MainMenuScene.SubscribeNews): mailchimp-like POST .../3.0/lists/<id>/members/
         if (Is("POST", "3.0", "lists", "*", "members")) return Newsletter(r, s[2]);

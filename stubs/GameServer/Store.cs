@@ -1,5 +1,5 @@
 // Stand-in for the game's backend: the data it keeps (players, tokens, game data, cloud cells and their files,
-// controller configs), in memory, written to <folder>/state.json after each change when a folder is given.
+// controller configs, news articles), in memory, written to <folder>/state.json after each change when a folder is given.
 using System.Security.Cryptography;
 using System.Text.Json;
 
@@ -14,6 +14,7 @@ public sealed class Cell
     public int Hours; public DateTime Created, Updated; public byte[] File;
 }
 public sealed class ControllerConfig { public string Id, PlayerId, GameDataId; public byte[] File; }
+public sealed class Article { public string Id, Title; public DateTime Date; }
 
 public sealed class State
 {
@@ -24,6 +25,7 @@ public sealed class State
     public List<ControllerConfig> Configs = new();
     public HashSet<string> UsedAuthCodes = new();
     public HashSet<string> Subscribers = new();
+    public List<Article> Articles = new() { new Article { Id = "1", Title = "Welcome", Date = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc) } };
 }
 
 public sealed class Store
