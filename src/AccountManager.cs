@@ -302,6 +302,19 @@ public class AccountManager : MonoBehaviour
 		}
 	}
 
+	// Asks once at start whether this client version is still supported; the menus show the forced
+	// update prompt while it is not.
+	void Start()
+	{
+		_phoenixSDK.onCheckNewVersionAvaiable(GameConfigs.gameKey, GameConfigs.GameClientVersion, PhoenixSDK.PlatformOS.Android,
+			result =>
+			{
+				PlayerPrefs.SetInt(GameConfigs.KEY_IS_NEW_VERSION_AVAILABLE, result.supported ? 0 : 1);
+				PlayerPrefs.SetString(GameConfigs.KEY_URL_NEW_VERSION, result.downloadUrl);
+			},
+			(code, message) => PhoenixDebug.Log("[AccountManager] onCheckNewVersionAvaiable failed: " + code + " " + message));
+	}
+
 	void Update()
 	{
 		if (mSyncDeadline > 0f && Time.time > mSyncDeadline)
