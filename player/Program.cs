@@ -14,6 +14,9 @@ namespace Player
         public static int Main(string[] args)
         {
             var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+            // Without GAME_SERVER the game's requests go to the backend stand-in, started here on a free local port (data in memory).
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER")))
+                Environment.SetEnvironmentVariable("GAME_SERVER", new GameServer.Server().Start(0));
             GameHost.Boot();
             string line;
             while ((line = input.ReadLine()) != null)
