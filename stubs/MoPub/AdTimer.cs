@@ -1,5 +1,5 @@
-// Stand-in helper for the ad SDK stand-ins (MoPub, Tapdaq, Fyber): runs their answers on a later frame or
-// after a short wait in unscaled game time, the way an SDK calls back into Unity. Not part of any SDK.
+// Stand-in helper for the ad SDK stand-ins (MoPub, Tapdaq, Fyber, the native-ad plugin): runs their answers on a
+// later frame or after a short wait in unscaled game time, the way an SDK calls back into Unity. Not part of any SDK.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

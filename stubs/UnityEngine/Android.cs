@@ -1,6 +1,7 @@
 // Stand-in for Unity's Java bridge (AndroidJavaClass, AndroidJavaObject, AndroidJavaRunnable): the
-// device side. Each call is printed as `[android] Class.method(args)` and answers the type's default;
-// Java's answers reach the game only through the player's `message` command. Not Unity itself.
+// device side. Each call is printed as `[android] Class.method(args)` and answers the type's default, but
+// the native-ad plugin's class goes to its stand-in (stubs/MoPub/NativeAdPlugin.cs); other Java answers
+// reach the game only through the player's `message` command. Not Unity itself.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -38,6 +39,7 @@ namespace UnityEngine
             // A device runs a Runnable handed to runOnUiThread on its UI thread, after the call returns.
             if (methodName == "runOnUiThread")
                 foreach (var r in (args ?? new object[0]).OfType<AndroidJavaRunnable>()) Engine.Post(() => r());
+            if (javaName == NativeAdPlugin.JavaClass) return (T)(NativeAdPlugin.CallStatic(methodName, args) ?? default(T));
             return Answer<T>(methodName);
         }
 
