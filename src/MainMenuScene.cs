@@ -1231,9 +1231,10 @@ public class MainMenuScene : BaseGameScene
 
     void OnDisable()
     {
-        // The banner is hidden whenever the menu is disabled, so it does not stay on screen over
-        // other scenes.
+        // The banner is hidden whenever the menu is disabled, and the menu's loaded handlers let go,
+        // so it does not come back on screen over other scenes.
         isShowingNativeBanner = false;
         _adManager.ShowNativeAd(AdsManager.NATIVE_ADS_MAIN_MENU_INDEX, false);
+        _adManager.onActionBannerLoadedEvent = null;
     }
 }
