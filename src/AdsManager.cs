@@ -558,7 +558,7 @@ public partial class AdsManager : MonoBehaviour
         if (e.adType.Equals("INTERSTITIAL"))
         {
             PhoenixDebug.LogFormat("TAPDAQ AD AVAILABLE = {0} | TAG = {1} | SHOW WHEN DONE = {2}", e.adType, e.tag, willShowXPromotionAfterLoading);
-            if (gameManager.CurrenetScene == gameManager.MainMenuScene && willShowXPromotionAfterLoading
+            if (gameManager.CurrenetScene is MainMenuScene && willShowXPromotionAfterLoading
                 && gameManager.MainMenuScene.isReadyToShowXPromo)
             {
                 willShowXPromotionAfterLoading = false;
