@@ -1,5 +1,6 @@
 // Stand-in for the InControl input library's devices and controls (InputManager, InputDevice, InputControl,
-// InputControlType): one touch device whose controls the player's `hold` command drives. Not InControl itself.
+// InputControlType): one touch device, or the pad named by the setting GAME_PAD, whose controls the player's
+// `hold` command drives. Not InControl itself.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,8 +33,10 @@ namespace InControl
         static readonly Dictionary<InputControlType, float> pending = new Dictionary<InputControlType, float>();
         static int updatedFrame = -1;
         static GameObject root;
+        /// <summary>The attached pad (GAME_PAD=its device name), else none.</summary>
+        static InputDevice pad;
 
-        public static InputDevice ActiveDevice { get { Setup(); return TouchManager.Device; } }
+        public static InputDevice ActiveDevice { get { Setup(); return pad ?? TouchManager.Device; } }
 
         /// <summary>The player's `hold control seconds`: pressed from the next frame for that long (one frame at least), then released.</summary>
         public static void Hold(InputControlType control, float seconds)
@@ -49,6 +52,8 @@ namespace InControl
             if (root != null) return root;
             holds.Clear(); pending.Clear();
             foreach (var c in TouchManager.Device.Controls) c.state = c.lastState = false;
+            var padName = Environment.GetEnvironmentVariable("GAME_PAD");
+            pad = string.IsNullOrEmpty(padName) ? null : new InputDevice(padName);
             root = new GameObject("InControl");
             UnityEngine.Object.DontDestroyOnLoad(root);
             root.AddComponent<InControlManager>();
@@ -65,7 +70,7 @@ namespace InControl
                 if (kv.Value.from < updatedFrame && now >= kv.Value.until) holds.Remove(kv.Key);
             foreach (var kv in pending) holds[kv.Key] = (updatedFrame, now + kv.Value);
             pending.Clear();
-            foreach (var c in TouchManager.Device.Controls)
+            foreach (var c in (pad ?? TouchManager.Device).Controls)
             {
                 c.lastState = c.state;
                 c.state = holds.ContainsKey(c.Target);
