@@ -124,6 +124,15 @@ namespace Player
             var animator = root.GetComponent<MainMenuAnimator>();
             animator.mainMenu = menu;
             animator.slideShow = slides.GetComponent<SlideShowController>();
+            Controls(root); // the controls editor in the menu's settings reads its layout
+        }
+
+        /// <summary>The on-screen controls object (game and menu): its layout, with the two controller styles (8-way, modern) the saved style indexes.</summary>
+        static ControlLayoutManager Controls(GameObject root)
+        {
+            var layout = Engine.AddChild(root, "Controls", typeof(ControlLayoutManager), typeof(InControl.TouchManager)).GetComponent<ControlLayoutManager>();
+            layout.controllerStyles = new[] { new ControlLayoutManager.ControllerStyle(), new ControlLayoutManager.ControllerStyle() };
+            return layout;
         }
 
         static void BuildGame()
@@ -135,10 +144,8 @@ namespace Player
             play.phoenixManager = phoenix.GetComponent<PhoenixManager>();
             play.phoenixManager.mainTexture = Engine.AddChild(phoenix, "Screen", typeof(RawImage)).GetComponent<RawImage>();
             play.phoenixManager.txtFPS = Engine.AddChild(phoenix, "FPS", typeof(Text)).GetComponent<Text>();
-            var controls = Engine.AddChild(root, "Controls", typeof(ControlLayoutManager), typeof(InControl.TouchManager));
-            play.controlLayoutManager = controls.GetComponent<ControlLayoutManager>();
-            // The two controller styles (8-way, modern) the saved style indexes; the rewind pie's mesh holder.
-            play.controlLayoutManager.controllerStyles = new[] { new ControlLayoutManager.ControllerStyle(), new ControlLayoutManager.ControllerStyle() };
+            play.controlLayoutManager = Controls(root);
+            // The rewind pie's mesh holder.
             play.dialogRewind = Engine.AddChild(root, "DialogRewind", typeof(DialogRewind)).GetComponent<DialogRewind>();
             play.dialogRewind.m_CooldownObject = Engine.AddChild(play.dialogRewind.gameObject, "m_CooldownObject", typeof(MeshFilter));
             // The feedback web view opens only on demand (else the back key closes it instead of pausing).
