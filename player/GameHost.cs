@@ -56,12 +56,12 @@ namespace Player
             Engine.AddScene("Game", BuildGame);
 
             GameCorePrefab = Engine.MakePrefab("GameCore", GameCoreComponents);
-            SceneFiller.Fill(GameCorePrefab);
             var context = new GameObject("ProjectContext");
             UnityEngine.Object.DontDestroyOnLoad(context);
             var installer = context.AddComponent<PhoenixInstaller>();
             installer.gameCore = GameCorePrefab;
             ProjectContext.Install(installer);
+            SceneFiller.Fill(GameCorePrefab); // after the bindings: the [Inject] fields they serve stay to injection
             Engine.LoadNow(0);
             Engine.Frame();
         }

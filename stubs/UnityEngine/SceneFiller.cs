@@ -34,7 +34,7 @@ namespace UnityEngine
             if (c.destroyed || !filled.Add(c) || IsEngine(c.GetType()) || depth > 6) return;
             for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(AnyInstance | BindingFlags.DeclaredOnly))
-                    if (Engine.IsSerialized(f) && f.GetValue(c) == null && !f.IsDefined(typeof(Zenject.InjectAttributeBase), true))
+                    if (Engine.IsSerialized(f) && f.GetValue(c) == null && !(f.IsDefined(typeof(Zenject.InjectAttributeBase), true) && Zenject.ProjectContext.Container?.Binds(f.FieldType) == true))
                     {
                         var v = Preset?.Invoke(c, f) ?? Make(c, f.FieldType, f.Name, depth);
                         if (v != LeaveEmpty) f.SetValue(c, v);

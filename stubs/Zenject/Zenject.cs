@@ -26,6 +26,9 @@ namespace Zenject
             return new ConcreteIdBinderGeneric<T>(b);
         }
 
+        /// <summary>Whether a binding serves this type (the scene filling leaves such [Inject] fields to injection).</summary>
+        internal bool Binds(Type type) => bindings.ContainsKey(type);
+
         public T Resolve<T>() => (T)Resolve(typeof(T));
         public object Resolve(Type type)
         {
