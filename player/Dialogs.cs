@@ -136,9 +136,10 @@ namespace Player
                 var scroll = Engine.AddChild(settings.gameObject, "mScrollView", typeof(ScrollRect), typeof(MyClasses.MyUGUIScrollView));
                 list = Engine.AddChild(scroll, "mGroupButton").transform;
                 foreach (var r in SettingsRows) Engine.AddChild(list.gameObject, r, typeof(Button), typeof(Image));
-                // The sign-in rows hold their sign-in buttons.
+                // The sign-in rows hold their sign-in buttons; the Facebook one is the Invite row (its no-network prompt is "SignInFB").
                 list.Find("GameCenter").gameObject.AddComponent<GameCenterSignIn>();
                 list.Find("GooglePlus").gameObject.AddComponent<GoogleSignIn>();
+                list.Find("Invite").gameObject.AddComponent<FacebookSignIn>();
                 Filled(scroll);
             }
             return row == null ? list : list.Find(row);
