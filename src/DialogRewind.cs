@@ -326,7 +326,7 @@ public class DialogRewind : BaseGameDialog {
         if (message.Contains("Item Already Owned")) {
             GameManager.CreateConfirmationDialog(string.Empty, MyClasses.MyLocalizationManager.LoadKey("_DIALOG_TITLE_PURCHASE_NO_ADS_ERROR"), MyClasses.MyLocalizationManager.LoadKey("_DIALOG_CONTENT_PURCHASE_NO_ADS_ERROR_ALREADY_OWNED"));
         }
-
+        OnRewindNo();
     }
 
     void ClampUserRole(string paymentID) {
@@ -428,6 +428,8 @@ public class DialogRewind : BaseGameDialog {
     }
 
     public void OnRewindNo(string data = null) {
+        gameManager.PlayGameScene.isInterruptedByRewindRewardVideo = false;
+        gameManager.PlayGameScene.skipShowingAdOnResume = false;
         // Uses Unity's object truthiness, so a destroyed manager is treated like a missing one.
         if (m_phoenixManager) {
             gameManager.PlayGameScene.ReturnToGame();
