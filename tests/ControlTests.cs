@@ -1,0 +1,100 @@
+using System;
+using InControl;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>Pad input, the controls editor from the menu, the graphics dialog and the Facebook row, as the player reaches them.</summary>
+    public class ControlTests
+    {
+        static T Open<T>() where T : Component
+        {
+            World.RunUntil(() => Object.FindObjectOfType<T>() != null, 5, typeof(T).Name);
+            return Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>The main menu (location question answered before, first-launch offer declined) with its settings dialog open.</summary>
+        static DialogSettings MenuSettings()
+        {
+            World.Server(); World.NewDevice();
+            PlayerPrefs.SetInt(GameConfigs.KEY_SHOULD_ASK_FOR_LOCATION_PERMISSION, 0);
+            Player.GameHost.Boot();
+            Open<DialogDorbetorForever>().OnButtonFreePlayClicked();
+            Object.FindObjectOfType<MainMenuScene>().OnBtnSettingsClicked();
+            return Open<DialogSettings>();
+        }
+
+        static PlayGameScene LoadGame()
+        {
+            Engine.LoadNow(Engine.SceneIndex("Game"));
+            var play = Object.FindObjectOfType<PlayGameScene>();
+            World.RunUntil(() => play.phoenixManager.State == PhoenixManager.ConsoleState.Playing, 5, "the game");
+            return play;
+        }
+
+        [Fact]
+        public void PadDPadMovesTheCursorAndOnlyALongStartOpensThePause()
+        {
+            Environment.SetEnvironmentVariable("GAME_PAD", "Generic Gamepad");
+            try
+            {
+                World.Boot();
+                var pm = LoadGame().phoenixManager;
+                int CursorX() { var f = pm.GetRawImgData(); for (int x = 0; x < 320; x++) if (f[(120 * 320 + x) * 4] == 255) return x + 2; return -1; }
+                World.RunUntil(() => CursorX() == 160, 3, "the first frame");
+                InputManager.Hold(InputControlType.DPadRight, 0.5f);
+                World.RunUntil(() => CursorX() > 170, 3, "the cursor moving right");
+                Assert.Equal("Generic Gamepad", ControllerConfig.Instance.CurrentController.Name);
+
+                InputManager.Hold(InputControlType.Action4, 0.3f);
+                Engine.Run(0.6f);
+                Assert.Null(Object.FindObjectOfType<DialogPause>());
+                InputManager.Hold(InputControlType.Action4, 1f);
+                Open<DialogPause>();
+            }
+            finally { Environment.SetEnvironmentVariable("GAME_PAD", null); }
+        }
+
+        [Fact]
+        public void EditorFromTheMenuSavesADraggedPadThatTheGameApplies()
+        {
+            MenuSettings().OnClickControl();
+            Open<DialogControls>().OnButtonCustomizeClicked();
+            var editor = Open<AdvancedControlEditor>();
+            float from = Camera.main.WorldToScreenPoint(editor.dPad.transform.position).x;
+            Player.Commands.Run("drag AdvancedControlSettings(Clone)/dPad 100 50");
+            var dialog = Object.FindObjectOfType<DialogAdvancedControlSettings>();
+            Assert.True(dialog.confirmButton.interactable);
+            dialog.OnConfirmButtonPressed();
+            float saved = PlayerPrefs.GetFloat("dpad_offset_x");
+            Assert.Equal((from + 100) / Screen.width, saved, 3);
+
+            Assert.Equal(saved * Screen.width, LoadGame().controlLayoutManager.dPad.Offset.x, 1);
+        }
+
+        [Fact]
+        public void GraphicsDialogShowsAndStepsTheFpsCap()
+        {
+            MenuSettings().OnButtonGraphicsSettingsPressed();
+            var graphics = Open<DialogGraphicsSettings>();
+            Assert.Equal("FPS CAP: 3", graphics.mTxtGraphic.text);
+            graphics.OnButtonFPSCapPressed();
+            Assert.Equal("FPS CAP: 1", graphics.mTxtGraphic.text);
+            Assert.Equal(1, PlayerPrefs.GetInt("key_fps_cap"));
+        }
+
+        [Fact]
+        public void FacebookRowLogsInAndOutAndItsLabelFollows()
+        {
+            MenuSettings();
+            var row = Object.FindObjectOfType<FacebookSignIn>();
+            Assert.Equal("Sign in with Facebook", row.text.text);
+            row.OnButtonClick();
+            World.RunUntil(() => row.text.text == "Log Out" && row.signedObj.activeSelf, 2, "logged in");
+            row.OnButtonClick();
+            World.RunUntil(() => row.text.text == "Sign in with Facebook" && !row.signedObj.activeSelf, 2, "logged out");
+        }
+    }
+}
