@@ -88,7 +88,8 @@ namespace Player
             return Result.Done;
         }
 
-        /// <summary>What an inspector-wired button does: a public handler on the newest active instance of the type.</summary>
+        /// <summary>What an inspector-wired button does: a public void handler (no property accessor or other special-name
+        /// method) on the newest active instance of the type.</summary>
         static void Call(string typeAndMethod, string[] args)
         {
             var dot = typeAndMethod.LastIndexOf('.');
@@ -96,9 +97,10 @@ namespace Player
             var type = typeof(GameManager).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
             var target = type == null ? null : UnityEngine.Object.FindObjectsOfType(type).OrderBy(o => o.GetInstanceID()).LastOrDefault();
             if (target == null) { Console.WriteLine("[player] no active " + typeName); return; }
-            var method = type.GetMethods().FirstOrDefault(m => m.Name == typeAndMethod.Substring(dot + 1) && m.GetParameters().Length >= args.Length
+            var method = type.GetMethods().FirstOrDefault(m => m.Name == typeAndMethod.Substring(dot + 1) && !m.IsSpecialName && m.ReturnType == typeof(void)
+                && m.GetParameters().Length >= args.Length
                 && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue));
-            if (method == null) { Console.WriteLine("[player] no public " + typeAndMethod + " taking " + args.Length + " arguments"); return; }
+            if (method == null) { Console.WriteLine("[player] no public void " + typeAndMethod + " taking " + args.Length + " arguments"); return; }
             var ps = method.GetParameters();
             var values = ps.Select((p, i) => i < args.Length ? Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
             try { method.Invoke(target, values); }
