@@ -32,11 +32,9 @@ public sealed class Server : IDisposable
     const int AUTH_FAILED = 140, TOKEN_INVALID = 141, TOKEN_EXPIRED = 142;
     static readonly JsonSerializerOptions Json = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping, IncludeFields = true };
 
-    public Store Store { get; }
+    public Store Store { get; } = new();
     public string Url { get; private set; }
     WebApplication app;
-
-    public Server(string dataFolder = null) => Store = new Store(dataFolder);
 
     /// <summary>Starts listening on 127.0.0.1:port (0 = any free port); returns the bound URL, e.g. http://127.0.0.1:8085.</summary>
     public string Start(int port)
@@ -115,11 +113,7 @@ public sealed class Server : IDisposable
             }
             else if (r.Body.Length > 0 && !r.Body.TrimStart().StartsWith('{'))      // form body sent without a content type
                 foreach (var kv in QueryHelpers.ParseQuery(r.Body)) r.Form[kv.Key] = kv.Value.ToString();
-            lock (Store.Lock)
-            {
-                reply = Route(r);
-                if (r.Method != "GET" && reply.Http < 400) Store.Save();
-            }
+            lock (Store.Lock) reply = Route(r);
         }
         catch (Exception e) when (e is InvalidDataException or IOException or BadHttpRequestException)
         {

@@ -1,7 +1,6 @@
 // Stand-in for the game's backend: the data it keeps (players, tokens, game data, cloud cells and their files,
-// controller configs), in memory, written to <folder>/state.json after each change when a folder is given.
+// controller configs), in memory for as long as the server runs.
 using System.Security.Cryptography;
-using System.Text.Json;
 
 namespace GameServer;
 
@@ -28,25 +27,8 @@ public sealed class State
 
 public sealed class Store
 {
-    static readonly JsonSerializerOptions Opts = new() { IncludeFields = true, WriteIndented = true };
     public readonly object Lock = new();
     public State S = new();
-    readonly string file;
-
-    public Store(string folder = null)
-    {
-        if (string.IsNullOrEmpty(folder)) return;
-        Directory.CreateDirectory(folder);
-        file = Path.Combine(folder, "state.json");
-        if (System.IO.File.Exists(file)) S = JsonSerializer.Deserialize<State>(System.IO.File.ReadAllText(file), Opts);
-    }
-
-    public void Save()
-    {
-        if (file == null) return;
-        System.IO.File.WriteAllText(file + ".tmp", JsonSerializer.Serialize(S, Opts));
-        System.IO.File.Move(file + ".tmp", file, true);
-    }
 
     /// <summary>A 24-hex id like the backend's ids (e.g. PhoenixSDK.ControllerConfigID).</summary>
     public static string NewId(int bytes = 12) => Convert.ToHexString(RandomNumberGenerator.GetBytes(bytes)).ToLowerInvariant();
