@@ -148,8 +148,16 @@ public sealed class Server : IDisposable
 
         // --- gosso (auth server): https://prd.server.example/gosso/
         if (Is("POST", "gosso", "api", "auth", "*")) return SignIn(r, s[3].ToLowerInvariant());
+        // A payment is verified only for a store purchase the server holds (same token and SKU; only a test records one):
+        // a product raises the role to 1 (this game), a subscription to 2 (all games)
         if (Is("POST", "gosso", "api", "payments", "*", "*") && s[3] is "google" or "apple" && s[4] is "product" or "subscription")
-            return Authed(r, p => Err(404, 404, "Payment not found"));     // the billing stand-in never pays
+            return Authed(r, p =>
+            {
+                if (!Store.S.Purchases.TryGetValue(r.F("purchaseToken"), out var sku) || sku != r.F("sku")) return Err(404, 404, "Payment not found");
+                var pay = new Payment { Id = Store.NewId(), PlayerId = p.Id, Role = s[4] == "subscription" ? 2 : 1 };
+                Store.S.Payments.Add(pay);
+                return Ok(pay.Id);
+            });
         if (Is("POST", "gosso", "api", "payments", "apple", "restore")) return Authed(r, p => Ok(Array.Empty<object>()));
         if (Is("GET", "gosso", "api", "payments", "google", "items")) return Authed(r, p => Ok(Array.Empty<object>()));
         if (Is("POST", "gosso", "payment", "price"))
@@ -157,7 +165,12 @@ public sealed class Server : IDisposable
 
         // --- api (cloud server): https://prd.server.example/api/ — player
         if (Is("GET", "api", "games", "players", "me")) return Authed(r, PlayerInfo);
-        if (Is("PUT", "api", "games", "players", "me", "payment", "*", "*")) return Authed(r, PlayerInfo);  // ClampUserRole: role unchanged
+        if (Is("PUT", "api", "games", "players", "me", "payment", "google", "*")) return Authed(r, p =>   // ClampUserRole: this player's verified payment
+        {
+            if (Store.S.Payments.FirstOrDefault(x => x.Id == s[6] && x.PlayerId == p.Id) is not { } pay) return Err(404, 404, "Payment not found");
+            p.Role = Math.Max(p.Role, pay.Role);
+            return PlayerInfo(p);
+        });
         if (Is("GET", "api", "games", "players", "me", "age")) return Authed(r, p => Ok(p.Age));
         if (Is("PUT", "api", "games", "players", "me", "age"))
             return Authed(r, p => int.TryParse(r.F("age"), out var a) ? Ok(p.Age = a) : Err(400, 400, "age must be an integer"));

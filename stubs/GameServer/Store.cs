@@ -1,5 +1,5 @@
 // Stand-in for the game's backend: the data it keeps (players, tokens, game data, cloud cells and their files,
-// controller configs), in memory for as long as the server runs.
+// controller configs, store purchases and verified payments), in memory for as long as the server runs.
 using System.Security.Cryptography;
 
 namespace GameServer;
@@ -13,6 +13,7 @@ public sealed class Cell
     public int Hours; public DateTime Created, Updated; public byte[] File;
 }
 public sealed class ControllerConfig { public string Id, PlayerId, GameDataId; public byte[] File; }
+public sealed class Payment { public string Id, PlayerId; public int Role; }   // a verified purchase; Role: 1 this game, 2 all-games subscription
 
 public sealed class State
 {
@@ -23,6 +24,8 @@ public sealed class State
     public List<ControllerConfig> Configs = new();
     public HashSet<string> UsedAuthCodes = new();
     public HashSet<string> Subscribers = new();
+    public Dictionary<string, string> Purchases = new();   // the store's purchases, purchase token -> SKU; only a test records one
+    public List<Payment> Payments = new();
 }
 
 public sealed class Store
