@@ -1,7 +1,7 @@
 // Stand-in for the OpenIAB billing plugin (namespace OnePF): a store that answers unpaid. Init succeeds,
-// the inventory is empty (no purchases, no SKU details), every purchase fails as cancelled by the user and
-// every consume fails. Not the real plugin; nothing here can make a purchase succeed except a test's own
-// call of the internal hook OpenIAB.TestPurchaseSucceeds.
+// the inventory owns no purchase and gives each queried product the store lists its details (Products),
+// every purchase fails as cancelled by the user and every consume fails. Not the real plugin; nothing here
+// can make a purchase succeed except a test's own call of the internal hook OpenIAB.TestPurchaseSucceeds.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,6 +13,15 @@ namespace OnePF
         /// <summary>The code and message Google Play's helper gives when the user backs out of the purchase.</summary>
         internal const int UserCancelledCode = -1005;
         internal const string UserCancelledMessage = "User canceled";
+
+        /// <summary>The products the store lists, each with its own price and type ("inapp" a product, "subs" a subscription).</summary>
+        internal static readonly Dictionary<string, SkuDetails> Products = new Dictionary<string, SkuDetails>
+        {
+            ["RemoveAdsThisGame"] = new SkuDetails { Sku = "RemoveAdsThisGame", Price = "$1.99", CurrencyCode = "USD", ItemType = "inapp" },
+            ["RemoveAdsAllGames"] = new SkuDetails { Sku = "RemoveAdsAllGames", Price = "$2.99", CurrencyCode = "USD", ItemType = "subs" },
+        };
+
+        static Purchase granted;   // set only by a test's own call of TestPurchaseSucceeds
 
         public static void mapSku(string sku, string storeName, string storeSku)
         {
@@ -33,6 +42,14 @@ namespace OnePF
 
         public static void purchaseProduct(string sku)
         {
+            var purchase = granted;
+            granted = null;
+            if (purchase != null)
+            {
+                Console.WriteLine("[standin] billing purchase " + sku + ": succeeded (test hook)");
+                Engine.Post(() => OpenIABEventManager.OnPurchaseSucceeded(purchase));
+                return;
+            }
             Console.WriteLine("[standin] billing purchase " + sku + ": failed " + UserCancelledCode + " " + UserCancelledMessage);
             Engine.Post(() => OpenIABEventManager.OnPurchaseFailed(UserCancelledCode, UserCancelledMessage));
         }
@@ -44,14 +61,10 @@ namespace OnePF
         }
 
         /// <summary>
-        /// TEST HOOK, for a test's own call only: raises purchaseSucceededEvent with this purchase on the
-        /// next frame. No key, setting, env var or player command reaches it.
+        /// TEST HOOK, for a test's own call only: the next purchase succeeds with this purchase (purchaseSucceededEvent
+        /// on the next frame). No key, setting, env var or player command reaches it.
         /// </summary>
-        internal static void TestPurchaseSucceeds(Purchase purchase)
-        {
-            Console.WriteLine("[standin] billing purchase " + purchase?.Sku + ": succeeded (test hook)");
-            Engine.Post(() => OpenIABEventManager.OnPurchaseSucceeded(purchase));
-        }
+        internal static void TestPurchaseSucceeds(Purchase purchase) => granted = purchase;
     }
 
     public static class OpenIABEventManager
@@ -92,15 +105,14 @@ namespace OnePF
     public enum OptionsVerifyMode { VERIFY_EVERYTHING }
     public enum SearchStrategy { INSTALLER_THEN_BEST_FIT }
 
-    /// <summary>Always empty here: no purchase is owned and no SKU has details.</summary>
+    /// <summary>No purchase is owned; each queried product the store lists has its details.</summary>
     public class Inventory
     {
-        // The store lists the queried products with a price; the player owns none of them.
         readonly string[] skus;
         internal Inventory(string[] skus = null) { this.skus = skus ?? new string[0]; }
         public Purchase GetPurchase(string sku) => null;
         public SkuDetails GetSkuDetails(string sku) =>
-            Array.IndexOf(skus, sku) < 0 ? null : new SkuDetails { Sku = sku, Price = "$0.99", CurrencyCode = "USD", ItemType = "inapp" };
+            Array.IndexOf(skus, sku) < 0 ? null : OpenIAB.Products.GetValueOrDefault(sku);
         public override string ToString() => "{purchaseMap:{},skuMap:{" + string.Join(",", skus) + "}}";
     }
 
