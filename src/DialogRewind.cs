@@ -308,7 +308,7 @@ public class DialogRewind : BaseGameDialog {
             // Both confirming and closing the success dialog pass the payment id on, so the role
             // update and rewind happen either way.
             dialogNoAdsPurchaseSuccess.confirmAction = ClampUserRole;
-            dialogNoAdsPurchaseSuccess.closeAction = ClampUserRole;
+            dialogNoAdsPurchaseSuccess.closeAction = _ => ClampUserRole(msg);
             dialogNoAdsPurchaseSuccess.confirmData = msg;
         }
     }

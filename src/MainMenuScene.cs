@@ -1020,7 +1020,7 @@ public class MainMenuScene : BaseGameScene
             // Confirming and closing the success dialog both call ClampUserRole with the payment
             // id, so the role update runs however the dialog is dismissed.
             dialogNoAdsPurchaseSuccess.confirmAction = ClampUserRole;
-            dialogNoAdsPurchaseSuccess.closeAction = ClampUserRole;
+            dialogNoAdsPurchaseSuccess.closeAction = _ => ClampUserRole(msg);
             dialogNoAdsPurchaseSuccess.confirmData = msg;
         }
     }
