@@ -374,8 +374,8 @@ public class DialogRewind : BaseGameDialog {
                      " - IS NO ADS VERSION: " + AccountManager.Instance.IsNoAdsVersion
             );
             dialogRemoveAdConfirmed = GameManager.CreateConfirmationDialog(string.Empty, MyClasses.MyLocalizationManager.LoadKey("_REMOVE_ADS_TITLE"), msgContent, CloseAllDialogsAfterBuyingNoAdsSuccess);
-            GameSceneComponent.UpdateAds();
-            GameSceneComponent.UpdateNoAdsButton();
+            gameManager.PlayGameScene.GameSceneComponent.UpdateAds();
+            gameManager.PlayGameScene.GameSceneComponent.UpdateNoAdsButton();
         }
     }
 

@@ -51,10 +51,9 @@ public class GameSceneComponent
     if (AccountManager.Instance.IsPaidUser || AccountManager.Instance.IsUnderAge) {
       AccountManager.Instance.IsLocalPaidUser = true;
     }
-    // Casts to MainMenuScene without a null check, so this path throws in any other scene type.
     if (AccountManager.Instance.IsNoAdsVersion || AccountManager.Instance.IsUnderAge_And_IsInAdBlockedRegion) {
       var curScene = curGameScene as MainMenuScene;
-      curScene.HideNativeBanner();
+      curScene?.HideNativeBanner();
     }
     else {
       RefreshBanner();
