@@ -308,7 +308,7 @@ public class DialogRewind : BaseGameDialog {
             // Both confirming and closing the success dialog pass the payment id on, so the role
             // update and rewind happen either way.
             dialogNoAdsPurchaseSuccess.confirmAction = ClampUserRole;
-            dialogNoAdsPurchaseSuccess.closeAction = ClampUserRole;
+            dialogNoAdsPurchaseSuccess.closeAction = _ => ClampUserRole(msg);
             dialogNoAdsPurchaseSuccess.confirmData = msg;
         }
     }
@@ -374,8 +374,8 @@ public class DialogRewind : BaseGameDialog {
                      " - IS NO ADS VERSION: " + AccountManager.Instance.IsNoAdsVersion
             );
             dialogRemoveAdConfirmed = GameManager.CreateConfirmationDialog(string.Empty, MyClasses.MyLocalizationManager.LoadKey("_REMOVE_ADS_TITLE"), msgContent, CloseAllDialogsAfterBuyingNoAdsSuccess);
-            GameSceneComponent.UpdateAds();
-            GameSceneComponent.UpdateNoAdsButton();
+            gameManager.PlayGameScene.GameSceneComponent.UpdateAds();
+            gameManager.PlayGameScene.GameSceneComponent.UpdateNoAdsButton();
         }
     }
 

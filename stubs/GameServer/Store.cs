@@ -1,7 +1,6 @@
 // Stand-in for the game's backend: the data it keeps (players, tokens, game data, cloud cells and their files,
-// controller configs, news articles), in memory, written to <folder>/state.json after each change when a folder is given.
+// controller configs, news articles, store purchases and verified payments), in memory for as long as the server runs.
 using System.Security.Cryptography;
-using System.Text.Json;
 
 namespace GameServer;
 
@@ -15,6 +14,7 @@ public sealed class Cell
 }
 public sealed class ControllerConfig { public string Id, PlayerId, GameDataId; public byte[] File; }
 public sealed class Article { public string Id, Title; public DateTime Date; }
+public sealed class Payment { public string Id, PlayerId; public int Role; }   // a verified purchase; Role: 1 this game, 2 all-games subscription
 
 public sealed class State
 {
@@ -26,29 +26,14 @@ public sealed class State
     public HashSet<string> UsedAuthCodes = new();
     public HashSet<string> Subscribers = new();
     public List<Article> Articles = new() { new Article { Id = "1", Title = "Welcome", Date = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc) } };
+    public Dictionary<string, string> Purchases = new();   // the store's purchases, purchase token -> SKU; only a test records one
+    public List<Payment> Payments = new();
 }
 
 public sealed class Store
 {
-    static readonly JsonSerializerOptions Opts = new() { IncludeFields = true, WriteIndented = true };
     public readonly object Lock = new();
     public State S = new();
-    readonly string file;
-
-    public Store(string folder = null)
-    {
-        if (string.IsNullOrEmpty(folder)) return;
-        Directory.CreateDirectory(folder);
-        file = Path.Combine(folder, "state.json");
-        if (System.IO.File.Exists(file)) S = JsonSerializer.Deserialize<State>(System.IO.File.ReadAllText(file), Opts);
-    }
-
-    public void Save()
-    {
-        if (file == null) return;
-        System.IO.File.WriteAllText(file + ".tmp", JsonSerializer.Serialize(S, Opts));
-        System.IO.File.Move(file + ".tmp", file, true);
-    }
 
     /// <summary>A 24-hex id like the backend's ids (e.g. PhoenixSDK.ControllerConfigID).</summary>
     public static string NewId(int bytes = 12) => Convert.ToHexString(RandomNumberGenerator.GetBytes(bytes)).ToLowerInvariant();
