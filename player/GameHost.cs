@@ -172,15 +172,32 @@ namespace Player
             foreach (Transform c in t) Print(sb, c, depth + 1);
         }
 
-        /// <summary>An active object by path or by name anywhere in the loaded scenes.</summary>
+        /// <summary>An active object by path or by name anywhere in the loaded scenes; "&lt;name or path&gt; #n" is the
+        /// n-th of several such active objects, in the order `screen` prints them.</summary>
         public static GameObject FindActive(string nameOrPath)
         {
+            var mark = nameOrPath.LastIndexOf(" #", StringComparison.Ordinal);
+            if (mark > 0 && int.TryParse(nameOrPath.Substring(mark + 2), out var nth))
+            {
+                var path = nameOrPath.Substring(0, mark).Trim().Split('/');
+                var all = new List<GameObject>();
+                foreach (var root in Engine.Roots())
+                    Engine.Walk(root.transform, t => t.gameObject.activeInHierarchy, t => { if (PathEndsAt(t, path)) all.Add(t.gameObject); });
+                return nth >= 1 && nth <= all.Count ? all[nth - 1] : null;
+            }
             var go = GameObject.Find(nameOrPath);
             if (go != null) return go;
             GameObject found = null;
             foreach (var root in Engine.Roots())
                 Engine.Walk(root.transform, t => t.gameObject.activeInHierarchy, t => { if (t.gameObject.name == nameOrPath) found = t.gameObject; });
             return found;
+        }
+
+        static bool PathEndsAt(Transform t, string[] path)
+        {
+            for (int i = path.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.gameObject.name != path[i]) return false;
+            return true;
         }
     }
 }
