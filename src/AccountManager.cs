@@ -60,8 +60,6 @@ public class AccountManager : MonoBehaviour
 	[Inject]
 	protected GameManager _gameManager;
 	[Inject]
-	protected CloudSaveManager _cloudSaveManager;
-	[Inject]
 	protected WebviewManager _webviewManager;
 
 	private static AccountManager mInstance = null;
@@ -287,8 +285,6 @@ public class AccountManager : MonoBehaviour
 			_phoenixSDK = GetComponent<PhoenixSDK>();
 		if (_gameManager == null)
 			_gameManager = GetComponent<GameManager>();
-		if (_cloudSaveManager == null)
-			_cloudSaveManager = GetComponent<CloudSaveManager>();
 		if (_webviewManager == null)
 			_webviewManager = GetComponent<WebviewManager>();
 
@@ -575,15 +571,33 @@ public class AccountManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each slot keeps the cloud cell its first upload made, so a slot never overwrites another
-	/// slot's cell; a failed upload forgets it and the next one makes a new cell.
+	/// Cell i of the cloud list is slot i's, as the save dialogs pair them: a slot uploads to the
+	/// cell it recorded, else to its listed cell (so a second device updates the same cell), else
+	/// to a new cell, which the list puts last; a failed upload forgets the recorded cell.
 	/// </summary>
 	void _UploadSlot(int slotIndex, Action<bool> callback)
 	{
 		GameSave gameSave = GameSaveManager;
 		string cellKey = KEY_CLOUD_CELL_OF_SLOT + slotIndex;
+		int listed = ListCloudSaveInfo.Count;
+		string cellID = PlayerPrefs.GetString(cellKey, slotIndex < listed ? ListCloudSaveInfo[slotIndex].gameCellId : null);
+		if (string.IsNullOrEmpty(cellID) && listed < slotIndex)
+		{
+			// The slots before this one get their cells first: an empty file (no save, as
+			// GameSave counts it) where a slot has none.
+			if (!File.Exists(gameSave.GetSlotPath(listed)))
+				File.WriteAllBytes(gameSave.GetSlotPath(listed), new byte[0]);
+			_UploadSlot(listed, uploaded =>
+			{
+				if (uploaded && ListCloudSaveInfo.Count > listed)
+					_UploadSlot(slotIndex, callback);
+				else
+					callback(false);
+			});
+			return;
+		}
 		long updateTime = gameSave.GetSlotModifyTime(slotIndex);
-		_phoenixSDK.UploadSave_New(gameSave.GetSlotPath(slotIndex), PlayerPrefs.GetString(cellKey, null), gameSave.GetSlotChecksum(slotIndex), gameSave.GetSlotPlaytime(slotIndex) / 60, updateTime, PhoenixSDK.PlatformOS.Android,
+		_phoenixSDK.UploadSave_New(gameSave.GetSlotPath(slotIndex), cellID, gameSave.GetSlotChecksum(slotIndex), gameSave.GetSlotPlaytime(slotIndex) / 60, updateTime, PhoenixSDK.PlatformOS.Android,
 			cell =>
 			{
 				PlayerPrefs.SetString(cellKey, cell.gameCellId);
@@ -616,8 +630,9 @@ public class AccountManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starts a cloud sync unless one is running. IsSaveSyncing stays true until it ends, which
-	/// may be at once (for example when not signed in).
+	/// Starts a cloud sync unless one is running: the player's cloud cells are listed and each
+	/// brought into its slot. IsSaveSyncing stays true until it ends, which may be at once (when
+	/// not signed in).
 	/// </summary>
 	public void SyncSave()
 	{
@@ -628,9 +643,53 @@ public class AccountManager : MonoBehaviour
 		IsSaveSyncing = true;
 		// A sync that the player stopped waiting for may still answer; only the latest one counts.
 		int syncID = ++mSyncCount;
-		_cloudSaveManager.SyncSaves(
-			() => _LoadCloudSaveInfo(() => _OnSyncEnded(syncID, true, ESaveSyncingError.ERROR)),
-			error => _OnSyncEnded(syncID, false, error == CloudSaveManager.CloudSaveError.DOWNLOAD_TIMEOUT ? ESaveSyncingError.TIMEOUT : ESaveSyncingError.ERROR));
+		if (!IsAuthenticated)
+		{
+			_OnSyncEnded(syncID, false, ESaveSyncingError.ERROR);
+			return;
+		}
+		_phoenixSDK.GetGameCellList_New(
+			cells =>
+			{
+				ListCloudSaveInfo = cells != null ? new List<GameCellDownloadDTO>(cells) : new List<GameCellDownloadDTO>();
+				StartCoroutine(_DownloadCells(syncID));
+			},
+			(code, message) =>
+			{
+				PhoenixDebug.Log("[AccountManager] cloud save list failed: " + code + " " + message);
+				_OnSyncEnded(syncID, false, ESaveSyncingError.ERROR);
+			});
+	}
+
+	/// <summary>
+	/// Cell i is downloaded into slot i when that slot has no save or an older one; the cell and
+	/// its time are then recorded as an upload records them.
+	/// </summary>
+	IEnumerator _DownloadCells(int syncID)
+	{
+		GameSave gameSave = GameSaveManager;
+		for (int i = 0; i < GameSave.MAX_SLOT && i < ListCloudSaveInfo.Count; i++)
+		{
+			GameCellDownloadDTO cell = ListCloudSaveInfo[i];
+			long cloudTime = MyTime.ConvertDateTimeToUnixTime(DateTime.ParseExact(cell.dateUpdate, "dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
+			if (string.IsNullOrEmpty(cell.url) || (gameSave.IsExist(i) && gameSave.GetSlotModifyTime(i) >= cloudTime))
+			{
+				continue;
+			}
+			WWW www = new WWW(cell.url);
+			yield return www;
+			if (www.error != null)
+			{
+				PhoenixDebug.Log("[AccountManager] download of cell " + cell.gameCellId + " failed: " + www.error);
+				_OnSyncEnded(syncID, false, ESaveSyncingError.ERROR);
+				yield break;
+			}
+			File.WriteAllBytes(gameSave.GetSlotPath(i), www.bytes);
+			PlayerPrefs.SetString(KEY_CLOUD_CELL_OF_SLOT + i, cell.gameCellId);
+			gameSave.SetSlotModifyTime(i, cloudTime);
+			gameSave.SetLastCloudSaveTimeOfSlot(i, cloudTime);
+		}
+		_OnSyncEnded(syncID, true, ESaveSyncingError.ERROR);
 	}
 
 	void _OnSyncEnded(int syncID, bool succeeded, ESaveSyncingError error)
