@@ -9,10 +9,10 @@ namespace Game.Tests
     {
         static GameServer.Server server;
 
-        /// <summary>A new empty persistentDataPath, PlayerPrefs read from it.</summary>
-        public static string NewDevice()
+        /// <summary>A new empty persistentDataPath (or the given one: that device started again), PlayerPrefs read from it.</summary>
+        public static string NewDevice(string dir = null)
         {
-            var dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+            dir = dir ?? Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA", dir);
             PlayerPrefs.Reload();
             Application.NetworkOn = true;
@@ -34,10 +34,10 @@ namespace Game.Tests
         }
 
         /// <summary>A new device with the game started as the player starts it (first scene loaded, one frame run).</summary>
-        public static void Boot(bool withServer = true)
+        public static void Boot(bool withServer = true, string dir = null)
         {
             if (withServer) Server();
-            NewDevice();
+            NewDevice(dir);
             Player.GameHost.Boot();
         }
 
