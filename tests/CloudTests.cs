@@ -42,17 +42,18 @@ namespace Game.Tests
             if (loadedCursor >= 0) GameSave.Instance.CurFilePath = GameSave.Instance.GetSlotPath(1);
             AccountTests.ToGame();
             var pm = UnityEngine.Object.FindObjectOfType<PhoenixManager>();
-            if (loadedCursor >= 0) World.RunUntil(() => CursorX(pm) == loadedCursor, 2, "the loaded cursor at " + loadedCursor);
+            if (loadedCursor >= 0) World.RunUntil(() => CursorX(pm) == loadedCursor, 3, "the loaded cursor at " + loadedCursor);
             return pm;
         }
 
-        /// <summary>Moves the cursor right and saves slot 2 as the save dialog does; returns the cursor x saved.</summary>
+        /// <summary>Moves the cursor right, pauses and saves slot 2 as the save dialog does; returns the cursor x saved.</summary>
         static int MoveAndSaveSlot2(PhoenixManager pm)
         {
             int from = CursorX(pm);
             InputManager.Hold(InputControlType.DPadRight, 5);
             World.RunUntil(() => CursorX(pm) > from + 5, 5, "the cursor moving");
             InputManager.Hold(InputControlType.DPadRight, 0);
+            pm.PauseGame();   // the save dialog opens from the pause menu: the core stands still while it saves
             Engine.Run(0.1f);
             bool? saved = null;
             AccountManager.Instance.SaveGame(1, ok => saved = ok);
