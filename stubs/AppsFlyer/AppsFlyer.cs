@@ -1,5 +1,5 @@
 // Stand-in for the AppsFlyer attribution SDK's Unity plugin: each tracked event and receipt validation is
-// recorded in memory and printed as "[standin] appsflyer <event> <values>". Nothing is sent. Not the SDK.
+// printed as "[standin] appsflyer <event> <values>". Nothing is sent. Not the SDK.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,9 +7,6 @@ using UnityEngine;
 
 public static class AppsFlyer
 {
-    /// <summary>Every event tracked so far, in order (for tests and the player).</summary>
-    internal static readonly List<(string name, Dictionary<string, string> values)> Events = new List<(string, Dictionary<string, string>)>();
-
     public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
         => Record(eventName, eventValues);
 
@@ -18,9 +15,7 @@ public static class AppsFlyer
 
     static void Record(string name, Dictionary<string, string> values)
     {
-        var copy = values == null ? new Dictionary<string, string>() : new Dictionary<string, string>(values);
-        Events.Add((name, copy));
-        Console.WriteLine("[standin] appsflyer " + name + " " + string.Join(", ", copy.Select(kv => kv.Key + "=" + kv.Value)));
+        Console.WriteLine("[standin] appsflyer " + name + " " + string.Join(", ", (values ?? new Dictionary<string, string>()).Select(kv => kv.Key + "=" + kv.Value)));
     }
 }
 

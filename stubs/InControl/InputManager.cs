@@ -130,7 +130,6 @@ namespace InControl
         public bool IsPressed { get { InputManager.UpdateIfNeeded(); return state; } }
         public bool State => IsPressed;
         public bool WasPressed { get { InputManager.UpdateIfNeeded(); return state && !lastState; } }
-        public bool WasReleased { get { InputManager.UpdateIfNeeded(); return !state && lastState; } }
         public float Value => IsPressed ? 1f : 0f;
     }
 

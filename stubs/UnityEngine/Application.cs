@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application, Screen, SystemInfo and Handheld on an Android device: paths from
+// Stand-in for Unity's Application, Screen and Handheld on an Android device: paths from
 // GAME_DATA, the player's network switch, and printed lines for what a device would do. Not Unity itself.
 using System;
 using System.IO;
@@ -55,7 +55,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
     }
 
     public static class SleepTimeout
@@ -69,29 +68,8 @@ namespace UnityEngine
         public static int width => 1280;
         public static int height => 720;
         public static float dpi => 320f;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-    }
-
-    public static class SystemInfo
-    {
-        /// <summary>A random id kept in the data folder, so it is stable per GAME_DATA.</summary>
-        public static string deviceUniqueIdentifier
-        {
-            get
-            {
-                var path = Path.Combine(Application.persistentDataPath, "device_id");
-                lock (typeof(SystemInfo))
-                {
-                    if (File.Exists(path)) return File.ReadAllText(path).Trim();
-                    var id = Guid.NewGuid().ToString("N");
-                    File.WriteAllText(path, id);
-                    return id;
-                }
-            }
-        }
-        public static string deviceModel => "Standin Phone";
-        public static string operatingSystem => "Android OS 8.0.0 / API-26";
     }
 
     public static class Handheld

@@ -37,7 +37,6 @@ namespace UnityEngine
         internal static Scene CreationScene => building.IsValid() ? building : active;
         internal static Scene ActiveScene => active;
         internal static IReadOnlyList<Scene> LoadedScenes => loaded;
-        public static IReadOnlyList<(string name, Action build)> BuildScenes => buildScenes;
 
         // ---------- objects ----------
         internal static void Register(GameObject go)
@@ -274,7 +273,6 @@ namespace UnityEngine
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.waiting = y;
                 if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime wr) co.resumeAt = Time.realtimeSinceStartup + wr.seconds;
                 return;
             }
             co.done = true;
@@ -290,7 +288,6 @@ namespace UnityEngine
             {
                 case null: return true;
                 case WaitForSeconds _: return Time.time >= co.resumeAt;
-                case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= co.resumeAt;
                 case Coroutine c: return c.done || c.stopped;
                 case AsyncOperation op: return op.isDone;
                 case CustomYieldInstruction cy: return !cy.keepWaiting;
@@ -312,8 +309,6 @@ namespace UnityEngine
             invokes.Add(new Invocation { mb = mb, method = method, at = Time.time + time, repeat = repeat });
         internal static void CancelInvoke(MonoBehaviour mb, string method) =>
             invokes.RemoveAll(i => i.mb == (object)mb && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) =>
-            invokes.Any(i => i.mb == (object)mb && (method == null || i.method == method));
         static void RunInvokes()
         {
             foreach (var inv in invokes.Where(i => Time.time >= i.at).ToList())
@@ -576,25 +571,12 @@ namespace UnityEngine
     }
     public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public class WaitForSecondsRealtime : YieldInstruction { internal readonly float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
     public class AsyncOperation : YieldInstruction
     {
@@ -603,7 +585,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 }
 
@@ -615,7 +596,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle, string name, int buildIndex) { this.handle = handle; this.name = name; this.buildIndex = buildIndex; }
         public string name { get; }
         public int buildIndex { get; }
-        public bool isLoaded => this == Engine.DontDestroyScene || Engine.LoadedScenes.Contains(this);
         public bool IsValid() => handle != 0 || name != null;
         public GameObject[] GetRootGameObjects() { var s = this; return Engine.Roots().Where(g => g.scene == s).ToArray(); }
         public bool Equals(Scene o) => handle == o.handle && name == o.name;
@@ -627,13 +607,9 @@ namespace UnityEngine.SceneManagement
     public enum LoadSceneMode { Single, Additive }
     public static class SceneManager
     {
-        public static int sceneCount => Engine.LoadedScenes.Count;
-        public static int sceneCountInBuildSettings => Engine.BuildScenes.Count;
         public static Scene GetActiveScene() => Engine.ActiveScene;
         public static Scene GetSceneAt(int index) => Engine.LoadedScenes[index];
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.QueueLoad(Engine.SceneIndex(sceneName), true);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Engine.QueueLoad(sceneBuildIndex, true);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.QueueLoad(Engine.SceneIndex(sceneName), true);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Engine.QueueLoad(sceneBuildIndex, true);
     }
 }

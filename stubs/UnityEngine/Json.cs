@@ -1,10 +1,9 @@
 // Stand-in for Unity's JsonUtility: Unity's rules (public and [SerializeField] fields, nested
 // [Serializable] classes, arrays and lists, enums as numbers; properties and dictionaries ignored),
-// read and written with System.Text.Json by reflection over the fields. Not Unity itself.
+// read with System.Text.Json by reflection over the fields. Not Unity itself.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -16,16 +15,6 @@ namespace UnityEngine
     {
         const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         const int MaxDepth = 10;
-
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            var ms = new MemoryStream();
-            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint, IndentSize = 4, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
-                WriteObject(w, obj, obj.GetType(), 0);
-            return System.Text.Encoding.UTF8.GetString(ms.ToArray());
-        }
 
         /// <summary>A new T with the fields the JSON names; nested serializable objects and lists are never null, as in Unity.</summary>
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
@@ -71,39 +60,6 @@ namespace UnityEngine
         }
         static object New(Type t) => t.IsValueType ? Activator.CreateInstance(t)
             : t.GetConstructor(AnyInstance, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
-
-        // ---------- writing ----------
-        static void WriteObject(Utf8JsonWriter w, object obj, Type type, int depth)
-        {
-            w.WriteStartObject();
-            if (depth < MaxDepth)
-                foreach (var f in Fields(type))
-                {
-                    w.WritePropertyName(f.Name);
-                    WriteValue(w, f.GetValue(obj), f.FieldType, depth + 1);
-                }
-            w.WriteEndObject();
-        }
-        static void WriteValue(Utf8JsonWriter w, object v, Type t, int depth)
-        {
-            if (t == typeof(string)) { w.WriteStringValue((string)v ?? ""); return; }
-            if (t == typeof(bool)) { w.WriteBooleanValue((bool)v); return; }
-            if (t == typeof(char)) { w.WriteNumberValue((char)v); return; }
-            if (t == typeof(float)) { w.WriteNumberValue((float)v); return; }
-            if (t == typeof(double)) { w.WriteNumberValue((double)v); return; }
-            if (t == typeof(decimal)) { w.WriteNumberValue((decimal)v); return; }
-            if (t == typeof(ulong)) { w.WriteNumberValue((ulong)v); return; }
-            if (t.IsEnum || t.IsPrimitive) { w.WriteNumberValue(Convert.ToInt64(v)); return; }
-            var e = ElementType(t);
-            if (e != null)
-            {
-                w.WriteStartArray();
-                if (v != null) foreach (var x in (IEnumerable)v) WriteValue(w, x, e, depth);
-                w.WriteEndArray();
-                return;
-            }
-            WriteObject(w, v ?? New(t), t, depth);
-        }
 
         // ---------- reading ----------
         static void ReadInto(object obj, JsonElement json, int depth)

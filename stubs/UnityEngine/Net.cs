@@ -96,7 +96,6 @@ namespace UnityEngine
         volatile bool done;
         byte[] body = new byte[0];
         string err;
-        Dictionary<string, string> heads = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, null, null, "GET") { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers, "POST") { }
@@ -124,12 +123,6 @@ namespace UnityEngine
                 using (var resp = await Net.Send(req, cancel.Token))
                 {
                     body = await resp.Content.ReadAsByteArrayAsync();
-                    var h = new Dictionary<string, string>
-                    {
-                        ["STATUS"] = "HTTP/" + resp.Version.ToString(2) + " " + (int)resp.StatusCode + " " + resp.ReasonPhrase
-                    };
-                    foreach (var kv in resp.Headers.Concat(resp.Content.Headers)) h[kv.Key.ToUpperInvariant()] = string.Join(", ", kv.Value);
-                    heads = h;
                     err = Net.StatusError(resp);
                 }
             }
@@ -154,8 +147,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(body, skip, body.Length - skip);
             }
         }
-        /// <summary>Header names upper-cased, with "STATUS" the status line, as Unity gives them.</summary>
-        public Dictionary<string, string> responseHeaders => done ? heads : new Dictionary<string, string>();
         public override bool keepWaiting => !done;
         public void Dispose() => cancel.Cancel();
     }

@@ -15,9 +15,7 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-        public static float timeSinceLevelLoad => time;
 
         internal static void Advance(float step)
         {
@@ -37,7 +35,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
         public float pressure { get; set; }
         public float maximumPossiblePressure { get; set; }
@@ -45,31 +42,22 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> pressNext = new HashSet<KeyCode>(), releaseNext = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), pressNext = new HashSet<KeyCode>();
         static readonly List<Touch> touches = new List<Touch>();
         public static Vector3 mousePosition { get; set; }
         public static bool touchPressureSupported => false;
-        public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int index) => touches[index];
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKey(KeyCode key) => held.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
 
         /// <summary>The player's key press: down on the next frame, released the frame after.</summary>
         public static void Press(KeyCode key) { pressNext.Add(key); }
-        public static void Release(KeyCode key) { releaseNext.Add(key); }
 
         internal static void NextFrame()
         {
-            down.Clear(); up.Clear();
-            foreach (var k in releaseNext) if (held.Remove(k)) up.Add(k);
-            releaseNext.Clear();
-            foreach (var k in pressNext) { down.Add(k); held.Add(k); releaseNext.Add(k); }
+            down.Clear();
+            down.UnionWith(pressNext);
             pressNext.Clear();
         }
     }

@@ -32,7 +32,7 @@ static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static State cur;
 static int started;
 static uint8_t keys[2][NUM_KEYS];
-static int32_t sound_on, six_button, has_focus = 1;
+static int32_t sound_on, six_button;
 
 /* Rewind ring: `count` states ending at `head - 1` (newest). `played` = frames handed back. */
 static State *ring;
@@ -126,13 +126,6 @@ API void GetFrameBufferJenesis(uint8_t *buffer, int32_t width, int32_t height) {
   pthread_mutex_unlock(&lock);
 }
 
-API void GetFirstPixelJenesis(uint8_t *buffer) {
-  if (!buffer) return;
-  pthread_mutex_lock(&lock);
-  draw(&cur, buffer, 1, 1);
-  pthread_mutex_unlock(&lock);
-}
-
 API void UpdateInputJenesis(const uint8_t *player1, const uint8_t *player2, int32_t numkey) {
   int n = clampi(numkey, 0, NUM_KEYS);
   pthread_mutex_lock(&lock);
@@ -215,8 +208,6 @@ API int32_t GetValueAtJenesis(uint32_t address, int32_t isShort, int32_t isDecim
 API void EnableSoundJenesis(int32_t enable) { sound_on = enable != 0; }
 
 API void EnableSixButtonControllJenesis(int32_t enable) { six_button = enable != 0; }
-
-API void UpdateContext(int32_t focusStatus) { has_focus = focusStatus != 0; }
 
 API void SetupGameReWindStateJenesis(int32_t second) {
   pthread_mutex_lock(&lock);

@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         readonly List<Delegate> calls = new List<Delegate>();
 
         internal void Add(Delegate call) { if (call != null) calls.Add(call); }
-        internal void Remove(Delegate call) => calls.RemoveAll(c => c.Equals(call));
         public void RemoveAllListeners() => calls.Clear();
         public int GetPersistentEventCount() => 0;
 
@@ -34,7 +33,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() => Each<UnityAction>(a => a());
     }
 
@@ -42,7 +40,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) => Each<UnityAction<T0>>(a => a(arg0));
     }
 }
