@@ -150,7 +150,7 @@ public sealed class Server : IDisposable
         string Last() => s.Length > 0 ? s[^1] : "";
 
         // --- gosso (auth server): https://prd.server.example/gosso/
-        if (Is("POST", "gosso", "api", "auth", "*")) return SignIn(r, s[3].ToLowerInvariant());
+        if (Is("POST", "gosso", "api", "auth", "google")) return SignIn(r);
         // A payment is verified only for a store purchase the server holds (same token and SKU; only a test records one):
         // a product raises the role to 1 (this game), a subscription to 2 (all games)
         if (Is("POST", "gosso", "api", "payments", "*", "*") && s[3] is "google" or "apple" && s[4] is "product" or "subscription")
@@ -161,8 +161,6 @@ public sealed class Server : IDisposable
                 Store.S.Payments.Add(pay);
                 return Ok(pay.Id);
             });
-        if (Is("POST", "gosso", "api", "payments", "apple", "restore")) return Authed(r, p => Ok(Array.Empty<object>()));
-        if (Is("GET", "gosso", "api", "payments", "google", "items")) return Authed(r, p => Ok(Array.Empty<object>()));
         if (Is("POST", "gosso", "payment", "price"))
             return r.F("itemSku") == "" ? Err(400, 400, "itemSku required") : Ok(new { price = "4.99", currencyCode = "USD" });
 
@@ -174,7 +172,6 @@ public sealed class Server : IDisposable
             p.Role = Math.Max(p.Role, pay.Role);
             return PlayerInfo(p);
         });
-        if (Is("GET", "api", "games", "players", "me", "age")) return Authed(r, p => Ok(p.Age));
         if (Is("PUT", "api", "games", "players", "me", "age"))
             return Authed(r, p => int.TryParse(r.F("age"), out var a) ? Ok(p.Age = a) : Err(400, 400, "age must be an integer"));
         if (Is("GET", "api", "common", "update", "force", "*", "*"))
@@ -190,7 +187,6 @@ public sealed class Server : IDisposable
         if (Is("GET", "api", "getGameCellByGameData"))
             return Authed(r, p => MyGameData(p, r.Q("gameDataId")) is { } gd
                 ? Datas(Store.S.Cells.Where(c => c.GameDataId == gd.Id).Select(c => V1(c, r)).ToArray()) : Err(404, 404, "Game data not found"));
-        if (Is("GET", "api", "getGameCell")) return Authed(r, p => MyCell(p, r.Q("gameCellId")) is { } c ? Ok(V1(c, r)) : CellNotFound());
         if (Is("POST", "api", "saveGameCell")) return Authed(r, p =>
         {
             if (MyCell(p, r.F("gameCellId")) is not { } c) return CellNotFound();
@@ -200,13 +196,6 @@ public sealed class Server : IDisposable
             if (r.F("platformOs") != "") c.Platform = r.F("platformOs");
             return Ok(new { datePlayUpdate = D(c.Updated), fileUrl = FileUrl(c, r), cellName = c.FileName, id = c.Id });
         });
-        if (Is("POST", "api", "deleteGameCell")) return Authed(r, p =>
-        {
-            if (MyCell(p, r.F("gameCellId")) is not { } c) return CellNotFound();
-            Store.S.Cells.Remove(c);
-            var gd = Store.S.GameData.FirstOrDefault(g => g.Id == c.GameDataId);
-            return Ok(new { _id = c.Id, gameId = gd?.GameInfoId ?? "", userId = p.Id, status = "DELETED" });
-        });
         if (Is("POST", "api", "createControllerConfig")) return Authed(r, p =>
         {
             if (MyGameData(p, r.F("gameDataId")) is not { } gd) return Err(404, 404, "Game data not found");
@@ -214,8 +203,6 @@ public sealed class Server : IDisposable
             Store.S.Configs.Add(cc);
             return Ok(Cfg(cc, r));
         });
-        if (Is("GET", "api", "getControllerConfig"))
-            return Authed(r, p => MyConfig(p, r.Q("controllerConfigId")) is { } cc ? Ok(Cfg(cc, r)) : Err(404, 404, "Controller config not found"));
         if (Is("POST", "api", "updateControllerConfig")) return Authed(r, p =>   // creates the config under that id if it is new
         {
             var id = r.F("controllerConfigId");
@@ -251,12 +238,6 @@ public sealed class Server : IDisposable
                 ? DateTimeOffset.FromUnixTimeMilliseconds(u > 100_000_000_000 ? u : u * 1000).UtcDateTime : Now();
             return Ok(V2(c));
         });
-        if (Is("DELETE", "api", "games", "cloud", "cells", "*")) return Authed(r, p =>
-        {
-            if (MyCell(p, s[4]) is not { } c) return CellNotFound();
-            Store.S.Cells.Remove(c);
-            return Ok(V2(c, "DELETED"));
-        });
 
         // --- storage: the v2 upload target and the files the cell/config URLs name (public, like a storage bucket)
         if (Is("POST", "storage", "upload"))
@@ -269,8 +250,6 @@ public sealed class Server : IDisposable
         }
         if (Is("GET", "files", "cells", "*"))
             return Store.S.Cells.FirstOrDefault(x => x.Id == s[2])?.File is { } cb ? new Reply(200, null, null, cb) : NotFound("File not found");
-        if (Is("GET", "files", "configs", "*"))
-            return Store.S.Configs.FirstOrDefault(x => x.Id == s[2])?.File is { } fb ? new Reply(200, null, null, fb) : NotFound("File not found");
 
         // --- config storage: https://config-prod.storage.example/PhoenixStandalone/config.txt (PhoenixSDK.RegionList)
         if (Is("GET", "PhoenixStandalone", "config.txt")) return new Reply(200, new
@@ -304,27 +283,16 @@ public sealed class Server : IDisposable
     // ---------------------------------------------------------------- handlers and helpers
 
     /// <summary>
-    /// Google: authCode must look like "authcode-&lt;playerId&gt;-&lt;tail&gt;", with a non-empty playerId (it may hold '-')
+    /// authCode must look like "authcode-&lt;playerId&gt;-&lt;tail&gt;", with a non-empty playerId (it may hold '-')
     /// and a non-empty tail after the LAST '-' (so the tail has no '-', e.g. a counter or a GUID in "N" form).
     /// The Play Games stand-in mints its server auth codes that way. Each code works once, as a real one does.
-    /// Facebook: facebookToken and userId non-empty, the player is userId. Apple: the player is playerID.
     /// </summary>
-    Reply SignIn(Req r, string kind)
+    Reply SignIn(Req r)
     {
-        string player = null, name = null;
-        switch (kind)
-        {
-            case "google":
-                var code = r.F("authCode");
-                var mt = Regex.Match(code, "^authcode-(.+)-([^-]+)$");
-                if (mt.Success && Store.S.UsedAuthCodes.Add(code)) player = mt.Groups[1].Value;
-                break;
-            case "facebook": if (r.F("facebookToken") != "") player = r.F("userId"); break;
-            case "apple": player = r.F("playerID"); name = r.F("playerName"); break;
-            default: return NotFound();
-        }
-        if (string.IsNullOrEmpty(player)) return Err(401, AUTH_FAILED, "Authentication failed");
-        var t = Store.Issue(player, name, TokenLife);
+        var code = r.F("authCode");
+        var mt = Regex.Match(code, "^authcode-(.+)-([^-]+)$");
+        if (!mt.Success || !Store.S.UsedAuthCodes.Add(code)) return Err(401, AUTH_FAILED, "Authentication failed");
+        var t = Store.Issue(mt.Groups[1].Value, TokenLife);
         return Ok(new { accessToken = t.Access, refreshToken = t.Refresh, expireDate = D(t.Expires) });
     }
 
@@ -354,10 +322,10 @@ public sealed class Server : IDisposable
         _id = c.Id, gameDataId = c.GameDataId, datePlayUpdate = D(c.Updated), fileUrl = FileUrl(c, r), checkSum = c.Checksum,
         hoursNumber = c.Hours, platformOS = c.Platform, status = "ACTIVE", flagSaveAmazonS3 = c.File != null,
     };
-    static object V2(Cell c, string status = "ACTIVE") => new
+    static object V2(Cell c) => new
     {
         checksum = c.Checksum, dateCreate = D(c.Created), dateUpdate = D(c.Updated), gameCellId = c.Id,
-        hoursNumber = c.Hours, platformOS = c.Platform, status,
+        hoursNumber = c.Hours, platformOS = c.Platform, status = "ACTIVE",
     };
     static object Cfg(ControllerConfig cc, Req r) => new
     {

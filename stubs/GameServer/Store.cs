@@ -38,15 +38,15 @@ public sealed class Store
     /// <summary>A 24-hex id like the backend's ids (e.g. PhoenixSDK.ControllerConfigID).</summary>
     public static string NewId(int bytes = 12) => Convert.ToHexString(RandomNumberGenerator.GetBytes(bytes)).ToLowerInvariant();
 
-    public Player Player(string id, string name = null)
+    public Player Player(string id)
     {
-        if (!S.Players.TryGetValue(id, out var p)) S.Players[id] = p = new Player { Id = id, Name = string.IsNullOrEmpty(name) ? id : name };
+        if (!S.Players.TryGetValue(id, out var p)) S.Players[id] = p = new Player { Id = id, Name = id };
         return p;
     }
 
-    public Token Issue(string playerId, string name, TimeSpan life)
+    public Token Issue(string playerId, TimeSpan life)
     {
-        Player(playerId, name);
+        Player(playerId);
         var t = new Token { Access = "at-" + NewId(24), Refresh = "rt-" + NewId(24), PlayerId = playerId, Expires = DateTime.UtcNow.Add(life) };
         S.Tokens[t.Access] = t;
         return t;
