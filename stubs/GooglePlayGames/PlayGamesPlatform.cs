@@ -31,11 +31,18 @@ namespace GooglePlayGames
 
         public ILocalUser localUser => user;
 
-        /// <summary>Succeeds on the next frame, silent or not, as the player named by env GAME_PLAYER (default "player1").</summary>
+        /// <summary>Next frame, silent or not: fails while the device is offline, else succeeds as the player named by
+        /// env GAME_PLAYER (default "player1").</summary>
         public void Authenticate(Action<bool> callback, bool silent)
         {
             Engine.Post(() =>
             {
+                if (!Application.NetworkOn)
+                {
+                    Debug.Log("[standin] play games sign-in failed: no network");
+                    callback?.Invoke(false);
+                    return;
+                }
                 var name = Environment.GetEnvironmentVariable("GAME_PLAYER");
                 user.signedIn = string.IsNullOrEmpty(name) ? "player1" : name;
                 players[user.signedIn] = user.signedIn;
