@@ -172,9 +172,8 @@ public class PlayGameScene : BaseGameScene
 	/// already inside an interstitial, since showing that interstitial itself pauses the app. The
 	/// pause dialog still opens unless a rewind reward video caused the pause.
 	/// </summary>
-	private void OnApplicationPause(bool pause)
+	private void OnApplicationPause()
 	{
-		if (!pause) return;
 		if (!AccountManager.Instance.IsNoAdsVersion && !AccountManager.Instance.IsLocalPaidUser && !AccountManager.Instance.IsUnderAge && !_adManager.IsInterstitialShowing)
 		{
 			shouldShowAdOnResume = true;
