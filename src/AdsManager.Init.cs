@@ -59,38 +59,4 @@ public partial class AdsManager
 
         isAdsManagerInited = true;
     }
-
-    /// <summary>
-    /// The SDK callbacks are static, so they are released with this object.
-    /// </summary>
-    private void OnDestroy()
-    {
-        if (!isAdsManagerInited)
-            return;
-
-        MoPubManager.onInterstitialLoadedEvent -= OnInterstitialLoaded;
-        MoPubManager.onInterstitialFailedEvent -= OnInterstitialFailed;
-        MoPubManager.onInterstitialShownEvent -= OnInterstitialShown;
-        MoPubManager.onInterstitialDismissedEvent -= OnInterstitialDismissed;
-        MoPubManager.onInterstitialClickedEvent -= OnInterstitialPressed;
-        MoPubManager.onInterstitialExpiredEvent -= OnInterstitialExpired;
-
-        MoPubManager.onAdLoadedEvent -= onAdLoadedEvent;
-        MoPubManager.onAdFailedEvent -= onAdFailedEvent;
-        MoPubManager.onAdClickedEvent -= onAdClickedEvent;
-        MoPubManager.onAdExpandedEvent -= onAdExpandedEvent;
-        MoPubManager.onAdCollapsedEvent -= onAdCollapsedEvent;
-
-        Tapdaq.TDCallbacks.TapdaqConfigLoaded -= OnTDConfigLoaded;
-        Tapdaq.TDCallbacks.AdAvailable -= OnTDAdAvailable;
-        Tapdaq.TDCallbacks.AdNotAvailable -= OnTDAdNotAvailable;
-        Tapdaq.TDCallbacks.AdClosed -= OnTDAdClose;
-
-        FyberPlugin.FyberCallback.NativeError -= OnFyberNativeExceptionReceivedFromSDK;
-        FyberPlugin.FyberCallback.AdAvailable -= OnFyberAdAvailable;
-        FyberPlugin.FyberCallback.AdNotAvailable -= OnFyberAdNotAvailable;
-        FyberPlugin.FyberCallback.RequestFail -= OnFyberRequestFailed;
-        FyberPlugin.FyberCallback.AdStarted -= OnFyberAdStarted;
-        FyberPlugin.FyberCallback.AdFinished -= OnFyberAdFinished;
-    }
 }

@@ -1,15 +1,11 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The game's push wrapper: keeps the subscribed topics and whether push is on, and prints each
-/// call as "[firebase] ...".
+/// The game's push wrapper: gives the device token and prints each call as "[firebase] ...".
 /// </summary>
 public static class FirebaseNotifications
 {
     public static string Token = "local-fcm-token";
-    public static bool IsPushNotificationEnabled = true;
-    public static readonly HashSet<string> Topics = new HashSet<string>();
 
     public static string GetToken()
     {
@@ -19,19 +15,16 @@ public static class FirebaseNotifications
 
     public static void SubscribeToTopic(string topic)
     {
-        Topics.Add(topic);
         Debug.Log("[firebase] SubscribeToTopic " + topic);
     }
 
     public static void UnsubscribeToTopic(string topic)
     {
-        Topics.Remove(topic);
         Debug.Log("[firebase] UnsubscribeToTopic " + topic);
     }
 
     public static void TogglePushNotificationStatus(bool isEnabled)
     {
-        IsPushNotificationEnabled = isEnabled;
         Debug.Log("[firebase] TogglePushNotificationStatus " + isEnabled);
     }
 }

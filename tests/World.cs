@@ -19,6 +19,10 @@ namespace Game.Tests
             // A new process: the game's own singletons that keep the old device's folders start empty.
             foreach (var type in new[] { typeof(GameSave), typeof(ControllerConfig) })
                 type.GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // ... and the ad SDKs' static callbacks hold none of the old device's handlers.
+            foreach (var type in new[] { typeof(MoPubManager), typeof(Tapdaq.TDCallbacks), typeof(FyberPlugin.FyberCallback) })
+                foreach (var f in type.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
+                    if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
             return dir;
         }
 
