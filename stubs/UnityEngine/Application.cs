@@ -23,7 +23,7 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string version => "1.0";
         public static string bundleIdentifier => "com.example.game";
-        public static string productName => "Revenge of Shinobi";
+        public static string productName => "Console Classic";
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability =>
