@@ -23,6 +23,7 @@ namespace Game.Tests
             foreach (var type in new[] { typeof(MoPubManager), typeof(Tapdaq.TDCallbacks), typeof(FyberPlugin.FyberCallback) })
                 foreach (var f in type.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
                     if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+            NativeAdPlugin.Showing.Clear();     // no native banner on screen before the new game shows one
             return dir;
         }
 
