@@ -135,7 +135,8 @@ namespace Game.Tests
             Open<Dialog2Buttons>("_DIALOG_TITLE_CONNECTION_DETECTED").OnButtonYesClicked();
             Open<ButtonSaveSlot>().Button.onClick.Invoke();
             World.RunUntil(() => !Acc.HasLocalSaveForReconnect && GameManager.mLoadingDialog == null, 10, "upload");
-            lock (World.Server().Store.Lock) Assert.Equal(save, World.Server().Store.S.Cells.Single(c => c.PlayerId == player).File);
+            // The last slot was tapped: its cell is listed after those the slots before it get.
+            lock (World.Server().Store.Lock) Assert.Equal(save, World.Server().Store.S.Cells.Last(c => c.PlayerId == player).File);
             Assert.False(Acc.GameSaveManager.IsExist(-1));
         }
     }
