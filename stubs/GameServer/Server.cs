@@ -153,7 +153,7 @@ public sealed class Server : IDisposable
         if (Is("POST", "gosso", "api", "auth", "google")) return SignIn(r);
         // A payment is verified only for a store purchase the server holds (same token and SKU; only a test records one):
         // a product raises the role to 1 (this game), a subscription to 2 (all games)
-        if (Is("POST", "gosso", "api", "payments", "*", "*") && s[3] is "google" or "apple" && s[4] is "product" or "subscription")
+        if (Is("POST", "gosso", "api", "payments", "*", "*") && s[3] is "google" && s[4] is "product" or "subscription")
             return Authed(r, p =>
             {
                 if (!Store.S.Purchases.TryGetValue(r.F("purchaseToken"), out var sku) || sku != r.F("sku")) return Err(404, 404, "Payment not found");
@@ -162,7 +162,8 @@ public sealed class Server : IDisposable
                 return Ok(pay.Id);
             });
         if (Is("POST", "gosso", "payment", "price"))
-            return r.F("itemSku") == "" ? Err(400, 400, "itemSku required") : Ok(new { price = "4.99", currencyCode = "USD" });
+            return OnePF.StorePrices.List.FirstOrDefault(p => p.StoreSku == r.F("itemSku")) is { Sku: not null } item
+                ? Ok(new { price = item.Price, currencyCode = item.Currency }) : Err(404, 404, "Item not found");
 
         // --- api (cloud server): https://prd.server.example/api/ — player
         if (Is("GET", "api", "games", "players", "me")) return Authed(r, PlayerInfo);

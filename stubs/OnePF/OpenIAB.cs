@@ -4,6 +4,7 @@
 // can make a purchase succeed except a test's own call of the internal hook OpenIAB.TestPurchaseSucceeds.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace OnePF
@@ -15,11 +16,8 @@ namespace OnePF
         internal const string UserCancelledMessage = "User canceled";
 
         /// <summary>The products the store lists, each with its own price and type ("inapp" a product, "subs" a subscription).</summary>
-        internal static readonly Dictionary<string, SkuDetails> Products = new Dictionary<string, SkuDetails>
-        {
-            ["RemoveAdsThisGame"] = new SkuDetails { Sku = "RemoveAdsThisGame", Price = "$1.99", CurrencyCode = "USD", ItemType = "inapp" },
-            ["RemoveAdsAllGames"] = new SkuDetails { Sku = "RemoveAdsAllGames", Price = "$2.99", CurrencyCode = "USD", ItemType = "subs" },
-        };
+        internal static readonly Dictionary<string, SkuDetails> Products = StorePrices.List.ToDictionary(p => p.Sku,
+            p => new SkuDetails { Sku = p.Sku, Price = "$" + p.Price, CurrencyCode = p.Currency, ItemType = p.Type });
 
         static Purchase granted;   // set only by a test's own call of TestPurchaseSucceeds
 
