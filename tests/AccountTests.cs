@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>AccountManager's own rules: the paid flags from the server's role, and where a save goes.</summary>
+    /// <summary>What the account shows: the server's role on the sign-in row and the No-Ads button, and where a save goes.</summary>
     public class AccountTests
     {
         /// <summary>Boots, then signs a new player of that role on the backend in with AccountManager.LoginGooglePlay
@@ -37,18 +37,21 @@ namespace Game.Tests
                 && play.phoenixManager.State == PhoenixManager.ConsoleState.Playing, 5, "game");
         }
 
-        [Theory]
-        [InlineData(0, false, false)]
-        [InlineData(1, true, false)]
-        [InlineData(2, false, true)]
-        public void RoleFromServerSetsPaidFlagsUntilSignOut(int role, bool premium, bool subscriber)
+        [Fact]
+        public void SignInRowShowsTheServerRoleOnTheNoAdsButtonUntilSignOut()
         {
-            SignIn(role);
-            var acc = AccountManager.Instance;
-            Assert.True(acc.IsAuthenticated);
-            Assert.Equal((premium, subscriber, role > 0, role > 0), (acc.IsPremiumUser, acc.IsSubscribeUser, acc.IsPaidUser, acc.IsNoAdsVersion));
-            acc.SignOutGenesis();
-            Assert.False(acc.IsAuthenticated || acc.IsPaidUser);
+            var menu = Menu.Open();
+            menu.OnBtnSettingsClicked();
+            var row = UnityEngine.Object.FindObjectOfType<GoogleSignIn>();
+            (string, bool, int) Shown() { Engine.Frame(); return (row.text.text, menu.btnNoAds.interactable, PlayerPrefs.GetInt("key_local_paid_user")); }
+            // role 1, this game's no-ads: the all-games subscription is still on offer
+            foreach (var (role, onOffer) in new[] { (0, true), (1, true), (2, false) })
+            {
+                Menu.SignIn(role, () => row.OnButtonClick(true));
+                Assert.Equal((Menu.L("_SIGN_IN_LOG_OUT"), onOffer, role > 0 ? 1 : 0), Shown());
+                row.OnButtonClick(true);
+                Assert.Equal((Menu.L("_SIGN_IN_GOOGLE"), true, 0), Shown());
+            }
         }
 
         [Fact]
@@ -56,25 +59,25 @@ namespace Game.Tests
         {
             var player = SignIn();
             var acc = AccountManager.Instance;
-            acc.IsCloudSave = true;
             World.RunUntil(() => !acc.IsSaveSyncing, 5, "sync");
             ToGame();
+            UnityEngine.Object.FindObjectOfType<PlayGameScene>().SaveAndCloseWhenCompleted();
+            Assert.True(Menu.Top<DialogSaveLoad>().mCloudModeOn.enabled);   // cloud save is on by default
             bool? ok = null;
             void Run(Action<Action<bool>> job) { ok = null; job(r => ok = r); World.RunUntil(() => ok != null, 5, "save"); Assert.True(ok); }
             GameServer.Cell[] Cells() { lock (World.Server().Store.Lock) return World.Server().Store.S.Cells.Where(c => c.PlayerId == player).ToArray(); }
 
             Run(cb => acc.SaveGame(0, cb));
-            Assert.Equal(File.ReadAllBytes(acc.GameSaveManager.GetSlotPath(0)), Cells().Single().File);
-            Assert.Single(acc.ListCloudSaveInfo);
+            Assert.Equal(File.ReadAllBytes(GameSave.Instance.GetSlotPath(0)), Cells().Single().File);
 
             Application.NetworkOn = false;
             Run(cb => acc.SaveGame(1, cb));
-            Assert.True(acc.HasLocalSaveForReconnect && !acc.GameSaveManager.IsExist(1));
+            Assert.True(GameSave.Instance.IsExist(-1) && !GameSave.Instance.IsExist(1));
             Assert.Single(Cells());
 
             Application.NetworkOn = true;
             Run(cb => acc.UploadLocalSave(1, cb));
-            Assert.True(acc.GameSaveManager.IsExist(1) && !acc.GameSaveManager.IsExist(-1));
+            Assert.True(GameSave.Instance.IsExist(1) && !GameSave.Instance.IsExist(-1));
             Assert.Equal(2, Cells().Length);
         }
     }

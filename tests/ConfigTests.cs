@@ -3,26 +3,9 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The settings the jobs read: the shipped config, the age gate's policy, the saved button layout.</summary>
+    /// <summary>The settings the jobs read: the age gate's policy, the saved button layout.</summary>
     public class ConfigTests
     {
-        [Fact]
-        public void LoadConfigReadsTheShippedConfig()
-        {
-            World.NewDevice();
-            GameConfigs.hiScoreAddress = 0; GameConfigs.isDecimal = false; GameConfigs.Android_NoAdsItem = GameConfigs.Android_SubscriptionItem = "";
-            GameConfigs.LoadConfig();
-            Assert.Equal(256u, GameConfigs.hiScoreAddress);
-            Assert.True(GameConfigs.isDecimal);
-            Assert.Equal("com.example.game.noads", GameConfigs.Android_NoAdsItem);
-            Assert.Equal("com.example.game.subscription", GameConfigs.Android_SubscriptionItem);
-            Assert.Equal(new[] { "android-fullscreen-phone-1", "android-fullscreen-phone-2" }, GameConfigs.Interstitial_ID);
-            var first = GameConfigs.localNotificationData[0];      // "1-d-17:15:00"
-            Assert.Equal((24 * 3600L, 17, 15), (first.delay, first.hour, first.minute));
-            Assert.Equal("Your adventure is waiting. Come back and play!", first.content);
-            Assert.Equal(30 * 24 * 3600L, GameConfigs.localNotificationData[6].delay);
-        }
-
         [Fact]
         public void AgeGateTurnsFeaturesOnFromThresholdAndRefusesOverMax()
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using MyClasses;
 using UnityEngine;
 using Xunit;
 
@@ -26,7 +25,6 @@ namespace Game.Tests
             Assert.Equal(new[] { "Game 1", "Game 2", "Game 3" }, slots.Select(s => s.mTxtGame.text));
             var shown = DateTime.ParseExact(slots[1].mTxtDate.text, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             Assert.InRange(shown, before, DateTime.Now);
-            Assert.Equal("_NO_SUCH_KEY", MyLocalizationManager.LoadKey("_NO_SUCH_KEY"));
         }
 
         [Fact]

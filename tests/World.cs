@@ -12,6 +12,7 @@ namespace Game.Tests
         /// <summary>A new empty persistentDataPath, PlayerPrefs read from it.</summary>
         public static string NewDevice()
         {
+            Engine.Reset();   // the old device's game ends first, so its last writes stay on it
             var dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA", dir);
             PlayerPrefs.Reload();
