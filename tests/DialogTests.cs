@@ -121,6 +121,21 @@ namespace Game.Tests
             Assert.Equal((1, L("_SETTINGS_CLOUD_ON")), (PlayerPrefs.GetInt("key_cloud_save"), settings.mTxtCloud.text));
         }
 
+        [Fact]   // P4; a subscriber's no-ads build is told there is nothing to restore
+        public void RestoreRowConfirmsThePremiumRoleTheServerHolds()
+        {
+            var settings = Settings(Menu.Open());
+            Menu.SignIn(role: 1);
+            settings.OnClickRestore(true);
+            var done = Menu.WaitTop<DialogConfirmation>("the restore result");
+            Assert.Equal((L("_REMOVE_ADS_TITLE"), L("_DIALOG_CONTENT_REMOVE_ADS_THIS_GAME")), (done.txtTitle.text, done.txtContent.text));
+            done.OnButtonClicked();
+            ServicesManager.Instance.SignOut();
+            Menu.SignIn(role: 2);
+            settings.OnClickRestore(true);
+            Assert.Equal(L("_DIALOG_TITLE_RESTORE_PURCHASE_NO_ADS_ALREADY"), Menu.Top<DialogConfirmation>().txtTitle.text);
+        }
+
         [Fact]   // W4
         public void InformationRowOpensThePagesAndTheCredits()
         {
