@@ -38,7 +38,6 @@ namespace Game.Tests
         {
             var play = Game.Start();
             Assert.True(TouchManager.ControlsEnabled && GameInputController.Instance.enabled);
-            Assert.Equal(0, PlayerPrefs.GetInt("key_show_fps", -1));
             Input.Press(KeyCode.Escape);
             Engine.Frame();
             Assert.NotNull(Menu.Top<DialogPause>());

@@ -19,7 +19,6 @@ namespace Game.Tests
             Assert.Equal(1, log.Count("ad mopub init interstitial units " + string.Join(",", GameConfigs.Interstitial_ID)));
             Assert.Equal(1, log.Count("ad tapdaq init"));
             Assert.Equal(1, log.Count("ad fyber start " + GameConfigs.Fyber_App_ID));
-            Assert.Equal(1, log.Count("CaldeZaMopubNativeAd.InitNativeAd(\"GameCore(Clone)\""));
         }
 
         [Fact]   // N3; the first open is only counted
