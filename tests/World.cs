@@ -12,6 +12,7 @@ namespace Game.Tests
         /// <summary>A new empty persistentDataPath (or the given one: that device started again), PlayerPrefs read from it.</summary>
         public static string NewDevice(string dir = null)
         {
+            Engine.Reset();   // the old device's game ends first, so its last writes stay on it
             dir = dir ?? Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA", dir);
             PlayerPrefs.Reload();
