@@ -87,10 +87,16 @@ namespace Game.Tests
         [InlineData(true)]
         public void MenuSetUpStoresTheFpsCapAndShowsTheNoAdsDotUnlessAnUpdateIsPending(bool update)
         {
-            var menu = Menu.Open(() => PlayerPrefs.SetInt(GameConfigs.KEY_IS_NEW_VERSION_AVAILABLE, update ? 1 : 0));
-            Assert.False(GameInputController.Instance.enabled);
-            Assert.Equal(update ? 0 : 3, PlayerPrefs.GetInt("key_fps_cap"));
-            Assert.True(update || menu.btnNoAds.interactable && menu.alertNoAds.activeSelf && menu.moreGamesButton.activeSelf);
+            var server = World.Server();
+            server.MinVersion = update ? 11 : 0;   // the game is version 10: a launch after one that learned of the update
+            try
+            {
+                var menu = Menu.Open(() => PlayerPrefs.SetInt(GameConfigs.KEY_IS_NEW_VERSION_AVAILABLE, update ? 1 : 0));
+                Assert.False(GameInputController.Instance.enabled);
+                Assert.Equal(update ? 0 : 3, PlayerPrefs.GetInt("key_fps_cap"));
+                Assert.True(update || menu.btnNoAds.interactable && menu.alertNoAds.activeSelf && menu.moreGamesButton.activeSelf);
+            }
+            finally { server.MinVersion = 0; }
         }
 
         [Theory]   // M3; offline the game starts at once

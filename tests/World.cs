@@ -25,6 +25,7 @@ namespace Game.Tests
                 foreach (var f in type.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
                     if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
             NativeAdPlugin.Showing.Clear();     // no native banner on screen before the new game shows one
+            Facebook.Unity.FB.LogOut();         // nor a Facebook log-in of the old device
             return dir;
         }
 
