@@ -10,12 +10,13 @@ namespace Game.Tests
     /// <summary>What the account shows: the server's role on the sign-in row and the No-Ads button, and where a save goes.</summary>
     public class AccountTests
     {
-        /// <summary>Boots, then signs a new player of that role on the backend in with AccountManager.LoginGooglePlay
-        /// and a server auth code from Play Games; returns the player's id.</summary>
-        internal static string SignIn(int role = 0)
+        /// <summary>Boots (on that data folder, a fresh one when null), then signs that player (a new one when null),
+        /// of that role on the backend, in with AccountManager.LoginGooglePlay and a server auth code from Play Games;
+        /// returns the player's id.</summary>
+        internal static string SignIn(int role = 0, string player = null, string dir = null)
         {
-            World.Boot();
-            var player = "p" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            World.Boot(dir: dir);
+            player = player ?? "p" + Guid.NewGuid().ToString("N").Substring(0, 10);
             World.Server().Store.Player(player).Role = role;
             var before = Environment.GetEnvironmentVariable("GAME_PLAYER");
             Environment.SetEnvironmentVariable("GAME_PLAYER", player);

@@ -9,9 +9,7 @@ namespace Game.Tests
         [Fact]
         public void MenuShowsItsNativeBannerAndLeavesItOffInTheGame()
         {
-            World.Server(); World.NewDevice();
-            PlayerPrefs.SetInt(GameConfigs.KEY_SHOULD_ASK_FOR_LOCATION_PERMISSION, 0);
-            Player.GameHost.Boot();
+            Menu.Open();
             World.RunUntil(() => NativeAdPlugin.Showing.Contains(AdsManager.NATIVE_ADS_MAIN_MENU_INDEX), 6, "the menu's native banner");
 
             // The menu's 10-second refresh while offline: its load fails and its handler waits on.

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using GooglePlayGames;
 using InControl;
 using MyClasses;
 using UnityEngine;
@@ -15,16 +14,8 @@ namespace Game.Tests
         /// server auth code and waits for the sync that follows; returns the folder.</summary>
         static string Device(string player, string dir = null)
         {
-            World.Boot(dir: dir);
-            var before = Environment.GetEnvironmentVariable("GAME_PLAYER");
-            Environment.SetEnvironmentVariable("GAME_PLAYER", player);
-            string code = null;
-            PlayGamesPlatform.Instance.Authenticate(ok => PlayGamesPlatform.Instance.GetServerAuthCode((s, c) => code = c), true);
-            World.RunUntil(() => code != null, 2, "auth code");
-            Environment.SetEnvironmentVariable("GAME_PLAYER", before);
-            var acc = AccountManager.Instance;
-            acc.LoginGooglePlay(code);
-            World.RunUntil(() => acc.IsReadyToPromptForCloudSaveTransfer && !acc.IsSaveSyncing, 5, "sign-in and sync");
+            AccountTests.SignIn(player: player, dir: dir);
+            World.RunUntil(() => !AccountManager.Instance.IsSaveSyncing, 5, "sync");
             return Environment.GetEnvironmentVariable("GAME_DATA");
         }
 

@@ -15,14 +15,10 @@ namespace Game.Tests
             return Object.FindObjectOfType<T>();
         }
 
-        /// <summary>The main menu (location question answered before, first-launch offer declined) with its settings dialog open.</summary>
+        /// <summary>The main menu (Menu.Open) with its settings dialog open.</summary>
         static DialogSettings MenuSettings()
         {
-            World.Server(); World.NewDevice();
-            PlayerPrefs.SetInt(GameConfigs.KEY_SHOULD_ASK_FOR_LOCATION_PERMISSION, 0);
-            Player.GameHost.Boot();
-            Open<DialogDorbetorForever>().OnButtonFreePlayClicked();
-            Object.FindObjectOfType<MainMenuScene>().OnBtnSettingsClicked();
+            Menu.Open().OnBtnSettingsClicked();
             return Open<DialogSettings>();
         }
 

@@ -43,8 +43,9 @@ namespace Game.Tests
             return (MainMenuScene)Scene;
         }
 
-        /// <summary>Signs in with Play Games (as the settings row does, or by that tap), as a new player of that role on the backend.</summary>
-        internal static void SignIn(int role = 0, Action tap = null)
+        /// <summary>Signs in with Play Games (as the settings row does, or by that tap), as a new player of that role on the
+        /// backend; returns the player's id.</summary>
+        internal static string SignIn(int role = 0, Action tap = null)
         {
             var player = "p" + Guid.NewGuid().ToString("N").Substring(0, 10);
             World.Server().Store.Player(player).Role = role;
@@ -57,6 +58,7 @@ namespace Game.Tests
                 World.RunUntil(() => AccountManager.Instance.IsAuthenticated && GameManager.mLoadingDialog == null, 5, "sign-in");
             }
             finally { Environment.SetEnvironmentVariable("GAME_PLAYER", before); }
+            return player;
         }
     }
 

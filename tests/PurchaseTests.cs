@@ -18,19 +18,9 @@ namespace Game.Tests
         /// <summary>A new device and a new player of that role (the test's own call) signed in from the main menu.</summary>
         static MainMenuScene SignedInMenu(int role)
         {
-            World.Server(); World.NewDevice();
-            GooglePlayGames.PlayGamesPlatform.Instance.SignOut();   // no one signed in on the new device
-            player = "p" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            lock (World.Server().Store.Lock) World.Server().Store.Player(player).Role = role;
-            PlayerPrefs.SetInt(GameConfigs.KEY_SHOULD_ASK_FOR_LOCATION_PERMISSION, 0);
-            Player.GameHost.Boot();
-            Open<DialogDorbetorForever>().OnButtonFreePlayClicked();
-            var before = Environment.GetEnvironmentVariable("GAME_PLAYER");
-            Environment.SetEnvironmentVariable("GAME_PLAYER", player);
-            ServicesManager.Instance.PlatformSignin(ok => { });
-            World.RunUntil(() => Acc.IsAuthenticated && Acc.IsReadyToPromptForCloudSaveTransfer, 5, "sign-in");
-            Environment.SetEnvironmentVariable("GAME_PLAYER", before);
-            return UnityEngine.Object.FindObjectOfType<MainMenuScene>();
+            var menu = Menu.Open();
+            player = Menu.SignIn(role);
+            return menu;
         }
 
         /// <summary>The test's own grant: the store's next purchase succeeds with this purchase, which the backend holds.</summary>

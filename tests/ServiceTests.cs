@@ -16,14 +16,6 @@ namespace Game.Tests
             return Object.FindObjectOfType<T>();
         }
 
-        /// <summary>A started game that the player has taken to the main menu (location question answered before).</summary>
-        static void MainMenu()
-        {
-            World.Server(); World.NewDevice();
-            PlayerPrefs.SetInt(GameConfigs.KEY_SHOULD_ASK_FOR_LOCATION_PERMISSION, 0);
-            Player.GameHost.Boot();
-            World.RunUntil(() => Object.FindObjectOfType<SceneController>()?.CurrentGameScene is MainMenuScene { IsLoaded: true }, 4, "main menu");
-        }
 
         [Fact]
         public void PurchaseEndsInTheFailureCallbackUnpaid()
@@ -40,7 +32,7 @@ namespace Game.Tests
         [Fact]
         public void PlayGamesSignInLogsIntoTheBackend()
         {
-            MainMenu();
+            Menu.Open();
             var services = Core<ServicesManager>();
             bool signedIn = false;
             services.PlatformSignin(ok => signedIn = ok);
@@ -61,7 +53,7 @@ namespace Game.Tests
         [Fact]
         public void ForegroundInterstitialShowsAndEndsDismissed()
         {
-            MainMenu();
+            Menu.Open();
             var ads = Core<AdsManager>();
             World.RunUntil(() => ads.IsInterstitialLoaded, 3, "preloaded interstitial");
             bool dismissed = false;
