@@ -118,7 +118,10 @@ public class ServicesManager : MonoBehaviour
     #region SigninCallBacks
     public void SelfSignInCallBack(bool success) {
         PhoenixDebug.Log("Silence Sign In : " + success, string.Empty);
-        SignInGenesisServer();
+        // As in PlatformSigninCallback, a failure still counts when the player is authenticated.
+        if (success || Social.localUser.authenticated) {
+            SignInGenesisServer();
+        }
     }
 
     #endregion

@@ -226,6 +226,16 @@ namespace Game.Tests
             var token = Relaunch();
             Assert.NotEqual(first, token);
             lock (World.Server().Store.Lock) Assert.True(World.Server().Store.S.Tokens.ContainsKey(token));
+            PlayGamesPlatform.Instance.SignOut(); Application.NetworkOn = false;   // a launch offline: the silent sign-in fails
+            using (var log = new Printed())
+            {
+                PlayerPrefs.Save(); PlayerPrefs.Reload(); Player.GameHost.Boot();
+                World.RunUntil(() => log.Count("play games sign-in failed") == 1, 5, "the silent sign-in");
+                Engine.Run(0.5f);
+                Assert.DoesNotContain(Menu.Dialogs, d => d is DialogConfirmation c && c.txtTitle.text == L("_DIALOG_TITLE_SIGN_IN_ERROR"));
+                Assert.Equal(0, log.Count("[exception]"));
+            }
+            Application.NetworkOn = true;
             PlayerPrefs.DeleteKey("phoenix_access_token");
             Assert.Equal("", Relaunch());
         }
