@@ -45,6 +45,8 @@ public class DialogLeaderBoards : BaseGameDialog {
 	private bool isNeedLoadMorePlayer;
 	private bool isLeaderBoardLoaded;
 	private bool isPlayerLeaderBoardLoaded;
+	// Counts the tab and time-span queries; an answer to an older one is dropped.
+	private int mLoadId;
 
 	private int retry_count;
 	private readonly int TOTAL_RETRY = 3;
@@ -114,7 +116,7 @@ public class DialogLeaderBoards : BaseGameDialog {
             PhoenixDebug.Log("AlexK LateUpdate LoadMoreLeaderBoardData");
 			isNeedLoadMorePlayer = false;
 			isLeaderBoardLoaded = false;
-			ServicesManager.Instance.LoadMoreLeaderBoardData(mCurrentScoreData.NextPageToken, LoadScoresCallback);
+			ServicesManager.Instance.LoadMoreLeaderBoardData(mCurrentScoreData.NextPageToken, ForThisLoad<LeaderboardScoreData>(LoadScoresCallback));
 			retry_count = 0;
 		}
 
@@ -280,6 +282,7 @@ public class DialogLeaderBoards : BaseGameDialog {
 		isGlobal = a_isGlobal;
 		timeSpanType = a_timeSpan;
 		isNeedLoadMorePlayer = false;
+		mLoadId++;
 		ClearLeaderboardContents();
 		myInfo.SetActive(false);
 
@@ -297,13 +300,20 @@ public class DialogLeaderBoards : BaseGameDialog {
 		}
 
 		//Check userInfo leaderboard
-		ServicesManager.Instance.LoadUserLeaderBoardData(isGlobal, set_time_type, OnLoadPlayerScoreDataCallback);
+		ServicesManager.Instance.LoadUserLeaderBoardData(isGlobal, set_time_type, ForThisLoad<LeaderboardScoreData>(OnLoadPlayerScoreDataCallback));
 
 		//Get LeaderBoardData
-		ServicesManager.Instance.LoadLeaderBoardData(isGlobal, set_time_type, LoadScoresCallback);
+		ServicesManager.Instance.LoadLeaderBoardData(isGlobal, set_time_type, ForThisLoad<LeaderboardScoreData>(LoadScoresCallback));
 
 		// Each new query starts its retries from zero, out of TOTAL_RETRY.
 		retry_count = 0;
+	}
+
+	// Wraps a callback so that it runs only while no newer query has been started since.
+	Action<T> ForThisLoad<T>(Action<T> callback)
+	{
+		int loadId = mLoadId;
+		return result => { if(loadId==mLoadId) callback(result); };
 	}
 
 	void OnLoadPlayerScoreDataCallback(LeaderboardScoreData a_ScoreData)
@@ -316,7 +326,7 @@ public class DialogLeaderBoards : BaseGameDialog {
 		{
 			string[] ids = new string[1];
 			ids[0] = mUserScoreData.PlayerScore.userID;
-			ServicesManager.Instance.LoadUsersFromIDs(ids, ShowUserContents);
+			ServicesManager.Instance.LoadUsersFromIDs(ids, ForThisLoad<IUserProfile[]>(ShowUserContents));
 		}else{
 			SetUserInfo (0,string.Empty,"-----");
 			isPlayerLeaderBoardLoaded = true;
@@ -358,7 +368,7 @@ public class DialogLeaderBoards : BaseGameDialog {
 			{
 				ids[i] = mCurrentScoreData.Scores[i].userID;
 			}
-			ServicesManager.Instance.LoadUsersFromIDs(ids, ShowContents);
+			ServicesManager.Instance.LoadUsersFromIDs(ids, ForThisLoad<IUserProfile[]>(ShowContents));
 		}else{
 			isLeaderBoardLoaded = true;
 		}

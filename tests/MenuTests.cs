@@ -265,6 +265,10 @@ namespace Game.Tests
             var board = Menu.Top<DialogLeaderBoards>();
             bool Mine(PlayerLeaderboards r) => r.mNameText.text == Social.localUser.userName && r.mScoreText.text == "4321";
             World.RunUntil(() => board.GetComponentsInChildren<PlayerLeaderboards>().Count(Mine) == 2, 3, "the list and the own row");
+            foreach (var tab in new[] { "btnFriends", "btnGlobals" })   // Friends, then Globals again before Friends has answered
+                Player.GameHost.FindActive(tab).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Engine.Run(0.5f);
+            Assert.Equal(2, board.GetComponentsInChildren<PlayerLeaderboards>().Count(Mine));
             board.OnCloseClicked();
             PlayGamesPlatform.Instance.SignOut();   // the device's Play Games session ends
             menu.OnBtnSocialClicked(null);
