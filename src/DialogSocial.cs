@@ -27,6 +27,8 @@ public class DialogSocial : BaseGameDialog
     private ServicesManager servicesManager;
 
     private LeaderboardScoreData mCurrentScoreData;
+    // Counts the tab requests; an answer to an older one is dropped.
+    private int mLoadId;
 
 	public override void OnOpen (string data)
 	{
@@ -59,10 +61,11 @@ public class DialogSocial : BaseGameDialog
 
     public void LoadLeaderBoard(bool isGlobal)
     {
-        // Old rows are destroyed before the request, so switching tabs never stacks two lists.
+        // Old rows are destroyed before the request and the earlier request's answer is dropped, so
+        // switching tabs never stacks two lists.
         ClearLeaderboardContents();
-       
-        servicesManager.LoadLeaderBoardData(isGlobal, LeaderboardTimeSpan.AllTime, LoadScoresCallback);
+        int loadId = ++mLoadId;
+        servicesManager.LoadLeaderBoardData(isGlobal, LeaderboardTimeSpan.AllTime, scoreDatas => { if (loadId == mLoadId) LoadScoresCallback(scoreDatas); });
         
     }
 
@@ -88,7 +91,8 @@ public class DialogSocial : BaseGameDialog
                 arrIds[i] = mCurrentScoreData.Scores[i].userID;
             }
 
-            servicesManager.LoadUsersFromIDs(arrIds, ShowContents);
+            int loadId = mLoadId;
+            servicesManager.LoadUsersFromIDs(arrIds, profiles => { if (loadId == mLoadId) ShowContents(profiles); });
         }
     }
 
