@@ -318,7 +318,7 @@ public class DialogLeaderBoards : BaseGameDialog {
 
 	void OnLoadPlayerScoreDataCallback(LeaderboardScoreData a_ScoreData)
 	{
-        PhoenixDebug.Log("LoadScoresCallback-> length:" + a_ScoreData.Scores.Length);
+        PhoenixDebug.Log("LoadScoresCallback-> length:" + (a_ScoreData != null ? a_ScoreData.Scores.Length.ToString() : "null"));
 		mUserScoreData = a_ScoreData;
 
 		// When the player has no score, the own row shows the local user's name with "-----".
@@ -358,7 +358,7 @@ public class DialogLeaderBoards : BaseGameDialog {
 	void LoadScoresCallback(LeaderboardScoreData a_ScoreData)
 	{
         // This callback serves both the first page and the load-more pages, and rows are appended.
-        PhoenixDebug.Log("LoadScoresCallback-> length:" + a_ScoreData.Scores.Length);
+        PhoenixDebug.Log("LoadScoresCallback-> length:" + (a_ScoreData != null ? a_ScoreData.Scores.Length.ToString() : "null"));
 		mCurrentScoreData = a_ScoreData;
 
 		if(mCurrentScoreData!=null && mCurrentScoreData.Scores.Length>0)
