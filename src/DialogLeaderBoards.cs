@@ -392,11 +392,12 @@ public class DialogLeaderBoards : BaseGameDialog {
 			}
 
 			// A page with at least mNumRow profiles may have more after it. Paging is re-enabled
-			// after 1.5 s so the scroll can settle.
+			// after 1.5 s so the scroll can settle, unless another query has started by then.
 			if(profiles.Length>=ServicesManager.Instance.mNumRow)
 			{
+				int loadId = mLoadId;
 				CallActionDelay(()=>{
-					isNeedLoadMorePlayer = true;
+					if(loadId==mLoadId) isNeedLoadMorePlayer = true;
 				},1.5f);
 			}
 		}
