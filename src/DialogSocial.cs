@@ -79,7 +79,7 @@ public class DialogSocial : BaseGameDialog
 
     private void LoadScoresCallback(LeaderboardScoreData scoreDatas)
     {
-        PhoenixDebug.Log("LoadScoresCallback-> length:" + scoreDatas.Scores.Length);
+        PhoenixDebug.Log("LoadScoresCallback-> length:" + (scoreDatas != null ? scoreDatas.Scores.Length.ToString() : "null"));
         mCurrentScoreData = scoreDatas;
         // An empty result leaves the list blank; profiles are then fetched for the returned user
         // IDs.
