@@ -162,8 +162,9 @@ public class ServicesManager : MonoBehaviour
     }
 
     private void UpdateMyScore(LeaderboardScoreData scoreDatas) {
-        // The leaderboard value is a long and is cut to int here.
-        int myScoreFromServer = (int)scoreDatas.PlayerScore.value;
+        // The leaderboard value is a long and is cut to int here. A player with no score has no
+        // PlayerScore, which counts as 0.
+        int myScoreFromServer = scoreDatas.PlayerScore != null ? (int)scoreDatas.PlayerScore.value : 0;
         // Only a higher online score is pulled down; reporting it also saves it locally.
         if (myScoreFromServer > MyHighScore) {
             ReportScore(myScoreFromServer, null);
