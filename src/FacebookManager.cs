@@ -83,9 +83,13 @@ public class FacebookManager : MonoBehaviour {
 	{
 		// Requires Start to have run; CurScreenshot is null before that.
 		CurScreenshot.LoadRawTextureData(tempData);
-		// A horizontal flip followed by a flip of both axes nets a vertical flip.
-		CurScreenshot = FlipScreenshot(CurScreenshot);
-		CurScreenshot = UpSideDownScreenshot(CurScreenshot);
+		// A horizontal flip followed by a flip of both axes nets a vertical flip. The textures it
+		// replaces are destroyed.
+		Texture2D raw = CurScreenshot;
+		Texture2D flipped = FlipScreenshot(raw);
+		CurScreenshot = UpSideDownScreenshot(flipped);
+		Destroy(raw);
+		Destroy(flipped);
 	}
 
 	public System.Action mAccountStatusCallback;
@@ -206,9 +210,8 @@ public class FacebookManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// While still logged in, it yields one frame and starts a new copy, but this run still falls
-    /// through. The callback can therefore fire before logout completes; the null check and
-    /// clearing keep it from firing twice.
+    /// While still logged in, it yields one frame and hands over to a new copy, so the callback
+    /// fires once, after logout completes.
     /// </summary>
     IEnumerator WaitForLogoutCallback()
     {
@@ -216,6 +219,7 @@ public class FacebookManager : MonoBehaviour {
         {
             yield return null;
             StartCoroutine(WaitForLogoutCallback());
+            yield break;
         }
 
         //wait for logout complete, then call another update
