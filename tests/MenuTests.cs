@@ -226,6 +226,16 @@ namespace Game.Tests
             var token = Relaunch();
             Assert.NotEqual(first, token);
             lock (World.Server().Store.Lock) Assert.True(World.Server().Store.S.Tokens.ContainsKey(token));
+            PlayGamesPlatform.Instance.SignOut(); Application.NetworkOn = false;   // a launch offline: the silent sign-in fails
+            using (var log = new Printed())
+            {
+                PlayerPrefs.Save(); PlayerPrefs.Reload(); Player.GameHost.Boot();
+                World.RunUntil(() => log.Count("play games sign-in failed") == 1, 5, "the silent sign-in");
+                Engine.Run(0.5f);
+                Assert.DoesNotContain(Menu.Dialogs, d => d is DialogConfirmation c && c.txtTitle.text == L("_DIALOG_TITLE_SIGN_IN_ERROR"));
+                Assert.Equal(0, log.Count("[exception]"));
+            }
+            Application.NetworkOn = true;
             PlayerPrefs.DeleteKey("phoenix_access_token");
             Assert.Equal("", Relaunch());
         }
@@ -255,6 +265,10 @@ namespace Game.Tests
             var board = Menu.Top<DialogLeaderBoards>();
             bool Mine(PlayerLeaderboards r) => r.mNameText.text == Social.localUser.userName && r.mScoreText.text == "4321";
             World.RunUntil(() => board.GetComponentsInChildren<PlayerLeaderboards>().Count(Mine) == 2, 3, "the list and the own row");
+            foreach (var tab in new[] { "btnFriends", "btnGlobals" })   // Friends, then Globals again before Friends has answered
+                Player.GameHost.FindActive(tab).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Engine.Run(0.5f);
+            Assert.Equal(2, board.GetComponentsInChildren<PlayerLeaderboards>().Count(Mine));
             board.OnCloseClicked();
             PlayGamesPlatform.Instance.SignOut();   // the device's Play Games session ends
             menu.OnBtnSocialClicked(null);
