@@ -31,11 +31,14 @@ public class AdsROMStateController : MonoBehaviour {
   }
 
   /// <summary>
-  /// The ad is requested before pausing, so a FAILED callback resumes first and the pause that
-  /// follows then stays in place. States other than the three listed show nothing but still pause
-  /// when pauseGame is true.
+  /// The game is paused before the ad is requested, so a FAILED callback resumes it at once and a
+  /// shown ad leaves it paused until InterstitialDismiss.
   /// </summary>
   public void ShowInterstitial(ROMState romState, bool pauseGame = true) {
+    if (pauseGame) {
+      PauseGame();
+    }
+
     switch (romState) {
       case ROMState.GAME_START:
         ShowInterstitial(InterstitialType.Normal, new InterstitialCallback(InterstitialCallback));
@@ -46,10 +49,6 @@ public class AdsROMStateController : MonoBehaviour {
       case ROMState.GAME_OVER:
         ShowInterstitial(InterstitialType.Normal, new InterstitialCallback(InterstitialCallback));
         break;
-    }
-
-    if (pauseGame) {
-      PauseGame();
     }
   }
 
