@@ -122,7 +122,7 @@ public class DialogLoadingAd : BaseGameDialog
     /// <summary>
     /// Counts timeOut down each frame; on crossing below zero it stops listening to the ads manager
     /// and forces a final failure for the active ad type. After that timeOut stays negative, so
-    /// this fires only once per load.
+    /// this fires only once per load; a successful load sets it negative, so it never fires.
     /// </summary>
     public override void OnUpdateDialog(){
         base.OnUpdateDialog ();
@@ -224,6 +224,7 @@ public class DialogLoadingAd : BaseGameDialog
         if(!loadInterstitial){
             return;
         }
+        timeOut = -1;
         if (onFinishedLoad != null) {
             onFinishedLoad (true);
         }
@@ -259,6 +260,7 @@ public class DialogLoadingAd : BaseGameDialog
         if (!loadRewardedVideoFyber) {
             return;
         }
+        timeOut = -1;
         if (onFinishedLoad != null) {
             onFinishedLoad (true);
         }
@@ -289,6 +291,7 @@ public class DialogLoadingAd : BaseGameDialog
         if (!loadCrossPromotion) {
             return;
         }
+        timeOut = -1;
         if (onFinishedLoad != null) {
             onFinishedLoad (true);
         }
