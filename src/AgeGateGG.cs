@@ -37,18 +37,18 @@ public class AgeGateGG : BaseGameDialog
     private MainMenuScene m_MainMenuScene = null;
 
     /// <summary>
-    /// The pref defaults to 1, so a fresh install counts as the first launch until an age is
-    /// accepted.
+    /// The pref is AgeGate's: 1 once passed. A fresh install has none and counts as the first
+    /// launch until an age is accepted or the first launch is done.
     /// </summary>
     public static bool FirstTimeLauchGame
     {
         get
         {
-            return PlayerPrefs.GetInt(key_age_avaliable, 1) == 1;
+            return PlayerPrefs.GetInt(key_age_avaliable, 0) == 0;
         }
         set
         {
-            PlayerPrefs.SetInt(key_age_avaliable, value == true ? 1 : 0);
+            PlayerPrefs.SetInt(key_age_avaliable, value == true ? 0 : 1);
         }
     }
 

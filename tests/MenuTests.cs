@@ -36,7 +36,7 @@ namespace Game.Tests
         {
             World.Server(); World.NewDevice();
             PlayerPrefs.SetInt(GameConfigs.KEY_SHOULD_ASK_FOR_LOCATION_PERMISSION, 0);
-            PlayerPrefs.SetInt("key_age_avaliable", 0);
+            PlayerPrefs.SetInt("key_age_avaliable", 1);
             prefs?.Invoke();
             Player.GameHost.Boot();
             World.RunUntil(() => Scene is MainMenuScene { IsLoaded: true } && Taps, 5, "main menu");
@@ -189,7 +189,7 @@ namespace Game.Tests
         public void LaterLaunchShowsTheCrossPromotionInTheMenuButTheFirstDoesNot(bool firstLaunch)
         {
             using var log = new Printed();
-            Menu.Open(() => { PlayerPrefs.SetInt("AppOpen", 1); PlayerPrefs.SetInt("key_age_avaliable", firstLaunch ? 1 : 0); });
+            Menu.Open(() => { PlayerPrefs.SetInt("AppOpen", 1); PlayerPrefs.SetInt("key_age_avaliable", firstLaunch ? 0 : 1); });   // 1: the age gate passed
             Assert.Equal(firstLaunch ? 0 : 1, log.Count("ad tapdaq show interstitial main_menu", whole: true));
         }
 
@@ -222,7 +222,7 @@ namespace Game.Tests
             AccountTests.SignIn();
             var first = PlayerPrefs.GetString("phoenix_access_token");
             PlayerPrefs.SetInt(GameConfigs.KEY_SHOULD_ASK_FOR_LOCATION_PERMISSION, 0);
-            PlayerPrefs.SetInt("key_age_avaliable", 0);
+            PlayerPrefs.SetInt("key_age_avaliable", 1);
             var token = Relaunch();
             Assert.NotEqual(first, token);
             lock (World.Server().Store.Lock) Assert.True(World.Server().Store.S.Tokens.ContainsKey(token));
@@ -283,7 +283,7 @@ namespace Game.Tests
             Engine.Frame();
             Assert.Equal(string.Format(L("_DORBETOR_FOREVER_TITLE"), AccountManager.Instance.GameTitle).ToUpper(), offer.title.text);
             Assert.Equal(string.Format(L("_DORBETOR_FOREVER_BUY_FOR"), iap.GetPriceFromSKUDetails("RemoveAdsThisGame")), offer.mBuyFor.GetComponentInChildren<UnityEngine.UI.Text>().text);
-            Assert.Equal(0, PlayerPrefs.GetInt("key_age_avaliable"));
+            Assert.Equal(1, PlayerPrefs.GetInt("key_age_avaliable"));
             using var log = new Printed();
             offer.OnButtonBuyPremiumClicked(true);
             var prompt = Menu.Top<Dialog2Buttons>();
