@@ -863,6 +863,7 @@ public partial class AdsManager : MonoBehaviour
                 // The stale ad is dropped so IsFyberRewardVideoLoaded turns false. The failure
                 // dialog is shown only when a foreground load put up a dialog.
                 fyberRewardVideoAd = null;
+                isFyberRewardVideoAvailable = false;
 
                 if (dialogLoading != null)
                 {
@@ -902,6 +903,7 @@ public partial class AdsManager : MonoBehaviour
         {
             case FyberPlugin.AdFormat.REWARDED_VIDEO:
                 fyberRewardVideoAd = null;
+                isFyberRewardVideoAvailable = false;
                 break;
         }
     }

@@ -176,6 +176,14 @@ namespace Game.Tests
             }
             Assert.Equal(L("_SAVE_COMPLETE"), Menu.WaitTop<DialogConfirmation>("the save result").txtTitle.text);
             Assert.True(GameSave.Instance.IsExist(0));
+            // a second video the SDK never answers: after the 10 s wait the failure shows, not the played video
+            Menu.Top<DialogConfirmation>().OnButtonClicked();
+            typeof(FyberPlugin.FyberCallback).GetField("AdAvailable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Menu.WaitTop<DialogPause>().OnSaveClicked();
+            slot = Menu.WaitTop<DialogSaveLoad>().GetComponentsInChildren<ButtonSaveSlot>().First(s => s.mTxtGame.text.EndsWith("2"));
+            UnityEngine.EventSystems.UIHost.Tap(slot.mBtnButton.gameObject);
+            Menu.WaitTop<Dialog2Buttons>("the watch-a-video prompt").OnButtonYesClicked();
+            World.RunUntil(() => Menu.Top<DialogLoading>()?.txtTitle.text == L("_DIALOG_ADS_LOADING_FAILED"), 12, "the failure");
         }
     }
 }
