@@ -738,8 +738,10 @@ public class AnalyticsManager : MonoBehaviour
             mFlushTargetTime = MyTime.CurrentUnixTime + EVENT_FLUSH_TIME;
         }
 
-        // Any tracked event also counts as activity and extends the session end target.
-        _CalculateSessionEndTime();
+        // Any tracked event also counts as activity and extends the session end target while a
+        // session is open.
+        if (mSessionTargetEndTime > 0)
+            _CalculateSessionEndTime();
     }
 
     void _FlushFirebaseEvents()

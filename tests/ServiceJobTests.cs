@@ -33,6 +33,10 @@ namespace Game.Tests
             Engine.Broadcast("OnApplicationPause", true);
             Assert.Equal((2, 1), (PlayerPrefs.GetInt("AppOpen"), log.Count("LogEvent app_reopen")));
             Assert.StartsWith("ses1_", PlayerPrefs.GetString("SessionID"));
+            var analytics = Object.FindObjectOfType<AnalyticsManager>();
+            analytics.SessionEnd(MyClasses.MyTime.CurrentUnixTime);   // the session ends, as its timeout ends it
+            analytics.LeaderboardOpen();                              // an event before the next one starts
+            World.RunUntil(() => PlayerPrefs.GetString("SessionStart") != "0", 3, "the next session");
         }
 
         [Fact]   // N4; the emulation boot is reported once
