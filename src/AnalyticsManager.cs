@@ -368,15 +368,15 @@ public class AnalyticsManager : MonoBehaviour
 
         CacheCountAppOpen++;
 
-        // The stored value is compared with the current bundle identifier, and an empty stored
+        // The stored value is compared with the current app version, and an empty stored
         // value, as on first check, sends no game_update.
-        if (!string.IsNullOrEmpty(CacheLastVersion) && CacheLastVersion != Application.bundleIdentifier)
+        if (!string.IsNullOrEmpty(CacheLastVersion) && CacheLastVersion != Application.version)
         {
             Dictionary<string, string> gameUpdateData = new Dictionary<string, string>();
-            gameUpdateData.Add(EParam.app_version.ToString(), Application.bundleIdentifier);
+            gameUpdateData.Add(EParam.app_version.ToString(), Application.version);
             _AddIntoFirebase(EEvent.game_update, gameUpdateData);
         }
-        CacheLastVersion = Application.bundleIdentifier;
+        CacheLastVersion = Application.version;
         UpdateUserProperties();
     }
 

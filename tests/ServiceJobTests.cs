@@ -28,10 +28,12 @@ namespace Game.Tests
             World.Boot();
             Engine.Broadcast("OnApplicationPause", true);   // events go out when the app leaves
             Assert.Equal((1, 0), (PlayerPrefs.GetInt("AppOpen"), log.Count("LogEvent app_reopen")));
+            PlayerPrefs.SetString("LastVersion", "0.9");   // as version 0.9 left it: this open is an update
             PlayerPrefs.Save(); PlayerPrefs.Reload();
             Player.GameHost.Boot();   // the same device opens the game again
             Engine.Broadcast("OnApplicationPause", true);
             Assert.Equal((2, 1), (PlayerPrefs.GetInt("AppOpen"), log.Count("LogEvent app_reopen")));
+            Assert.Equal(1, log.Count("LogEvent game_update {app_version=" + Application.version + "}"));
             Assert.StartsWith("ses1_", PlayerPrefs.GetString("SessionID"));
             var analytics = Object.FindObjectOfType<AnalyticsManager>();
             analytics.SessionEnd(MyClasses.MyTime.CurrentUnixTime);   // the session ends, as its timeout ends it
