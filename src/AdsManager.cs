@@ -316,8 +316,9 @@ public partial class AdsManager : MonoBehaviour
             {
                 dialogLoading.txtTitle.text = MyClasses.MyLocalizationManager.LoadKey("_DIALOG_ADS_LOADING_FAILED");
                 dialogLoading.txtButtonDone.text = MyClasses.MyLocalizationManager.LoadKey("_DIALOG_BUTTON_CANCEL");
-                // This uses += on a dialog that may be reused, so each exhausted failure on the
-                // same dialog adds another handler.
+                // The dialog may be reused, so the handler is removed before it is added and a
+                // second exhausted failure on the same dialog does not add it twice.
+                dialogLoading.loadingCancelAction -= OnInterstitialDismissed;
                 dialogLoading.loadingCancelAction += OnInterstitialDismissed;
                 dialogLoading.SetActiveButton(true);
             }
@@ -977,8 +978,8 @@ public partial class AdsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The caller must ensure dialogLoading is not null. The handler is added with +=, so repeated
-    /// failures on one dialog add repeated handlers.
+    /// The caller must ensure dialogLoading is not null. The handler is removed before it is added,
+    /// so repeated failures on one dialog leave one handler.
     /// </summary>
     void DisplayFyberRVLoadFailedDialog()
     {
@@ -988,6 +989,7 @@ public partial class AdsManager : MonoBehaviour
         dialogLoading.txtTitle.text = message;
         dialogLoading.txtButtonDone.text = buttonText;
         dialogLoading.SetActiveButton(true);
+        dialogLoading.loadingCancelAction -= OnFyberAdCloseAfterLoadingFailed;
         dialogLoading.loadingCancelAction += OnFyberAdCloseAfterLoadingFailed;
     }
 
