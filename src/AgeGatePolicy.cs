@@ -73,12 +73,12 @@ public class AgeGatePolicy
 	}
 
 	/// <summary>
-	/// Only the upper bound is checked, so negative ages (including -1) pass and are applied as a
-	/// policy.
+	/// Ages from REQUIRED_AGE to MAX_AGE pass and are applied as a policy, and so does -1 (age not
+	/// disclosed).
 	/// </summary>
 	public static bool IsValidAge(int age)
 	{
-		if (age > MAX_AGE)
+		if (age > MAX_AGE || (age < REQUIRED_AGE && age != -1))
 		{
 			return false;
 		}
