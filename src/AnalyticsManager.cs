@@ -764,7 +764,7 @@ public class AnalyticsManager : MonoBehaviour
     {
         // Ends the session at whichever comes first, the time MyTime reports for tomorrow or 30
         // minutes from now. With 10 minutes left before that point, the end target is now plus
-        // 600000 ms.
+        // 600000 ms. The end is stored too, so a restart before it resumes the session.
         long offsetMilliseconds = MyTime.TomorrowUnixTime - MyTime.CurrentUnixTime;
         if (offsetMilliseconds > SESSION_TIMEOUT_DURATION)
         { // so chenh lech thoi gian qua lon -> gioi han toi da 30 phut
@@ -776,6 +776,7 @@ public class AnalyticsManager : MonoBehaviour
             mSessionTargetEndTime = MyTime.CurrentUnixTime + offsetMilliseconds;
             Debug.Log("offsetMilliseconds <= SESSION_TIMEOUT_DURATION");
         }
+        CacheSessionEndTime = mSessionTargetEndTime;
         Debug.Log("AnalyticsManager._CalculateSessionEndTime().mSessionTargetEndTime = " + mSessionTargetEndTime);
     }
     #endregion EventTracking
