@@ -178,6 +178,8 @@ namespace Game.Tests
             Assert.True(GameSave.Instance.IsExist(0));
             // a second video the SDK never answers: after the 10 s wait the failure shows, not the played video
             Menu.Top<DialogConfirmation>().OnButtonClicked();
+            World.RunUntil(() => !AccountManager.Instance.IsSaveSyncing, 5, "the upload");
+            Engine.Run(1f);   // the save button's 1 s lock
             typeof(FyberPlugin.FyberCallback).GetField("AdAvailable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Menu.WaitTop<DialogPause>().OnSaveClicked();
             slot = Menu.WaitTop<DialogSaveLoad>().GetComponentsInChildren<ButtonSaveSlot>().First(s => s.mTxtGame.text.EndsWith("2"));
