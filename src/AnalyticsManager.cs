@@ -368,15 +368,15 @@ public class AnalyticsManager : MonoBehaviour
 
         CacheCountAppOpen++;
 
-        // The stored value is compared with the current bundle identifier, and an empty stored
+        // The stored value is compared with the current app version, and an empty stored
         // value, as on first check, sends no game_update.
-        if (!string.IsNullOrEmpty(CacheLastVersion) && CacheLastVersion != Application.bundleIdentifier)
+        if (!string.IsNullOrEmpty(CacheLastVersion) && CacheLastVersion != Application.version)
         {
             Dictionary<string, string> gameUpdateData = new Dictionary<string, string>();
-            gameUpdateData.Add(EParam.app_version.ToString(), Application.bundleIdentifier);
+            gameUpdateData.Add(EParam.app_version.ToString(), Application.version);
             _AddIntoFirebase(EEvent.game_update, gameUpdateData);
         }
-        CacheLastVersion = Application.bundleIdentifier;
+        CacheLastVersion = Application.version;
         UpdateUserProperties();
     }
 
@@ -738,8 +738,10 @@ public class AnalyticsManager : MonoBehaviour
             mFlushTargetTime = MyTime.CurrentUnixTime + EVENT_FLUSH_TIME;
         }
 
-        // Any tracked event also counts as activity and extends the session end target.
-        _CalculateSessionEndTime();
+        // Any tracked event also counts as activity and extends the session end target while a
+        // session is open.
+        if (mSessionTargetEndTime > 0)
+            _CalculateSessionEndTime();
     }
 
     void _FlushFirebaseEvents()
@@ -762,7 +764,7 @@ public class AnalyticsManager : MonoBehaviour
     {
         // Ends the session at whichever comes first, the time MyTime reports for tomorrow or 30
         // minutes from now. With 10 minutes left before that point, the end target is now plus
-        // 600000 ms.
+        // 600000 ms. The end is stored too, so a restart before it resumes the session.
         long offsetMilliseconds = MyTime.TomorrowUnixTime - MyTime.CurrentUnixTime;
         if (offsetMilliseconds > SESSION_TIMEOUT_DURATION)
         { // so chenh lech thoi gian qua lon -> gioi han toi da 30 phut
@@ -774,6 +776,7 @@ public class AnalyticsManager : MonoBehaviour
             mSessionTargetEndTime = MyTime.CurrentUnixTime + offsetMilliseconds;
             Debug.Log("offsetMilliseconds <= SESSION_TIMEOUT_DURATION");
         }
+        CacheSessionEndTime = mSessionTargetEndTime;
         Debug.Log("AnalyticsManager._CalculateSessionEndTime().mSessionTargetEndTime = " + mSessionTargetEndTime);
     }
     #endregion EventTracking
