@@ -512,8 +512,8 @@ public class GameManager : MonoBehaviour
         // Read from cache instead of hard-read from PlayerPref
         int appOpenCount = mAnalyticsManager.CacheCountAppOpen;
         
-        // First prompt waits until more than three app opens, e.g. four. After that, the main menu
-        // asks only on exactly the second open and cloud save on the third or later.
+        // A player never asked is asked from the fourth app open on; besides that, the main menu
+        // asks on exactly the second open and cloud save on the third or later.
         if (RateUsCount == 0 && appOpenCount > 3)
         {
             return true;
