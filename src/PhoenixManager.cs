@@ -189,9 +189,12 @@ public class PhoenixManager : MonoBehaviour
 					        262	// [3]
           };
   void OnDestroy() {
-    // The flag is read by the thread loop, but ShutDownJenesis runs at once without waiting for
-    // the thread to leave its current step.
+    // The flag is read by the thread loop; the core is shut down only after the thread has left
+    // its current step and ended.
     phoenixThreadShouldStop = true;
+    if (phoenixThread != null) {
+      phoenixThread.Join();
+    }
     ShutDownJenesis();
   }
 
@@ -214,12 +217,15 @@ public class PhoenixManager : MonoBehaviour
         var starttick = System.DateTime.UtcNow.Ticks;
 
         // The framebuffer is copied only after Update has created curTexture, so frames before
-        // that are emulated but not captured.
+        // that are emulated but not captured. The step holds the lock the main thread takes to
+        // read _BUFFER and call the core.
         if (!isPaused && State == ConsoleState.Playing) {
-          UpdateJenesis();
-          if (curTexture != null) {
-            GetFrameBufferJenesis(_BUFFER, nextPowerOfTwo(EMULATOR_WIDTH),
-              nextPowerOfTwo(EMULATOR_HEIGHT));
+          lock (lockPhoenixObj) {
+            UpdateJenesis();
+            if (curTexture != null) {
+              GetFrameBufferJenesis(_BUFFER, nextPowerOfTwo(EMULATOR_WIDTH),
+                nextPowerOfTwo(EMULATOR_HEIGHT));
+            }
           }
         }
 
@@ -363,7 +369,9 @@ public class PhoenixManager : MonoBehaviour
       mainTexture.uvRect = new Rect(mainTexture.uvRect.x, -0.125f,
         mainTexture.uvRect.width, mainTexture.uvRect.height);
     }
-    curTexture.LoadRawTextureData(_BUFFER);
+    lock (lockPhoenixObj) {
+      curTexture.LoadRawTextureData(_BUFFER);
+    }
     curTexture.Apply();
     if (txtFPS.isActiveAndEnabled) {
       txtFPS.text = fpsMessage;
