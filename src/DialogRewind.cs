@@ -293,8 +293,16 @@ public class DialogRewind : BaseGameDialog {
             isBasicNoAdsPurchase = true;
         }
         iapManager.selectedSku = null;
-        // An empty reply and a reply with "ERROR:" both end the flow; any other reply is treated
-        // as the payment id.
+        // An empty reply and a reply with "ERROR:" both end the flow: the loading dialog is closed
+        // and the game resumes, as after a failed purchase. Any other reply is treated as the
+        // payment id.
+        if (string.IsNullOrEmpty(msg) || msg.Contains("ERROR:")) {
+            if (GameManager.mLoadingDialog != null) {
+                GameManager.mLoadingDialog.FinishedLoading(string.Empty);
+                GameManager.mLoadingDialog = null;
+            }
+            OnRewindNo();
+        }
         if (string.IsNullOrEmpty(msg)) {
             GameManager.CreateConfirmationDialog(string.Empty, MyClasses.MyLocalizationManager.LoadKey("_DIALOG_TITLE_PURCHASE_NO_ADS_ERROR"), MyClasses.MyLocalizationManager.LoadKey("_DIALOG_CONTENT_PURCHASE_NO_ADS_ERROR_CANT_BUY"));
         } else

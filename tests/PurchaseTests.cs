@@ -68,6 +68,16 @@ namespace Game.Tests
                 AccountTests.ToGame();
                 var rewind = UnityEngine.Object.FindObjectOfType<DialogRewind>();
                 World.RunUntil(() => rewind.rewindButton.interactable, 3, "rewind ready");
+                // The connection drops while the purchase is checked: the game comes back, ready for another purchase.
+                rewind.OnRewindButtonClicked();
+                Grant(GameConfigs.Android_NoAdsItem);
+                Open<Dialog2Buttons>("_REWIND_IAP_HEADER").OnButtonYesClicked();
+                Application.NetworkOn = false;
+                Open<DialogConfirmation>("_DIALOG_TITLE_PURCHASE_NO_ADS_ERROR").OnButtonClicked();
+                Application.NetworkOn = true;
+                var play = UnityEngine.Object.FindObjectOfType<PlayGameScene>();
+                World.RunUntil(() => GameManager.mLoadingDialog == null && play.btnPauseImage.enabled, 3, "back in the game");
+                Engine.Run(0.6f);
                 rewind.OnRewindButtonClicked();
                 Grant(GameConfigs.Android_NoAdsItem);
                 Open<Dialog2Buttons>("_REWIND_IAP_HEADER").OnButtonYesClicked();
