@@ -38,8 +38,7 @@ public class ControllerConfig
         public bool IsReverseY { get; set;}
 
         /// <summary>
-        /// Only Name, A, B, C, Start and InvertY are written. X, Y and Z are not saved, so after a
-        /// reload they keep whatever the constructor left, which is the enum's default value.
+        /// Name, the six buttons, Start and InvertY are written, each key as LoadJSON reads it.
         /// </summary>
         public Dictionary<string, object> SaveJSON() {
             Dictionary<string, object> result = new Dictionary<string, object>
@@ -48,6 +47,9 @@ public class ControllerConfig
                 {"A", (int)A},
                 {"B", (int)B},
                 {"C", (int)C},
+                {"X", (int)X},
+                {"Y", (int)Y},
+                {"Z", (int)Z},
                 {"Start", (int)Start},
                 {"InvertY", IsReverseY}
             };
@@ -295,9 +297,9 @@ public class ControllerConfig
             List<object> _listControllerData = (List<object>) data["ListController"];
 
             int _count = _listControllerData.Count;
-            // The last "non-device" entry wins. If none exists, this stays at 0, and the first
-            // entry is still removed when there are at least two.
-            int _indexOfDefaultController = 0;
+            // The last "non-device" entry wins. If none exists, this stays at -1 and no entry is
+            // removed.
+            int _indexOfDefaultController = -1;
             mListController.Clear();
             for (int i = 0; i < _count; i++)
             {
@@ -310,7 +312,7 @@ public class ControllerConfig
             }
             
             // just keep the latest
-            if (_count >= 2) {
+            if (_count >= 2 && _indexOfDefaultController >= 0) {
                 mListController.RemoveAt(_indexOfDefaultController);
             }
         }

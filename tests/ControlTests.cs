@@ -49,6 +49,17 @@ namespace Game.Tests
                 Assert.Null(Object.FindObjectOfType<DialogPause>());
                 InputManager.Hold(InputControlType.Action4, 1f);
                 Open<DialogPause>();
+
+                // A remapped X, saved, comes back after a restart; so does it after a second pad is saved beside it.
+                var data = Environment.GetEnvironmentVariable("GAME_DATA");
+                ControllerConfig.Instance.CurrentController.X = InputControlType.RightBumper;
+                AccountManager.Instance.SaveControllerConfig();
+                World.Boot(dir: data);
+                Assert.Equal(InputControlType.RightBumper, ControllerConfig.Instance.GetController("Generic Gamepad").X);
+                ControllerConfig.Instance.SetController("Second Gamepad");
+                AccountManager.Instance.SaveControllerConfig();
+                World.Boot(dir: data);
+                Assert.Equal(InputControlType.RightBumper, ControllerConfig.Instance.GetController("Generic Gamepad")?.X);
             }
             finally { Environment.SetEnvironmentVariable("GAME_PAD", null); }
         }
