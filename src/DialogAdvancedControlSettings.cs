@@ -94,6 +94,16 @@ public class DialogAdvancedControlSettings : BaseGameDialog
         }
     }
 
+    public override void OnClose(string data)
+    {
+        base.OnClose(data);
+        // The overlay hidden on enable comes back however the dialog closes: confirm, X or back.
+        if (overlay)
+        {
+            overlay.SetActive(true);
+        }
+    }
+
     /// <summary>
     /// Applies the selected control settings and destroys the advanced control editor.
     /// </summary>

@@ -68,7 +68,16 @@ namespace Game.Tests
         public void EditorFromTheMenuSavesADraggedPadThatTheGameApplies()
         {
             MenuSettings().OnClickControl();
-            Open<DialogControls>().OnButtonCustomizeClicked();
+            var controls = Open<DialogControls>();
+            controls.OnButtonCustomizeClicked();
+            var first = Open<DialogAdvancedControlSettings>();   // Reset, No, X: the next editor's Reset asks again
+            first.OnResetButtonPressed();
+            Menu.Top<Dialog2Buttons>().OnButtonNoClicked();
+            first.OnCloseButtonPressed();
+            Engine.Run(0.6f);
+            controls.OnButtonCustomizeClicked();
+            Open<DialogAdvancedControlSettings>().OnResetButtonPressed();
+            Menu.Top<Dialog2Buttons>().OnButtonNoClicked();
             var editor = Open<AdvancedControlEditor>();
             float from = Camera.main.WorldToScreenPoint(editor.dPad.transform.position).x;
             Player.Commands.Run("drag AdvancedControlSettings(Clone)/dPad 100 50");
