@@ -45,8 +45,8 @@ public class DialogAdvancedControlSettings : BaseGameDialog
         styleSelect.options[0].text = MyClasses.MyLocalizationManager.LoadKey("_ADVANCED_CONTROL_MODERN");
         styleSelect.options[1].text = MyClasses.MyLocalizationManager.LoadKey("_ADVANCED_CONTROL_ARCADE");
 
-        // The editor is shown after a delay rather than immediately. OnDisable hides it again if
-        // the dialog closes first.
+        // The editor is shown after a delay rather than immediately. Confirm and X cancel the
+        // pending show, and OnDisable hides the editor again.
         Invoke("ShowAdvancedControlSettings", 0.40f);
 
         overlay = GameObject.Find("Overlay");
@@ -113,6 +113,7 @@ public class DialogAdvancedControlSettings : BaseGameDialog
         // ApplySettings.
         advancedControlEditor.ApplySettings();
         OnDoneClicked(string.Empty);
+        CancelInvoke("ShowAdvancedControlSettings");
         Destroy(advancedControlEditor.gameObject);
 
         if (overlay)
@@ -144,6 +145,7 @@ public class DialogAdvancedControlSettings : BaseGameDialog
     public void OnCloseButtonPressed()
     {
         OnDoneClicked(string.Empty);
+        CancelInvoke("ShowAdvancedControlSettings");
         Destroy(advancedControlEditor.gameObject);
     }
 
