@@ -398,10 +398,10 @@ public abstract class BaseGameScene : MonoBehaviour {
 		if (dStack.Count > 0 && dStack.Peek () == dialog && canvas != null) {
 
 			dialog.OnClose (data);
-			// The top dialog is closed here and then popped again in the loop. Because the loop
-			// pops it and it does not come back to the stack, OnClose and Destroy run on it a
-			// second time.
+			// The top dialog is closed and popped here, so the loop below neither closes it a
+			// second time nor pushes it back.
 			Destroy ((GameObject)dialog.gameObject,0.5f);
+			dStack.Pop ();
 
 			while (dStack.Count > 0) {
 				dialog = dStack.Pop ();

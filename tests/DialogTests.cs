@@ -43,6 +43,13 @@ namespace Game.Tests
             Assert.Equal(new BaseGameDialog[] { settings }, Menu.Dialogs);
             settings.OnClickClose();
             Assert.True(menu.IsForeground);
+
+            int closed = 0;   // the X closes all dialogs: the top one is closed once
+            var ask = menu.GameManager.CreateYesNoDialog("", "Title", "Text", "Go", "Stay");
+            ask.backBtnCloseAction = _ => closed++;
+            ask.OnCloseAllDialog();
+            Assert.Equal(1, closed);
+            Assert.Empty(Menu.Dialogs);
         }
 
         [Fact]   // S5; without callbacks a button only closes
