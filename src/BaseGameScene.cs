@@ -475,9 +475,8 @@ public abstract class BaseGameScene : MonoBehaviour {
 
 			BaseGameDialog top = dStack.Peek ();
 
-			// This back-key check only applies to DialogConfirmation components. Other dialogs
-			// close on Escape regardless of CanBeClosedByPhysicalBackBtn.
-			if (top.GetComponent<DialogConfirmation>() != null && !top.GetComponent<DialogConfirmation>().CanBeClosedByPhysicalBackBtn)
+			// A dialog that refuses the back button stays open.
+			if (!top.CanBeClosedByPhysicalBackBtn)
 				return;
 
 			dStack.Pop ();
