@@ -247,10 +247,10 @@ public abstract class BaseGameScene : MonoBehaviour {
 			switch (scaler.uiScaleMode)
 			{
 			case CanvasScaler.ScaleMode.ConstantPixelSize:
-				result = new Vector2(Screen.width, Screen.height)  * scaler.scaleFactor;
+				result = new Vector2(Screen.width, Screen.height)  / scaler.scaleFactor;
 				break;
 			case CanvasScaler.ScaleMode.ConstantPhysicalSize:
-				result = new Vector2(Screen.width, Screen.height)  * scaler.scaleFactor;
+				result = new Vector2(Screen.width, Screen.height)  / scaler.scaleFactor;
 				break;
 			default:
 				// In ScaleWithScreenSize mode, this is the canvas size in reference units. For
