@@ -432,14 +432,14 @@ public class ControlLayoutManager : MonoBehaviour
         }
         else
         {
-            // In 3-button mode, X, Y and Z are pushed past 100% of the screen width instead of
-            // being disabled, which keeps them off-screen.
+            // In 3-button mode, X, Y and Z are pushed 110 to 130 percent (a 0 to 100 scale) away
+            // from their anchor instead of being disabled, which keeps them off-screen.
             btnX.OffsetUnitType = InControl.TouchUnitType.Percent;
-            btnX.Offset = new Vector2(1.10f, 0.00f);
+            btnX.Offset = new Vector2(110.0f, 0.00f);
             btnY.OffsetUnitType = InControl.TouchUnitType.Percent;
-            btnY.Offset = new Vector2(1.20f, 0.00f);
+            btnY.Offset = new Vector2(120.0f, 0.00f);
             btnZ.OffsetUnitType = InControl.TouchUnitType.Percent;
-            btnZ.Offset = new Vector2(1.30f, 0.00f);
+            btnZ.Offset = new Vector2(130.0f, 0.00f);
         }
 
 

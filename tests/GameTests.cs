@@ -122,6 +122,8 @@ namespace Game.Tests
                 Assert.Equal(alpha, controls.btnA.button.IdleColor.a);
             }
             Shows(TouchControlAnchor.BottomLeft, controls.DPAD_DEF, 1f);
+            // The 3-button layout puts X, Y and Z past the screen's edge: over 100 on the percent scale.
+            Assert.All(new[] { controls.btnX, controls.btnY, controls.btnZ }, b => Assert.True(b.OffsetUnitType == TouchUnitType.Percent && b.Offset.x > 100f));
             PlayerPrefs.SetString("dpad_side", "R");   // as the controls editor saves a layout
             PlayerPrefs.SetFloat("dpad_offset_x", 0.3f);
             PlayerPrefs.SetFloat("dpad_offset_y", 0.2f);
