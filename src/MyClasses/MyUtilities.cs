@@ -588,9 +588,9 @@ namespace MyClasses
 
 		public static void Swap(ref int a, ref int b)
 		{
-			a = a ^ b;
-			b = a ^ b;
-			a = a ^ b;
+			int t = a;
+			a = b;
+			b = t;
 		}
 
 		/// <summary>
