@@ -30,10 +30,12 @@ public class AudioController : MonoBehaviour, IAudioController {
 
   public void TurnOn() {    
     PlayerPrefs.SetFloat(MUS_KEY, 1);
+    this.audioSource.volume = 1;
   }  
 
   public void TurnOff() {    
     PlayerPrefs.SetFloat(MUS_KEY, 0);    
+    this.audioSource.volume = 0;
   }
 
   public bool IsTurnOn() {    
