@@ -44,8 +44,8 @@ public class DialogGraphicsSettings : BaseGameDialog
 
     public void OnButtonFPSCapPressed()
     {
-        // Cycles the cap 1, 2, 3, 1. When nothing is stored, the starting value here is 2.
-        int fpsCap = PlayerPrefs.GetInt(KEY_FPS_CAP, 2);
+        // Cycles the cap 1, 2, 3, 1. When nothing is stored, it starts from the 3 the label shows.
+        int fpsCap = PlayerPrefs.GetInt(KEY_FPS_CAP, 3);
         if (fpsCap == 3)
         {
             fpsCap = 1;
