@@ -234,6 +234,11 @@ public class PlayGameScene : BaseGameScene
 				btnPauseImage.enabled = false;
 				_inputController.isEnableUpdate = false;
 			}
+			else
+			{
+				// No pause dialog opened, so the game keeps running and its pause button comes back.
+				btnPauseImage.gameObject.SetActive(true);
+			}
 		}
 	}
 
