@@ -129,8 +129,9 @@ public class DialogControlSettingGG : BaseGameDialog
 					mMessage.text += "</color> to <color=#00FF00FF>" + input + "</color>";
 					mIsButtonChanged = true;
 					// Clearing the selected button after one assignment stops later presses from
-					// overwriting it.
+					// overwriting it; the scan ends here so they do not overwrite the message either.
 					mCurrentButton = null;
+					break;
 				}
                 
             }
