@@ -247,10 +247,10 @@ public abstract class BaseGameScene : MonoBehaviour {
 			switch (scaler.uiScaleMode)
 			{
 			case CanvasScaler.ScaleMode.ConstantPixelSize:
-				result = new Vector2(Screen.width, Screen.height)  * scaler.scaleFactor;
+				result = new Vector2(Screen.width, Screen.height)  / scaler.scaleFactor;
 				break;
 			case CanvasScaler.ScaleMode.ConstantPhysicalSize:
-				result = new Vector2(Screen.width, Screen.height)  * scaler.scaleFactor;
+				result = new Vector2(Screen.width, Screen.height)  / scaler.scaleFactor;
 				break;
 			default:
 				// In ScaleWithScreenSize mode, this is the canvas size in reference units. For
@@ -398,10 +398,10 @@ public abstract class BaseGameScene : MonoBehaviour {
 		if (dStack.Count > 0 && dStack.Peek () == dialog && canvas != null) {
 
 			dialog.OnClose (data);
-			// The top dialog is closed here and then popped again in the loop. Because the loop
-			// pops it and it does not come back to the stack, OnClose and Destroy run on it a
-			// second time.
+			// The top dialog is closed and popped here, so the loop below neither closes it a
+			// second time nor pushes it back.
 			Destroy ((GameObject)dialog.gameObject,0.5f);
+			dStack.Pop ();
 
 			while (dStack.Count > 0) {
 				dialog = dStack.Pop ();
@@ -475,9 +475,8 @@ public abstract class BaseGameScene : MonoBehaviour {
 
 			BaseGameDialog top = dStack.Peek ();
 
-			// This back-key check only applies to DialogConfirmation components. Other dialogs
-			// close on Escape regardless of CanBeClosedByPhysicalBackBtn.
-			if (top.GetComponent<DialogConfirmation>() != null && !top.GetComponent<DialogConfirmation>().CanBeClosedByPhysicalBackBtn)
+			// A dialog that refuses the back button stays open.
+			if (!top.CanBeClosedByPhysicalBackBtn)
 				return;
 
 			dStack.Pop ();

@@ -49,6 +49,17 @@ namespace Game.Tests
                 Assert.Null(Object.FindObjectOfType<DialogPause>());
                 InputManager.Hold(InputControlType.Action4, 1f);
                 Open<DialogPause>();
+
+                // A remapped X, saved, comes back after a restart; so does it after a second pad is saved beside it.
+                var data = Environment.GetEnvironmentVariable("GAME_DATA");
+                ControllerConfig.Instance.CurrentController.X = InputControlType.RightBumper;
+                AccountManager.Instance.SaveControllerConfig();
+                World.Boot(dir: data);
+                Assert.Equal(InputControlType.RightBumper, ControllerConfig.Instance.GetController("Generic Gamepad").X);
+                ControllerConfig.Instance.SetController("Second Gamepad");
+                AccountManager.Instance.SaveControllerConfig();
+                World.Boot(dir: data);
+                Assert.Equal(InputControlType.RightBumper, ControllerConfig.Instance.GetController("Generic Gamepad")?.X);
             }
             finally { Environment.SetEnvironmentVariable("GAME_PAD", null); }
         }
@@ -57,7 +68,16 @@ namespace Game.Tests
         public void EditorFromTheMenuSavesADraggedPadThatTheGameApplies()
         {
             MenuSettings().OnClickControl();
-            Open<DialogControls>().OnButtonCustomizeClicked();
+            var controls = Open<DialogControls>();
+            controls.OnButtonCustomizeClicked();
+            var first = Open<DialogAdvancedControlSettings>();   // Reset, No, X: the next editor's Reset asks again
+            first.OnResetButtonPressed();
+            Menu.Top<Dialog2Buttons>().OnButtonNoClicked();
+            first.OnCloseButtonPressed();
+            Engine.Run(0.6f);
+            controls.OnButtonCustomizeClicked();
+            Open<DialogAdvancedControlSettings>().OnResetButtonPressed();
+            Menu.Top<Dialog2Buttons>().OnButtonNoClicked();
             var editor = Open<AdvancedControlEditor>();
             float from = Camera.main.WorldToScreenPoint(editor.dPad.transform.position).x;
             Player.Commands.Run("drag AdvancedControlSettings(Clone)/dPad 100 50");

@@ -43,6 +43,13 @@ namespace Game.Tests
             Assert.Equal(new BaseGameDialog[] { settings }, Menu.Dialogs);
             settings.OnClickClose();
             Assert.True(menu.IsForeground);
+
+            int closed = 0;   // the X closes all dialogs: the top one is closed once
+            var ask = menu.GameManager.CreateYesNoDialog("", "Title", "Text", "Go", "Stay");
+            ask.backBtnCloseAction = _ => closed++;
+            ask.OnCloseAllDialog();
+            Assert.Equal(1, closed);
+            Assert.Empty(Menu.Dialogs);
         }
 
         [Fact]   // S5; without callbacks a button only closes
@@ -91,6 +98,11 @@ namespace Game.Tests
             Engine.Run(0.4f);
             Assert.Equal((1, L("_SETTINGS_MUSIC_ON")), (PlayerPrefs.GetInt("SoundSetting"), settings.mTxtSound.text));
             Assert.Same(inGame ? null : Object.FindObjectOfType<MainMenuAnimator>().backgroundMusic, music.clip);
+            var audio = Object.FindObjectOfType<AudioController>();
+            audio.TurnOff();   // music off silences the music that plays; on brings it back
+            Assert.Equal(0f, music.volume);
+            audio.TurnOn();
+            Assert.Equal(1f, music.volume);
         }
 
         [Fact]   // C5
