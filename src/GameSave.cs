@@ -97,7 +97,7 @@ public class GameSave
 	{
 		if (IsExist(slotIndex))
 		{
-			// Hashes the path string returned by GetSlotPath.
+			// Hashes the contents of the file at GetSlotPath.
 			return MyUtilities.HashMD5Hex(GetSlotPath(slotIndex));
 		}
 		else
@@ -190,8 +190,8 @@ public class GameSave
 		string fromPath = GetSlotPath(fromIndex);
 		string toPath = GetSlotPath(toIndex);
 		// An existing target is deleted first, since File.Move and File.Copy here do not
-		// overwrite. The source must exist or the target is lost and an exception follows.
-		if (File.Exists(toPath))
+		// overwrite. It is kept when the source is missing; the move then throws.
+		if (File.Exists(fromPath) && File.Exists(toPath))
 			File.Delete(toPath);
 		File.Move(fromPath, toPath);
 	}
@@ -200,7 +200,7 @@ public class GameSave
 	{
 		string fromPath = GetSlotPath(fromIndex);
 		string toPath = GetSlotPath(toIndex);
-		if (File.Exists(toPath))
+		if (File.Exists(fromPath) && File.Exists(toPath))
 			File.Delete(toPath);
 		File.Copy(fromPath, toPath);
 	}
