@@ -226,7 +226,7 @@ public class DialogSettings : BaseGameDialog {
         {
             if (!NetworkManager.Instance.IsConnect)
             {
-                NetworkManager.Instance.onRetryCallback = OnClickSendMessage;
+                NetworkManager.Instance.onRetryCallback = isConnected => OnClickCloud();
                 gameManager.CreateNoInternetSignInRequiredDialog(NetworkManager.Instance.OnConnectionRetry,
                     null,
                     null,

@@ -107,12 +107,18 @@ namespace Game.Tests
             Assert.Empty(Menu.Dialogs);
         }
 
-        [Fact]   // D5; signed out, the row asks to sign in
+        [Fact]   // D5; signed out, the row asks to sign in, also after an offline Try again
         public void CloudRowTurnsCloudSaveOffAndOnForASignedInPlayer()
         {
             var settings = Settings(Menu.Open());
             settings.OnClickCloud();
             Assert.Equal(L("_DIALOG_TITLE_SIGN_IN_REQUIRED"), Menu.Top<Dialog2Buttons>().txtTitle.text);
+            Menu.Top<Dialog2Buttons>().OnButtonNoClicked();
+            Application.NetworkOn = false;   // offline, Try again comes back to the row
+            settings.OnClickCloud();
+            Application.NetworkOn = true;
+            Menu.Top<Dialog2Buttons>().OnButtonYesClicked();
+            World.RunUntil(() => Menu.Top<Dialog2Buttons>()?.txtTitle.text == L("_DIALOG_TITLE_SIGN_IN_REQUIRED"), 2, "the sign-in prompt");
             Menu.Top<Dialog2Buttons>().OnButtonNoClicked();
             Menu.SignIn();
             settings.OnClickCloud();
