@@ -359,7 +359,7 @@ namespace CaldeZa
 			observableWWW.Subscribe(
                 x =>
 				{
-					PhoenixDebug.Log("AuthenticateGameCenter.JSON: " + x.ToString());
+					PhoenixDebug.Log("AuthenticateGameCenter response received");
 					ResultMessage<TokenResult> result = ResultMessage<TokenResult>.CreateFromJSON(x);
 
 					if (_CheckResult(result.status))
