@@ -685,7 +685,7 @@ namespace CaldeZa
 					// cellID is not used.
 					CreateGameCell (delegate(CloudCellDataResult gameCellId) {
 						ProcessUploadSave(localFilePath, gameCellId._id, hoursPlayed, os, succeed, failed);
-					}, null);
+					}, failed);
 				}
 				else{
 					ProcessUploadSave(localFilePath,cellID, hoursPlayed, os, succeed, failed);
@@ -703,7 +703,7 @@ namespace CaldeZa
 						if(IsStrEqualNull(cellID)){
 							CreateGameCell (delegate(CloudCellDataResult gameCellId) {
 								ProcessUploadSave(localFilePath, gameCellId._id, hoursPlayed, os, succeed, failed);
-							}, null);
+							}, failed);
 						}
 						else{
 							ProcessUploadSave(localFilePath,cellID, hoursPlayed, os, succeed, failed);
@@ -1117,7 +1117,7 @@ namespace CaldeZa
 					CreateControllerCfg(delegate(CloudControllerConfigResult controllerCfg)
 					{
 						ProcessUploadControllerCfg(localFilePath, controllerCfg._id, succeed, failed);
-					}, null);
+					}, failed);
 				}
 				else
 				{
@@ -1138,7 +1138,7 @@ namespace CaldeZa
 							CreateControllerCfg(delegate(CloudControllerConfigResult controllerCfg)
 							{
 								ProcessUploadControllerCfg(localFilePath, controllerCfg._id, succeed, failed);
-							}, null);
+							}, failed);
 						}
 						else
 						{
