@@ -46,7 +46,6 @@ public class SaveManager : MonoBehaviour
         // Slot paths must be loaded here because other methods index slotFilePaths without a null
         // check.
         LoadFilePathFromPref();
-        phoenixManager = null;
     }
 
     public void SaveFilePathToPref()
