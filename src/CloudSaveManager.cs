@@ -113,11 +113,12 @@ public class CloudSaveManager : MonoBehaviour
         t.Start();
     }
 
-    private void DecompressThreadSpawn(string filepath)
+    private Thread DecompressThreadSpawn(string filepath)
     {
         ThreadStart starter = new Compressor { filePathToWork = filepath, }.DoDecompress;
         Thread t = new Thread(starter);
         t.Start();
+        return t;
     }
 
     private IEnumerator DownloadFile(string path, CaldeZa.CloudCellDataResult cellData, int i)
@@ -125,20 +126,27 @@ public class CloudSaveManager : MonoBehaviour
         PhoenixDebug.Log("[GameSave] URL: " + cellData.fileUrl, String.Empty);
         WWW www = new WWW(cellData.fileUrl);
         yield return www;
-        // Writes whatever bytes came back; the response is not checked for an error before
-        // writing.
+        // A failed download writes nothing and leaves the slot pending, so the sync reports it
+        // (as a timeout) instead of success.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            PhoenixDebug.Log("[GameSave] Download error: " + www.error, String.Empty);
+            yield break;
+        }
         File.WriteAllBytes(path, www.bytes);
         PhoenixDebug.Log("[GameSave] Download done", String.Empty);
         PhoenixDebug.Log("[GameSave] Downloaded Path : " + path, String.Empty);
 
-        // Set before decompression runs on its own thread, so the flag does not mean the file has
-        // been decompressed yet.
-        isDownloaded[i] = true;
-
         if (GameManager.usingCompression)
         {
-            DecompressThreadSpawn(path);
+            Thread decompressing = DecompressThreadSpawn(path);
+            while (decompressing.IsAlive)
+            {
+                yield return null;
+            }
         }
+        // Set once the file is written and, with compression, decompressed.
+        isDownloaded[i] = true;
         yield break;
     }
 
