@@ -309,11 +309,11 @@ public class CloudSaveManager : MonoBehaviour
                                         Compressor.Compress(saveManager.SlotFilePaths[i]);
                                         path += ".gz";
                                     }
-                                    // A null cell id is passed, as for a fresh upload; with no
-                                    // OnFailed handler a failed upload leaves the flag false until
-                                    // the wait times out.
+                                    // The slot's cell id is passed, so the upload overwrites that
+                                    // cell; with no failed handler a failed upload leaves the flag
+                                    // false until the wait times out.
                                     Sdk.UploadSave(path
-                                                    , null
+                                                    , cellData._id
                                                     , 0
                                                     , platform
                                                     , succeed: delegate (CloudCellUploadResult cloudSaveUploadResult)
@@ -360,13 +360,16 @@ public class CloudSaveManager : MonoBehaviour
 
                             isDownloaded[i] = false;
 
+                            // The save itself, or the packed copy Compress makes beside it, is
+                            // uploaded; the slot keeps the unpacked path.
+                            string path = saveManager.SlotFilePaths[i];
                             if (GameManager.usingCompression)
                             {
                                 Compressor.Compress(saveManager.SlotFilePaths[i]);
-                                fullFilePath += ".gz";
+                                path += ".gz";
                             }
 
-                            Sdk.UploadSave(fullFilePath
+                            Sdk.UploadSave(path
                                             , null
                                             , 0
                                              , platform
