@@ -437,6 +437,10 @@ public class CloudSaveManager : MonoBehaviour
     {
         if (!status)
         {
+            if (currentOnSuccess != null)
+            {
+                currentOnSuccess(false);
+            }
             ResetCarriedVariables();
             PhoenixDebug.Log("[GameSave] Save Error", string.Empty);
             return;
@@ -483,6 +487,10 @@ public class CloudSaveManager : MonoBehaviour
                     , failed: delegate (int errorCode, string msg)
                     {
                         PhoenixDebug.Log("[GameSave] ErrorCode: " + errorCode.ToString() + " msg: " + msg, string.Empty);
+                        if (currentOnSuccess != null)
+                        {
+                            currentOnSuccess(false);
+                        }
                         ResetCarriedVariables();
                     }
         );
@@ -514,7 +522,7 @@ public class CloudSaveManager : MonoBehaviour
 
             saveManager.SaveSlot(slot, delegate (bool status)
             {
-                if (GameManager.usingCompression)
+                if (status && GameManager.usingCompression)
                 {
                     //compress if it's necessary
                     Compressor.Compress(saveManager.SlotFilePaths[slot]);
@@ -537,16 +545,15 @@ public class CloudSaveManager : MonoBehaviour
         );
     }
 
-    private Boolean saveStatus = false;
+    // Null while no local save has completed; its status is then handed on from Update.
+    private Boolean? saveStatus = null;
 
     void Update()
     {
-        // A false status never reaches the callback from here, so its failure branch only runs if
-        // it is called some other way.
-        if (saveStatus)
+        if (saveStatus.HasValue)
         {
-            OnLocalSaveCompleteCallBack(saveStatus);
-            saveStatus = false;
+            OnLocalSaveCompleteCallBack(saveStatus.Value);
+            saveStatus = null;
         }
     }
 
