@@ -497,7 +497,7 @@ public class CloudSaveManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Authentication failure is reported, but execution still goes on to request the cell list.
+    /// Authentication failure is reported, and nothing is requested or saved.
     /// </summary>
     public void SaveToCloud(int slot, Action<bool> onSuccess = null, UnityAction<CloudSaveError> onErrorDisplayMessage = null)
     {
@@ -510,6 +510,7 @@ public class CloudSaveManager : MonoBehaviour
                 onErrorDisplayMessage(CloudSaveError.SDK_NOT_AUTHENTICATED);
             }
             PhoenixDebug.Log("[GameSave] SDK not authenticated", string.Empty);
+            return;
         }
 
         Sdk.GetGameCellList(delegate (System.Collections.Generic.IList<CaldeZa.CloudCellDataResult> cellList)
