@@ -162,8 +162,9 @@ public class SaveDataGameFlow : DataGameFlow
         {
             PhoenixDebug.Log("#ADS/PHX - REWARD VIDEO LOADED - SHOWING");
             // The handler is added before the video is shown, so the reward event cannot fire
-            // before anyone is listening.
+            // before anyone is listening; one left by an earlier try is taken off first.
             adsManager.skipShowingAdOnResume = true;
+            adsManager.onActionRewardedVideoFyberReceivedRewardEvent -= SaveGameAfterWatchingRewardVideo;
             adsManager.onActionRewardedVideoFyberReceivedRewardEvent += SaveGameAfterWatchingRewardVideo;
             adsManager.ShowFyberRewardVideo();
             adsManager.sendAppsFlyerAdViewEvent("successful_view", "save_game");
@@ -174,7 +175,8 @@ public class SaveDataGameFlow : DataGameFlow
             PhoenixDebug.Log("#ADS - SAVE - PlayGameScene REWARD VIDEO NOT LOADED, START CALLING IN FOREGROUND");
             adsManager.skipShowingAdOnResume = true;
             // Saving waits for the reward event. If the foreground load never produces a reward,
-            // Save is never called.
+            // Save is never called, and the next try replaces this handler instead of adding one.
+            adsManager.onActionRewardedVideoFyberReceivedRewardEvent -= SaveGameAfterWatchingRewardVideo;
             adsManager.onActionRewardedVideoFyberReceivedRewardEvent += SaveGameAfterWatchingRewardVideo;
             adsManager.LoadFyberRewardVideoInForeground();
         }
