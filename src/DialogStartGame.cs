@@ -174,7 +174,7 @@ public class DialogStartGame : BaseGameDialog
     }
 
     /// <summary>
-    /// Retries the sync; if it finishes at once the dialog is not reopened and nothing appears.
+    /// Retries the sync; if it finishes at once the saves open as they do when no sync runs.
     /// </summary>
     private void _OnClickSyncAgain(string data)
     {
@@ -194,6 +194,10 @@ public class DialogStartGame : BaseGameDialog
             }
             dialogSyncing = gameManager.CreateLoadingDialog(string.Empty, MyLocalizationManager.LoadKey("_DIALOG_SAVE_SYNCING"), null);
             dialogSyncing.SetActiveButton(false);
+        }
+        else
+        {
+            _ShowDialogLoadSave(null);
         }
     }
 }
