@@ -197,12 +197,12 @@ public class SaveManager : MonoBehaviour
         PhoenixDebug.Log("[GameSave] File path to Save: " + fullFilePath, string.Empty);
         //create save directory
         SaveGameUtils.CreateSlotDirectory(SaveGameUtils.RomIndex.Shinobi, slot);
-        //save the game
-        phoenixManager.SaveGame(fullFilePath, onSaveCompletedCallback);
-
         // The path is recorded as soon as the save is requested, before the completion callback
         // runs.
         slotFilePaths[slot] = fullFilePath;
+        //save the game
+        phoenixManager.SaveGame(fullFilePath, onSaveCompletedCallback);
+
         SaveFilePathToPref();
 
         lastSaveSlot = slot;
