@@ -459,8 +459,9 @@ public class CloudSaveManager : MonoBehaviour
         PhoenixDebug.Log(path, string.Empty);
         PhoenixDebug.Log("[GameSave] Current slot " + currentSlot, string.Empty);
         PhoenixDebug.Log("[GameSave] slot to cell upload result " + slotToCellUploadResult, string.Empty);
-        // Uses the cell id recorded for this slot, so the upload overwrites that cell.
-        id = slotToCellUploadResult[currentSlot].id;
+        // Uses the cell id recorded for this slot, so the upload overwrites that cell; a slot with
+        // none gets a new cell.
+        id = slotToCellUploadResult[currentSlot] != null ? slotToCellUploadResult[currentSlot].id : null;
         PhoenixDebug.Log("[GameSave] Cell id" + id, string.Empty);
 
         if (GameManager.usingCompression)
@@ -518,6 +519,9 @@ public class CloudSaveManager : MonoBehaviour
             //assign to the global
             currentSlot = slot;
             currentOnSuccess = onSuccess;
+            // The slot's listed cell, so a save made before any sync still overwrites it.
+            if (slot < cellList.Count)
+                slotToCellUploadResult[slot] = ConvertUploadResultToCellDataResult(cellList[slot]);
 
             PhoenixDebug.Log("[GameSave] Get save list successfully", string.Empty);
 
