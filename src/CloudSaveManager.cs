@@ -113,11 +113,12 @@ public class CloudSaveManager : MonoBehaviour
         t.Start();
     }
 
-    private void DecompressThreadSpawn(string filepath)
+    private Thread DecompressThreadSpawn(string filepath)
     {
         ThreadStart starter = new Compressor { filePathToWork = filepath, }.DoDecompress;
         Thread t = new Thread(starter);
         t.Start();
+        return t;
     }
 
     private IEnumerator DownloadFile(string path, CaldeZa.CloudCellDataResult cellData, int i)
@@ -125,20 +126,27 @@ public class CloudSaveManager : MonoBehaviour
         PhoenixDebug.Log("[GameSave] URL: " + cellData.fileUrl, String.Empty);
         WWW www = new WWW(cellData.fileUrl);
         yield return www;
-        // Writes whatever bytes came back; the response is not checked for an error before
-        // writing.
+        // A failed download writes nothing and leaves the slot pending, so the sync reports it
+        // (as a timeout) instead of success.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            PhoenixDebug.Log("[GameSave] Download error: " + www.error, String.Empty);
+            yield break;
+        }
         File.WriteAllBytes(path, www.bytes);
         PhoenixDebug.Log("[GameSave] Download done", String.Empty);
         PhoenixDebug.Log("[GameSave] Downloaded Path : " + path, String.Empty);
 
-        // Set before decompression runs on its own thread, so the flag does not mean the file has
-        // been decompressed yet.
-        isDownloaded[i] = true;
-
         if (GameManager.usingCompression)
         {
-            DecompressThreadSpawn(path);
+            Thread decompressing = DecompressThreadSpawn(path);
+            while (decompressing.IsAlive)
+            {
+                yield return null;
+            }
         }
+        // Set once the file is written and, with compression, decompressed.
+        isDownloaded[i] = true;
         yield break;
     }
 
@@ -301,11 +309,11 @@ public class CloudSaveManager : MonoBehaviour
                                         Compressor.Compress(saveManager.SlotFilePaths[i]);
                                         path += ".gz";
                                     }
-                                    // A null cell id is passed, as for a fresh upload; with no
-                                    // OnFailed handler a failed upload leaves the flag false until
-                                    // the wait times out.
+                                    // The slot's cell id is passed, so the upload overwrites that
+                                    // cell; with no failed handler a failed upload leaves the flag
+                                    // false until the wait times out.
                                     Sdk.UploadSave(path
-                                                    , null
+                                                    , cellData._id
                                                     , 0
                                                     , platform
                                                     , succeed: delegate (CloudCellUploadResult cloudSaveUploadResult)
@@ -352,13 +360,16 @@ public class CloudSaveManager : MonoBehaviour
 
                             isDownloaded[i] = false;
 
+                            // The save itself, or the packed copy Compress makes beside it, is
+                            // uploaded; the slot keeps the unpacked path.
+                            string path = saveManager.SlotFilePaths[i];
                             if (GameManager.usingCompression)
                             {
                                 Compressor.Compress(saveManager.SlotFilePaths[i]);
-                                fullFilePath += ".gz";
+                                path += ".gz";
                             }
 
-                            Sdk.UploadSave(fullFilePath
+                            Sdk.UploadSave(path
                                             , null
                                             , 0
                                              , platform
@@ -426,6 +437,10 @@ public class CloudSaveManager : MonoBehaviour
     {
         if (!status)
         {
+            if (currentOnSuccess != null)
+            {
+                currentOnSuccess(false);
+            }
             ResetCarriedVariables();
             PhoenixDebug.Log("[GameSave] Save Error", string.Empty);
             return;
@@ -444,8 +459,9 @@ public class CloudSaveManager : MonoBehaviour
         PhoenixDebug.Log(path, string.Empty);
         PhoenixDebug.Log("[GameSave] Current slot " + currentSlot, string.Empty);
         PhoenixDebug.Log("[GameSave] slot to cell upload result " + slotToCellUploadResult, string.Empty);
-        // Uses the cell id recorded for this slot, so the upload overwrites that cell.
-        id = slotToCellUploadResult[currentSlot].id;
+        // Uses the cell id recorded for this slot, so the upload overwrites that cell; a slot with
+        // none gets a new cell.
+        id = slotToCellUploadResult[currentSlot] != null ? slotToCellUploadResult[currentSlot].id : null;
         PhoenixDebug.Log("[GameSave] Cell id" + id, string.Empty);
 
         if (GameManager.usingCompression)
@@ -472,13 +488,17 @@ public class CloudSaveManager : MonoBehaviour
                     , failed: delegate (int errorCode, string msg)
                     {
                         PhoenixDebug.Log("[GameSave] ErrorCode: " + errorCode.ToString() + " msg: " + msg, string.Empty);
+                        if (currentOnSuccess != null)
+                        {
+                            currentOnSuccess(false);
+                        }
                         ResetCarriedVariables();
                     }
         );
     }
 
     /// <summary>
-    /// Authentication failure is reported, but execution still goes on to request the cell list.
+    /// Authentication failure is reported, and nothing is requested or saved.
     /// </summary>
     public void SaveToCloud(int slot, Action<bool> onSuccess = null, UnityAction<CloudSaveError> onErrorDisplayMessage = null)
     {
@@ -491,6 +511,7 @@ public class CloudSaveManager : MonoBehaviour
                 onErrorDisplayMessage(CloudSaveError.SDK_NOT_AUTHENTICATED);
             }
             PhoenixDebug.Log("[GameSave] SDK not authenticated", string.Empty);
+            return;
         }
 
         Sdk.GetGameCellList(delegate (System.Collections.Generic.IList<CaldeZa.CloudCellDataResult> cellList)
@@ -498,12 +519,15 @@ public class CloudSaveManager : MonoBehaviour
             //assign to the global
             currentSlot = slot;
             currentOnSuccess = onSuccess;
+            // The slot's listed cell, so a save made before any sync still overwrites it.
+            if (slot < cellList.Count)
+                slotToCellUploadResult[slot] = ConvertUploadResultToCellDataResult(cellList[slot]);
 
             PhoenixDebug.Log("[GameSave] Get save list successfully", string.Empty);
 
             saveManager.SaveSlot(slot, delegate (bool status)
             {
-                if (GameManager.usingCompression)
+                if (status && GameManager.usingCompression)
                 {
                     //compress if it's necessary
                     Compressor.Compress(saveManager.SlotFilePaths[slot]);
@@ -526,16 +550,15 @@ public class CloudSaveManager : MonoBehaviour
         );
     }
 
-    private Boolean saveStatus = false;
+    // Null while no local save has completed; its status is then handed on from Update.
+    private Boolean? saveStatus = null;
 
     void Update()
     {
-        // A false status never reaches the callback from here, so its failure branch only runs if
-        // it is called some other way.
-        if (saveStatus)
+        if (saveStatus.HasValue)
         {
-            OnLocalSaveCompleteCallBack(saveStatus);
-            saveStatus = false;
+            OnLocalSaveCompleteCallBack(saveStatus.Value);
+            saveStatus = null;
         }
     }
 
