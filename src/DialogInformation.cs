@@ -61,9 +61,10 @@ public class DialogInformation : BaseGameDialog
 
 	private void _RefreshButtons()
 	{
-        // The FAQ button is grayed and disabled whenever its link is empty. It is checked again on
-        // every click because the link may arrive after the dialog opens.
-        bool hasFAQLink = !string.IsNullOrEmpty(mWebviewManager.LinkFAQ);
+        // The FAQ button is grayed and disabled whenever its link is empty or there is no web view
+        // manager. It is checked again on every click because the link may arrive after the dialog
+        // opens.
+        bool hasFAQLink = mWebviewManager != null && !string.IsNullOrEmpty(mWebviewManager.LinkFAQ);
 		mFAQ.SetGray(!hasFAQLink);
 		mFAQ.SetEnable(hasFAQLink);
 	}
@@ -102,7 +103,7 @@ public class DialogInformation : BaseGameDialog
 		{
 			ShowConnectionError(OnBtnFAQClicked);
 		}
-        else if (!string.IsNullOrEmpty(mWebviewManager.LinkFAQ))
+        else if (mWebviewManager != null && !string.IsNullOrEmpty(mWebviewManager.LinkFAQ))
         {
             PhoenixWebview.ShowWebPage(mWebviewManager.LinkFAQ);
         }
@@ -122,7 +123,7 @@ public class DialogInformation : BaseGameDialog
 		{
 			ShowConnectionError(OnBtnTermsOfServiceClicked);
 		}
-		else
+		else if (mWebviewManager != null)
 		{
             PhoenixWebview.ShowWebPage(mWebviewManager.LinkTermsOfService);
 		}
@@ -141,7 +142,7 @@ public class DialogInformation : BaseGameDialog
 		{
 			ShowConnectionError(OnBtnPrivacyPolicyClicked);
 		}
-		else
+		else if (mWebviewManager != null)
 		{
             PhoenixWebview.ShowWebPage(mWebviewManager.LinkPrivacyPolicy);
 		}

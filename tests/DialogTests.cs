@@ -136,10 +136,11 @@ namespace Game.Tests
             Assert.Equal(L("_DIALOG_TITLE_RESTORE_PURCHASE_NO_ADS_ALREADY"), Menu.Top<DialogConfirmation>().txtTitle.text);
         }
 
-        [Fact]   // W4
+        [Fact]   // W4; with no web view manager FAQ is greyed and the pages open nothing
         public void InformationRowOpensThePagesAndTheCredits()
         {
-            var settings = Settings(Menu.Open());
+            var menu = Menu.Open();
+            var settings = Settings(menu);
             settings.OnClickInformation(true);
             var info = Menu.Top<DialogInformation>();
             Assert.True(info.mFAQ.GetComponent<Button>().interactable);
@@ -149,6 +150,14 @@ namespace Game.Tests
             info.OnBtnCreditsClicked(true);
             var credits = Menu.Top<DialogCredit>().contentText.text;
             Assert.All(new[] { "_CREDITS_PUBLISHER", "_CREDITS_DEVELOPER", "_CREDITS_CALDEZA_TEAM", "_CREDITS_SOE_QA" }, k => Assert.Contains(L(k), credits));
+            info.OnButtonCloseClicked();
+            Object.Destroy(Object.FindObjectOfType<WebviewManager>());
+            Engine.Frame();
+            Settings(menu).OnClickInformation(true);
+            info = Menu.Top<DialogInformation>();
+            Assert.False(info.mFAQ.GetComponent<Button>().interactable);
+            info.OnBtnTermsOfServiceClicked(true);
+            Assert.Equal(1, log.Count("ChromeCustomTabs.ShowCustomTab("));
         }
 
         [Fact]   // W5; an empty message keeps Send greyed
