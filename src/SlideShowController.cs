@@ -106,10 +106,11 @@ public class SlideShowController : MonoBehaviour
 
 
         // One page cycle lasts timePerPage plus fadeTime, so with the defaults the timer wraps
-        // after 5 + 0.5 = 5.5 seconds.
+        // after 5 + 0.5 = 5.5 seconds and the next slide starts.
         if (this.currentTime >= this.timePerPage + this.fadeTime)
         {
             this.currentTime = 0;
+            StartCoroutine(ShowNextSlide());
         }
 
     }

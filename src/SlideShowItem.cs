@@ -35,15 +35,16 @@ public class SlideShowItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
     {
         if (TouchPressureHelper.Instance.touchPressureSupported)
         {
-            // Pressure is reported every frame while the pointer is down, not only once.
-            // onDeepTouch must be assigned or this throws.
+            // Pressure is reported every frame while the pointer is down, not only once, to the
+            // onDeepTouch listener if there is one.
             if (this.current3DTouchID >= 0)
             {
                 float ratio = TouchPressureHelper.Instance.getPressure(this.current3DTouchID) /
                     TouchPressureHelper.Instance.getMaximumPossiblePressure(this.current3DTouchID);
 
                 this.isDeepTouchRaised = true;
-                this.onDeepTouch(this, this.current3DTouchID, ratio);
+                if (this.onDeepTouch != null)
+                    this.onDeepTouch(this, this.current3DTouchID, ratio);
             }
         }
     }
@@ -62,7 +63,8 @@ public class SlideShowItem : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
             case PointerEvent.UP:
                 // Release is reported even when no hard press happened, using the id saved at
                 // pointer down.
-                this.onDeepTouchReleased(this, this.current3DTouchID);
+                if (this.onDeepTouchReleased != null)
+                    this.onDeepTouchReleased(this, this.current3DTouchID);
                 this.current3DTouchID = -1;
 
                 break;

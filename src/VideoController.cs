@@ -66,7 +66,7 @@ public class VideoController : MonoBehaviour
         PhoenixDebug.Log("OnVideoReady");
 
         // Volume is set below, after onMoviePlay. In slideshow mode it follows the sound setting,
-        // and in highlight mode it is muted.
+        // and in highlight mode it is full, as ChangeMode set it while the scene music is muted.
         this.mediaPlayer.Play();
 
 
@@ -96,7 +96,7 @@ public class VideoController : MonoBehaviour
         }
         else
         {
-            this.mediaPlayer.SetVolume(0.0f);
+            this.mediaPlayer.SetVolume(1.0f);
         }
     }
 

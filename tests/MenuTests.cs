@@ -168,7 +168,7 @@ namespace Game.Tests
             Assert.Equal(1, log.Count("android.os.Process.killProcess("));
         }
 
-        [Fact]   // M7; a video error stops the playing state
+        [Fact]   // M7; a video error stops the playing state and the slides turn; the highlight is heard; a click listener hears the release
         public void MenuLoopsItsVideoAndPlaysTheAnimationSoundsUntilTheVideoFails()
         {
             using var log = new Printed();
@@ -181,6 +181,20 @@ namespace Game.Tests
             Assert.Contains(Object.FindObjectsOfType<AudioElement>(), e => e.IsPlaying && e.audioSource.clip == animator.flySfx);
             video.mediaPlayer.OnVideoError(default, default);   // the video plugin reports an error
             Assert.False(video.IsPlaying);
+            var slides = Object.FindObjectOfType<SlideShowController>();
+            (slides.allSprites, slides.timePerPage) = (new[] { Resources.Load<Sprite>("Slides/1"), Resources.Load<Sprite>("Slides/2") }, 0.5f);
+            animator.EnableSlideShow();
+            World.RunUntil(() => slides.allSprites.Contains(slides.foregroundImage.sprite), 3, "the next slide");
+            video.PlayMovie(VideoController.VideoMode.Highlight);
+            World.RunUntil(() => log.Count("video play MainMenu.mp4") == 2, 1, "the highlight");
+            Assert.Equal(1f, typeof(MediaPlayerCtrl).GetField("volume", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(video.mediaPlayer));
+            var item = new GameObject("slide").AddComponent<SlideShowItem>();
+            var heard = new List<SlideShowItem.PointerEvent>();
+            item.itemClicked = (sender, evt, data) => heard.Add(evt);
+            var press = new UnityEngine.EventSystems.PointerEventData(null) { pointerId = 0 };
+            item.OnPointerDown(press);
+            item.OnPointerUp(press);
+            Assert.Equal(new[] { SlideShowItem.PointerEvent.DOWN, SlideShowItem.PointerEvent.UP }, heard);
         }
 
         [Theory]   // A5; the first launch shows the offer instead
