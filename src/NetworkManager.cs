@@ -56,7 +56,7 @@ public class NetworkManager : MonoBehaviour
     public void OnConnectionRetry(string data)
     {
         if (onRetryCallback != null)
-            CheckConnection(onRetryCallback, 0);
+            CheckConnection(onRetryCallback);
     }
 
     IEnumerator _PingLoop()

@@ -46,17 +46,21 @@ namespace Game.Tests
             Assert.Equal((1, 1), (log.Count("appsflyer emu_boot"), log.Count("LogEvent emu_boot")));
         }
 
-        [Theory]   // U1 (its retry: DialogTests' invite offline); without a network the check fails at once
+        [Theory]   // U1 (its retry: DialogTests' invite offline); without a network the check fails at once; the retry handler answers the same
         [InlineData(true)]
         [InlineData(false)]
         public void ConnectionCheckAnswersOnlineOrAtOnceOffline(bool online)
         {
             World.Boot();
             Application.NetworkOn = online;
-            bool? connected = null;
+            bool? connected = null, retried = null;
             NetworkManager.Instance.CheckConnection(c => connected = c, 2.5f);
             if (online) World.RunUntil(() => connected != null, 1, "the answer");
             Assert.Equal(online, connected);
+            NetworkManager.Instance.onRetryCallback = c => retried = c;
+            NetworkManager.Instance.OnConnectionRetry("");
+            if (online) World.RunUntil(() => retried != null, 1, "the retry's answer");
+            Assert.Equal(online, retried);
         }
 
         [Fact]   // U4
