@@ -70,13 +70,17 @@ public class SlideShowController : MonoBehaviour
             this.videoController.onMoviePlayEnd += this.onMoviePlayEnd;
             this.videoController.PlayMovie(VideoController.VideoMode.SlideShow);
         }
+
+        foreach (SlideShowItem item in this.slideShowItems)
+        {
+            item.onDeepTouch += this.onDeepTouch;
+        }
     }
 
     /// <summary>
-    /// This is not Unity's OnDestroy, so the engine never calls it and the handlers added in Start
-    /// stay subscribed.
+    /// The video controller's handlers added in Start are let go when this object is destroyed.
     /// </summary>
-    private void Destroy()
+    private void OnDestroy()
     {
         if (this.videoController != null)
         {
@@ -87,6 +91,10 @@ public class SlideShowController : MonoBehaviour
 
     private void Update()
     {
+        // The hard press is followed first: it also runs while the slideshow is disabled or a
+        // video plays, as during the highlight.
+        updateDeepTouch(Time.deltaTime);
+
         if (!this.isEnable)
         {
             return;
