@@ -411,12 +411,11 @@ public class WebviewManager : MonoBehaviour
 		else
 		{
 			string[] exts = new string[]{
-				".html",
-				".jpg"
+				".jpg",
+				".html"
 			};
-			// Copies the .jpg that shares the page's base name only if it comes before .html in
-			// this list. With .html first, the loop breaks after the page and the image is never
-			// copied.
+			// The .jpg that shares the page's base name is copied first, so it is in place when
+			// the page, copied last, is loaded and the loop ends.
 			foreach(var ext in exts)
 			{
 				string newUrl = url.Replace(".html", ext);
