@@ -362,9 +362,10 @@ public class WebviewManager : MonoBehaviour
 
 		Uri uri = new Uri(DictURL["Legals"][LanguageIndex]);
 		new HTTPRequest(uri, (req, resp) => {
-			if (!resp.IsSuccess)
+			if (resp == null || !resp.IsSuccess)
 			{
-				PhoenixDebug.LogError("[WebviewManager] _LoadLinks error: " + resp.DataAsText);
+				// A request that got no answer (no connection, timeout) has no response.
+				PhoenixDebug.LogError("[WebviewManager] _LoadLinks error: " + (resp == null ? "no response" : resp.DataAsText));
 			}
 			else
 			{
@@ -425,7 +426,7 @@ public class WebviewManager : MonoBehaviour
 				// Streaming assets inside an archive (URL with a scheme) need WWW; plain paths can
 				// be read directly.
 				if (src.Contains("://")){
-					WWW www = new WWW(src);
+					using WWW www = new WWW(src);
 					yield return www;
 					result = www.bytes;
 				}else{
