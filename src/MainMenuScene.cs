@@ -1202,7 +1202,7 @@ public class MainMenuScene : BaseGameScene
         // headers are reused.
         headers["Authorization"] = ("Basic " + System.Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(basicAuthentication)));
 
-        WWW www = new WWW(url, System.Text.Encoding.ASCII.GetBytes(data), headers);
+        using WWW www = new WWW(url, System.Text.Encoding.ASCII.GetBytes(data), headers);
 
         // The request is polled every 0.5 seconds until it finishes, and no timeout is applied.
         while (!www.isDone)
@@ -1214,7 +1214,8 @@ public class MainMenuScene : BaseGameScene
         GameManager.mLoadingDialog.FinishedLoading();
         GameManager.mLoadingDialog = null;
         // On success the dialog is hidden for the future and the game moves on. On an error, the
-        // title field of the JSON reply is shown in the open subscribe dialog.
+        // title field of the JSON reply is shown in the open subscribe dialog, or the request's
+        // error when the reply holds no JSON (no connection).
         if (String.IsNullOrEmpty(www.error))
         {
             DialogSubscribeNews.HideSubscribeDialog = true;
@@ -1223,7 +1224,9 @@ public class MainMenuScene : BaseGameScene
         }
         else
         {
-            dialogSubscribe.txtError.text = (JsonUtility.FromJson<MailChimpResult>(www.text)).title;
+            MailChimpResult result = null;
+            try { result = JsonUtility.FromJson<MailChimpResult>(www.text); } catch (ArgumentException) { }
+            dialogSubscribe.txtError.text = result != null ? result.title : www.error;
             PhoenixDebug.Log(www.error);
             PhoenixDebug.Log(www.text);
         }
