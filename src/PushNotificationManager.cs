@@ -117,9 +117,9 @@ public class PushNotificationManager : MonoBehaviour
 			Title = title,
 			Message = message,
 			
-			Sound = true,
-			Vibrate = true,
-			Light = true,
+			Sound = sound,
+			Vibrate = vibrate,
+			Light = lights,
 			
 			SmallIcon = NotificationIcon.Message,
 			SmallIconColor = new Color(0, 0.5f, 0),
