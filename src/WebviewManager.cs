@@ -362,9 +362,10 @@ public class WebviewManager : MonoBehaviour
 
 		Uri uri = new Uri(DictURL["Legals"][LanguageIndex]);
 		new HTTPRequest(uri, (req, resp) => {
-			if (!resp.IsSuccess)
+			if (resp == null || !resp.IsSuccess)
 			{
-				PhoenixDebug.LogError("[WebviewManager] _LoadLinks error: " + resp.DataAsText);
+				// A request that got no answer (no connection, timeout) has no response.
+				PhoenixDebug.LogError("[WebviewManager] _LoadLinks error: " + (resp == null ? "no response" : resp.DataAsText));
 			}
 			else
 			{
@@ -411,12 +412,11 @@ public class WebviewManager : MonoBehaviour
 		else
 		{
 			string[] exts = new string[]{
-				".html",
-				".jpg"
+				".jpg",
+				".html"
 			};
-			// Copies the .jpg that shares the page's base name only if it comes before .html in
-			// this list. With .html first, the loop breaks after the page and the image is never
-			// copied.
+			// The .jpg that shares the page's base name is copied first, so it is in place when
+			// the page, copied last, is loaded and the loop ends.
 			foreach(var ext in exts)
 			{
 				string newUrl = url.Replace(".html", ext);
@@ -426,7 +426,7 @@ public class WebviewManager : MonoBehaviour
 				// Streaming assets inside an archive (URL with a scheme) need WWW; plain paths can
 				// be read directly.
 				if (src.Contains("://")){
-					WWW www = new WWW(src);
+					using WWW www = new WWW(src);
 					yield return www;
 					result = www.bytes;
 				}else{
