@@ -999,8 +999,14 @@ public class MainMenuScene : BaseGameScene
 		}
 		iapManager.selectedSku = null;
 
-        // An empty reply or one containing ERROR: is shown as a failure. Any other reply is taken
-        // as the payment id and becomes the confirm data of the success dialog.
+        // An empty reply or one containing ERROR: is shown as a failure, once the loading dialog is
+        // closed. Any other reply is taken as the payment id and becomes the confirm data of the
+        // success dialog.
+        if ((string.IsNullOrEmpty(msg) || msg.Contains("ERROR:")) && GameManager.mLoadingDialog != null)
+        {
+            GameManager.mLoadingDialog.FinishedLoading();
+            GameManager.mLoadingDialog = null;
+        }
         if (string.IsNullOrEmpty(msg))
         {
             string title = MyLocalizationManager.LoadKey("_DIALOG_TITLE_PURCHASE_NO_ADS_ERROR");

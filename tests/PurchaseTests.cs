@@ -46,6 +46,14 @@ namespace Game.Tests
         {
             var menu = SignedInMenu(0);
             Assert.True(menu.btnNoAds.interactable);
+            // The connection drops while the purchase is checked: the error shows and nothing blocks another purchase.
+            menu.OnNoAdsButtonClicked(null);
+            Grant(GameConfigs.Android_SubscriptionItem);
+            Open<DialogRemoveAds>().OnButtonAllGameClicked();
+            Application.NetworkOn = false;
+            Open<DialogConfirmation>("_DIALOG_TITLE_PURCHASE_NO_ADS_ERROR").OnButtonClicked();
+            Application.NetworkOn = true;
+            Assert.Null(GameManager.mLoadingDialog);
             menu.OnNoAdsButtonClicked(null);
             Grant(GameConfigs.Android_SubscriptionItem);
             Open<DialogRemoveAds>().OnButtonAllGameClicked();
