@@ -112,6 +112,7 @@ namespace Player
             video.mediaPlayer = slides.GetComponent<MediaPlayerCtrl>();
             video.movieName = "MainMenu.mp4";
             slides.GetComponent<SlideShowController>().videoController = video;
+            slides.GetComponent<SlideShowController>().allSprites = new[] { Resources.Load<Sprite>("Slides/1"), Resources.Load<Sprite>("Slides/2") };   // the pages the slideshow turns
             // The Start button and its localized label, wired as the inspector wires it.
             var start = Engine.AddChild(root, "btnStart", typeof(Button));
             start.GetComponent<Button>().onClick.AddListener(menu.OnBtnStartClicked);

@@ -182,7 +182,7 @@ namespace Game.Tests
             video.mediaPlayer.OnVideoError(default, default);   // the video plugin reports an error
             Assert.False(video.IsPlaying);
             var slides = Object.FindObjectOfType<SlideShowController>();
-            (slides.allSprites, slides.timePerPage) = (new[] { Resources.Load<Sprite>("Slides/1"), Resources.Load<Sprite>("Slides/2") }, 0.5f);
+            slides.timePerPage = 0.5f;
             animator.EnableSlideShow();
             World.RunUntil(() => slides.allSprites.Contains(slides.foregroundImage.sprite), 3, "the next slide");
             video.PlayMovie(VideoController.VideoMode.Highlight);
