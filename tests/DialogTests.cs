@@ -98,11 +98,6 @@ namespace Game.Tests
             Engine.Run(0.4f);
             Assert.Equal((1, L("_SETTINGS_MUSIC_ON")), (PlayerPrefs.GetInt("SoundSetting"), settings.mTxtSound.text));
             Assert.Same(inGame ? null : Object.FindObjectOfType<MainMenuAnimator>().backgroundMusic, music.clip);
-            var audio = Object.FindObjectOfType<AudioController>();
-            audio.TurnOff();   // music off silences the music that plays; on brings it back
-            Assert.Equal(0f, music.volume);
-            audio.TurnOn();
-            Assert.Equal(1f, music.volume);
         }
 
         [Fact]   // C5

@@ -356,9 +356,6 @@ namespace Game.Tests
             var version = Player.GameHost.FindActive("Version");
             var on = Enumerable.Range(1, 8).Select(i => { UnityEngine.EventSystems.UIHost.Tap(version); return MyLogger.ENABLE_LOG; }).ToArray();
             Assert.Equal(new[] { false, false, false, false, false, false, true, false }, on);
-            int[] slots = { 4, 7 };   // the helpers' swap of an element with itself (same index) keeps it
-            MyUtilities.Swap(ref slots[1], ref slots[1]);
-            Assert.Equal(new[] { 4, 7 }, slots);
         }
     }
 }

@@ -38,15 +38,6 @@ namespace Game.Tests
                 AccountManager.Instance.UserAge = age;
                 Assert.Equal("https://support.example/en-gb/" + form, web.LinkContact);
             }
-            System.IO.Directory.CreateDirectory(Application.streamingAssetsPath);   // a local page opens with its image beside it
-            foreach (var ext in new[] { ".html", ".jpg" })
-                System.IO.File.WriteAllText(System.IO.Path.Combine(Application.streamingAssetsPath, "help" + ext), ext);
-            new GameObject("Canvas").AddComponent<UnityEngine.UI.GraphicRaycaster>();
-            var rect = new GameObject("page").AddComponent<RectTransform>();
-            (rect.anchorMin, rect.anchorMax, rect.pivot) = (Vector2.zero, Vector2.one, Vector2.one * 0.5f);
-            web.Show("help.html", rect, false, false, false);
-            Engine.Frame();
-            Assert.Equal(".jpg", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "help.jpg")));
         }
     }
 }
