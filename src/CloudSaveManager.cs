@@ -130,7 +130,6 @@ public class CloudSaveManager : MonoBehaviour
         // (as a timeout) instead of success.
         if (!string.IsNullOrEmpty(www.error))
         {
-            PhoenixDebug.Log("[GameSave] Download error: " + www.error, String.Empty);
             yield break;
         }
         File.WriteAllBytes(path, www.bytes);
