@@ -11,6 +11,7 @@ public class CountryDetectorAndroid : MonoBehaviour {
 		string ret = string.Empty;
 		AndroidJavaClass cls_PluginClass = new AndroidJavaClass("net.caldeza.regioncollector.DeviceRegionCollector");
 		ret = cls_PluginClass.CallStatic<string>("getDeviceCountry", new object[0]);
+		cls_PluginClass.Dispose();
 		
 		return ret;
 	}
@@ -20,6 +21,7 @@ public class CountryDetectorAndroid : MonoBehaviour {
 		string ret = string.Empty;
 		AndroidJavaClass cls_PluginClass = new AndroidJavaClass("net.caldeza.regioncollector.DeviceRegionCollector");
 		ret = cls_PluginClass.CallStatic<string>("getDeviceLanguage", new object[0]);
+		cls_PluginClass.Dispose();
 		
 		return ret;
 	}
@@ -32,6 +34,7 @@ public class CountryDetectorAndroid : MonoBehaviour {
 
 		AndroidJavaClass cls_PluginClass = new AndroidJavaClass("net.caldeza.regioncollector.LocationAccessGranter");
 		ret = cls_PluginClass.CallStatic<bool>("IsCoarseLocationPermissionGranted", new object[0]);
+		cls_PluginClass.Dispose();
 
 		return ret;
 	}
@@ -42,6 +45,7 @@ public class CountryDetectorAndroid : MonoBehaviour {
 
 		AndroidJavaClass cls_PluginClass = new AndroidJavaClass("net.caldeza.regioncollector.LocationAccessGranter");
 		cls_PluginClass.CallStatic("DisplayRequestPermissionDialog", new object[0]);
+		cls_PluginClass.Dispose();
 	}
 	
 	/// <summary>

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public delegate void AndroidJavaRunnable();
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         /// <summary>What the object stands for: its Java class, or the call that returned it.</summary>
         internal readonly string javaName;
@@ -22,6 +22,9 @@ namespace UnityEngine
             Print("new " + className, args);
         }
         internal AndroidJavaObject(string javaName, bool quiet) { this.javaName = javaName; }
+
+        /// <summary>A device releases the Java reference here; the stand-in holds none.</summary>
+        public void Dispose() { }
 
         public void Call(string methodName, params object[] args) => Invoke<object>(methodName, args);
         public T Call<T>(string methodName, params object[] args) => Invoke<T>(methodName, args);
