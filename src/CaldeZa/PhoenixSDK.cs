@@ -683,8 +683,8 @@ namespace CaldeZa
 				if(IsStrEqualNull(cellID)){
 					// The new cell's _id becomes the target of the upload. The caller's empty
 					// cellID is not used.
-					CreateGameCell (delegate(CloudCellDataResult gameCellId) {
-						ProcessUploadSave(localFilePath, gameCellId._id, hoursPlayed, os, succeed, failed);
+					CreateGameCell (delegate(CloudCellDataResult gameCell) {
+						ProcessUploadSave(localFilePath, gameCell._id, hoursPlayed, os, succeed, failed);
 					}, failed);
 				}
 				else{
@@ -701,8 +701,8 @@ namespace CaldeZa
 						PlayerPrefs.SetString(GAME_DATA_STRING, _gameDataID);
 						PlayerPrefs.Save();
 						if(IsStrEqualNull(cellID)){
-							CreateGameCell (delegate(CloudCellDataResult gameCellId) {
-								ProcessUploadSave(localFilePath, gameCellId._id, hoursPlayed, os, succeed, failed);
+							CreateGameCell (delegate(CloudCellDataResult gameCell) {
+								ProcessUploadSave(localFilePath, gameCell._id, hoursPlayed, os, succeed, failed);
 							}, failed);
 						}
 						else{
