@@ -924,8 +924,8 @@ namespace CaldeZa
 					// The shape of the reply decides the parse. Without any ']' the body is read
 					// as a single CloudGameDataResult and wrapped in a one-element array.
 					// Otherwise the "datas" array is cut out and parsed as a collection.
-					int lastBraket = x.LastIndexOf("]");
-					if (lastBraket < 0)
+					int lastBracket = x.LastIndexOf("]");
+					if (lastBracket < 0)
 					{
 						ResultMessage<CloudGameDataResult> result = ResultMessage<CloudGameDataResult>.CreateFromJSON(x);
 						if (result.status != ERR_NONE)
@@ -957,12 +957,12 @@ namespace CaldeZa
 						}
 						else
 						{
-							// Same slicing as in GetListGameCell. It reuses lastBraket, so
+							// Same slicing as in GetListGameCell. It reuses lastBracket, so
 							// everything from the quote before "datas" up to the final ']' is
 							// kept.
 							string adjustJson = "{";
 							int start = x.IndexOf("datas") - 1;
-							adjustJson += x.Substring(start, lastBraket - start + 1) + "}";
+							adjustJson += x.Substring(start, lastBracket - start + 1) + "}";
 							CloudGameDataCollection result = JsonUtility.FromJson<CloudGameDataCollection>(adjustJson);
 							if (succeed != null)
 							{
