@@ -27,7 +27,7 @@ public class DialogSaveConflict : BaseGameDialog
 		// With any prebuilt child, the index loops below go out of range.
 		while(mGroupCloud.childCount < 3)
 		{
-			GameObject tmpClone = Instantiate(mPrefabButton) as GameObject;
+			GameObject tmpClone = Instantiate(mPrefabButton);
 			tmpClone.transform.SetParent(mGroupCloud, false);
 			mListCloudSave.Add(tmpClone.GetComponent<ButtonSaveSlot>());
 		}
@@ -35,7 +35,7 @@ public class DialogSaveConflict : BaseGameDialog
 		mListDeviceSave = new List<ButtonSaveSlot>();
 		while(mGroupDevice.childCount < 3)
 		{
-			GameObject tmpClone = Instantiate(mPrefabButton) as GameObject;
+			GameObject tmpClone = Instantiate(mPrefabButton);
 			tmpClone.transform.SetParent(mGroupDevice, false);
 			mListDeviceSave.Add(tmpClone.GetComponent<ButtonSaveSlot>());
 		}
