@@ -25,7 +25,7 @@ public class DialogSaveConflict : BaseGameDialog
 		mListCloudSave = new List<ButtonSaveSlot>();
 		// Counts children already in the group, so prebuilt children are not added to the list.
 		// With any prebuilt child, the index loops below go out of range.
-		while(mGroupCloud.childCount < 3)
+		while(mGroupCloud.childCount < GameSave.MAX_SLOT)
 		{
 			GameObject tmpClone = Instantiate(mPrefabButton);
 			tmpClone.transform.SetParent(mGroupCloud, false);
@@ -33,7 +33,7 @@ public class DialogSaveConflict : BaseGameDialog
 		}
 		
 		mListDeviceSave = new List<ButtonSaveSlot>();
-		while(mGroupDevice.childCount < 3)
+		while(mGroupDevice.childCount < GameSave.MAX_SLOT)
 		{
 			GameObject tmpClone = Instantiate(mPrefabButton);
 			tmpClone.transform.SetParent(mGroupDevice, false);
@@ -92,8 +92,7 @@ public class DialogSaveConflict : BaseGameDialog
 	private int _CountChoice()
 	{
 		int count = 0;
-		// The loop bound 3 assumes MAX_SLOT is 3.
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < GameSave.MAX_SLOT; i++)
 		{
 			if (mListCloudSave[i].IsCheck)
 				count++;
@@ -107,7 +106,7 @@ public class DialogSaveConflict : BaseGameDialog
 	
 	private void _RefreshButtonOK()
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < GameSave.MAX_SLOT; i++)
 		{
 			if (mListCloudSave[i].IsCheck || mListDeviceSave[i].IsCheck)
 			{
@@ -129,7 +128,7 @@ public class DialogSaveConflict : BaseGameDialog
 	//-------------------------------------------------- CALLBACK --------------------------------------------------
 	public void OnClickClose()
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < GameSave.MAX_SLOT; i++)
 		{
 			mListCloudSave[i].Button.onClick.RemoveAllListeners();
 			mListDeviceSave[i].Button.onClick.RemoveAllListeners();

@@ -146,7 +146,7 @@ public class DialogSaveLoad : BaseGameDialog
         mListButton.Clear();
 
         // There are always exactly three slots, indexed 0 to 2.
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < GameSave.MAX_SLOT; ++i)
         {
             mListButton.Add(this._AddButton(i));
         }
