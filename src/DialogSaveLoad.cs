@@ -154,7 +154,6 @@ public class DialogSaveLoad : BaseGameDialog
 
     private void _RefreshTime()
     {
-        System.Collections.Generic.List<ButtonSaveSlot> listButton = new System.Collections.Generic.List<ButtonSaveSlot>(mGroupSave.GetComponents<ButtonSaveSlot>());
         for (int i = 0; i < mListButton.Count; ++i)
         {
             if (mListButton[i] != null)
