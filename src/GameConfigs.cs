@@ -276,11 +276,11 @@ public static class GameConfigs
 
 		// If the resource or its JSON is missing, every setting keeps its default, and
 		// configLoaded is still set below.
-		TextAsset csvDoc = Resources.Load<TextAsset>(resourceConfigPath);
+		TextAsset configAsset = Resources.Load<TextAsset>(resourceConfigPath);
 		
-		if (csvDoc != null)
+		if (configAsset != null)
         {
-            Dictionary<string, object> dict = Json.Deserialize(csvDoc.text) as Dictionary<string, object>;
+            Dictionary<string, object> dict = Json.Deserialize(configAsset.text) as Dictionary<string, object>;
 
             if (dict != null)
             {
