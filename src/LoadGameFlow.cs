@@ -12,7 +12,7 @@ public enum LoadGameFlow
     SHOW_ADS,
     LOAD,
     /// <summary>
-    /// FORCE_LOAD is not handled by the shown LoadDataGameFlow.
+    /// FORCE_LOAD is not handled by LoadDataGameFlow.
     /// </summary>
     FORCE_LOAD,
 }
