@@ -146,7 +146,7 @@ public class DialogSaveLoad : BaseGameDialog
         mListButton.Clear();
 
         // There are always exactly three slots, indexed 0 to 2.
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < GameSave.MAX_SLOT; ++i)
         {
             mListButton.Add(this._AddButton(i));
         }
@@ -154,7 +154,6 @@ public class DialogSaveLoad : BaseGameDialog
 
     private void _RefreshTime()
     {
-        System.Collections.Generic.List<ButtonSaveSlot> listButton = new System.Collections.Generic.List<ButtonSaveSlot>(mGroupSave.GetComponents<ButtonSaveSlot>());
         for (int i = 0; i < mListButton.Count; ++i)
         {
             if (mListButton[i] != null)
