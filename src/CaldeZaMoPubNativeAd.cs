@@ -122,18 +122,15 @@ public class CaldeZaMoPubNativeAd : MonoBehaviour {
         if (m_UseNativeAd)
         {
             // Called directly on the Unity thread because the result must be returned now.
-            bool temp = false;
             AndroidJavaClass jc = new AndroidJavaClass("net.caldeza.gogamemopubnativead.CaldeZaMopubNativeAd");
-            temp = jc.CallStatic<bool>("IsAdsLoaded", index);
-            return temp;
+            return jc.CallStatic<bool>("IsAdsLoaded", index);
         }
         else
         {
-            bool temp = false;
             AndroidJavaClass jc = new AndroidJavaClass("net.caldeza.gogamemopubbannerad.CaldeZaMopubBannerAd");
-            temp = jc.CallStatic<bool>("IsAdsLoaded", index);
-            PhoenixDebug.Log("#ADS - IS BANNER LOADED: " + temp);
-            return temp;
+            bool isLoaded = jc.CallStatic<bool>("IsAdsLoaded", index);
+            PhoenixDebug.Log("#ADS - IS BANNER LOADED: " + isLoaded);
+            return isLoaded;
         }
     }
 
