@@ -54,7 +54,7 @@ public class DialogRemoveAds : BaseGameDialog
 
     public void OnButtonHintClicked()
     {
-        BaseGameDialog b = this.gameManager.DIALOG_OPENER.OpenDialog(prefabRemoveAdsDescDialog);
+        this.gameManager.DIALOG_OPENER.OpenDialog(prefabRemoveAdsDescDialog);
     }
 
     private void InitItems()
