@@ -45,13 +45,13 @@ public class DialogLoadingAd : BaseGameDialog
         switch (SceneManager.GetActiveScene().name) {
             case "MainMenu":
                 
-                mainMenuScene = mCanvas.GetComponent<MainMenuScene> () as MainMenuScene;
+                mainMenuScene = mCanvas.GetComponent<MainMenuScene> ();
                 _adManager = mainMenuScene.GameSceneComponent.GetAdsManager ();
                 
                 break;
             case "Game" :
                 
-                playGameScene = mCanvas.GetComponent<PlayGameScene> () as PlayGameScene;
+                playGameScene = mCanvas.GetComponent<PlayGameScene> ();
                 _adManager = playGameScene.GameSceneComponent.GetAdsManager ();
                 
                 break;
