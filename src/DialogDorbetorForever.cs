@@ -24,7 +24,7 @@ public class DialogDorbetorForever : BaseGameDialog
 
     public Action RemoveAdsThisGame;
 
-    private bool d = false;
+    private bool isRoleLogged = false;
 
     public void SetupIAPManager( IAPManager _iapM )
     {
@@ -193,14 +193,14 @@ public class DialogDorbetorForever : BaseGameDialog
 
         // The role breakdown is logged only once per dialog instance, even though Refresh runs
         // every frame.
-        if (!d) {
+        if (!isRoleLogged) {
             PhoenixDebug.Log ("TPX - DEBUG USER ROLE \n " +
                 "!AccountManager.Instance.IsPaidUser : " + (!AccountManager.Instance.IsPaidUser) + "\n " +
                 "(AccountManager.Instance.isSubscriptionAllowed && !AccountManager.Instance.IsSubscribeUser) : " +
                 (AccountManager.Instance.isSubscriptionAllowed) + " && " + (!AccountManager.Instance.IsSubscribeUser) + "\n " +
                 " (AccountManager.Instance.isProductionAllowed && !AccountManager.Instance.IsPremiumUser) : " + 
                 (AccountManager.Instance.isProductionAllowed) + " && " + (!AccountManager.Instance.IsPremiumUser));
-            d = true;
+            isRoleLogged = true;
         }
 
         mBuyFor.SetGray (!enable);
