@@ -433,15 +433,15 @@ public class AnalyticsManager : MonoBehaviour
             // starts it, and only once both the minimum and end targets have been reset to -1.
             mSessionTargetNewTime = MyTime.CurrentUnixTime + 1000;
 
-            Dictionary<string, string> data2 = new Dictionary<string, string>();
-            _AddSessionID(ref data2);
-            data2.Add(EParam.num_save.ToString(), CacheSessionCountSave.ToString());
-            _SendToAppsFlyer(EEvent.saves_used.ToString(), data2);
+            Dictionary<string, string> savesUsedData = new Dictionary<string, string>();
+            _AddSessionID(ref savesUsedData);
+            savesUsedData.Add(EParam.num_save.ToString(), CacheSessionCountSave.ToString());
+            _SendToAppsFlyer(EEvent.saves_used.ToString(), savesUsedData);
             CacheSessionCountSave = 0;
 
-            Dictionary<string, string> data3 = new Dictionary<string, string>();
-            _AddSessionID(ref data3);
-            _SendToAppsFlyer(NetworkManager.Instance.IsConnect ? EEvent.session_with_connectivity.ToString() : EEvent.session_without_connectivity.ToString(), data3);
+            Dictionary<string, string> connectivityData = new Dictionary<string, string>();
+            _AddSessionID(ref connectivityData);
+            _SendToAppsFlyer(NetworkManager.Instance.IsConnect ? EEvent.session_with_connectivity.ToString() : EEvent.session_without_connectivity.ToString(), connectivityData);
         }
     }
 
