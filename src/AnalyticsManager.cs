@@ -784,7 +784,7 @@ public class AnalyticsManager : MonoBehaviour
     string _GetBuildVersion()
     {
         TextAsset buildInfoTextFile = Resources.Load("Configs/build_version") as TextAsset;
-        if (!(buildInfoTextFile != null))
+        if (buildInfoTextFile == null)
         {
             return string.Empty;
         }
