@@ -837,7 +837,7 @@ public partial class AdsManager : MonoBehaviour
 
         // Only rewarded video is stored. Other formats still cancel the watchdog but are otherwise
         // ignored.
-        switch ((ad.AdFormat))
+        switch (ad.AdFormat)
         {
             case FyberPlugin.AdFormat.REWARDED_VIDEO:
                 fyberRewardVideoAd = ad;
