@@ -283,12 +283,12 @@ public class AgeGateGG : BaseGameDialog
     void ReadAgeGateConfig()
     {
         string ageGateFilePath = "Configs/AgeGateConfig";
-        TextAsset tmp = Resources.Load(ageGateFilePath) as TextAsset;
-        if (tmp == null)
+        TextAsset configAsset = Resources.Load(ageGateFilePath) as TextAsset;
+        if (configAsset == null)
             return;
         // The config is optional. With no file or no parsable dictionary, the current
         // AgeGatePolicy values stay as they are.
-        Dictionary<string, object> objects = (Dictionary<string, object>)Json.Deserialize(tmp.text);
+        Dictionary<string, object> objects = (Dictionary<string, object>)Json.Deserialize(configAsset.text);
 
         if (objects != null)
         {
