@@ -82,7 +82,7 @@ public class DialogStartGame : BaseGameDialog
 
     public void OnMultiplayPlayClicked()
     {
-        DialogMultiplayer dialog = (DialogMultiplayer)gameManager.DIALOG_OPENER.OpenDialog(prefabDialogMultiplayer);
+        gameManager.DIALOG_OPENER.OpenDialog(prefabDialogMultiplayer);
         
     }
 
@@ -142,7 +142,7 @@ public class DialogStartGame : BaseGameDialog
         // without waiting again.
         AccountManager.Instance.IsSaveSyncing = false;
 
-        DialogSaveLoad dialogSaveLoad = (DialogSaveLoad)gameManager.DIALOG_OPENER.OpenDialog(prefabDialogSaveLoad, "load");
+        gameManager.DIALOG_OPENER.OpenDialog(prefabDialogSaveLoad, "load");
     }
 
     private void _OnSaveSyncSuccess()
