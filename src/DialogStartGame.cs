@@ -157,19 +157,19 @@ public class DialogStartGame : BaseGameDialog
         dialogSyncing.FinishedLoading(null);
         dialogSyncing = null;
 
-        string tryAgainKey = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_TRY_AGAIN");
-        string continueKey = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_CONTINUE");
+        string tryAgainButtonText = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_TRY_AGAIN");
+        string continueButtonText = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_CONTINUE");
 
         if (error == AccountManager.ESaveSyncingError.TIMEOUT)
         {
-            string titleKey = MyLocalizationManager.LoadKey("_DIALOG_TITLE_SAVE_SYNCING_TIMEOUT");
-            string contentKey = MyLocalizationManager.LoadKey("_DIALOG_CONTENT_SAVE_SYNCING_TIMEOUT");
-            gameManager.CreateYesNoDialog(string.Empty, titleKey, contentKey, tryAgainKey, continueKey, _OnClickSyncAgain, _ShowDialogLoadSave, true);
+            string title = MyLocalizationManager.LoadKey("_DIALOG_TITLE_SAVE_SYNCING_TIMEOUT");
+            string content = MyLocalizationManager.LoadKey("_DIALOG_CONTENT_SAVE_SYNCING_TIMEOUT");
+            gameManager.CreateYesNoDialog(string.Empty, title, content, tryAgainButtonText, continueButtonText, _OnClickSyncAgain, _ShowDialogLoadSave, true);
         }else
         {
-            string titleKey = MyLocalizationManager.LoadKey("_DIALOG_TITLE_SAVE_SYNCING_ERROR");
-            string contentKey = MyLocalizationManager.LoadKey("_DIALOG_CONTENT_SAVE_SYNCING_ERROR");
-            gameManager.CreateYesNoDialog(string.Empty, titleKey, contentKey, tryAgainKey, continueKey, _OnClickSyncAgain, _ShowDialogLoadSave, true);
+            string title = MyLocalizationManager.LoadKey("_DIALOG_TITLE_SAVE_SYNCING_ERROR");
+            string content = MyLocalizationManager.LoadKey("_DIALOG_CONTENT_SAVE_SYNCING_ERROR");
+            gameManager.CreateYesNoDialog(string.Empty, title, content, tryAgainButtonText, continueButtonText, _OnClickSyncAgain, _ShowDialogLoadSave, true);
         }
     }
 
