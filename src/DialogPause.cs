@@ -93,8 +93,8 @@ public class DialogPause : BaseGameDialog
         // 25 and each button label moves up 20. This assumes a child named "Buttons" exists.
         if (Screen.currentResolution.height < 700)
         {
-            Vector2 currentsCalseSize = (m_Buttons.GetComponent<UnityEngine.UI.GridLayoutGroup>().cellSize);
-            m_Buttons.GetComponent<UnityEngine.UI.GridLayoutGroup>().cellSize = new Vector2(currentsCalseSize.x * 0.8f, currentsCalseSize.y * 0.8f);
+            Vector2 currentCellSize = (m_Buttons.GetComponent<UnityEngine.UI.GridLayoutGroup>().cellSize);
+            m_Buttons.GetComponent<UnityEngine.UI.GridLayoutGroup>().cellSize = new Vector2(currentCellSize.x * 0.8f, currentCellSize.y * 0.8f);
             Vector3 pos = m_Buttons.transform.localPosition;
             pos.y -= 25;
             pos.z = 0;
