@@ -373,7 +373,7 @@ public class DialogPause : BaseGameDialog
         // Clearing the flag lets the save dialog open without waiting for the sync any longer.
         AccountManager.Instance.IsSaveSyncing = false;
 
-        DialogSaveLoad dialogSave = (DialogSaveLoad)gameManager.DIALOG_OPENER.OpenDialog(prefabDialogSave, "save");
+        gameManager.DIALOG_OPENER.OpenDialog(prefabDialogSave, "save");
     }
 
     private void _OnSaveSyncSuccess()
