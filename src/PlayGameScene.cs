@@ -121,7 +121,7 @@ public class PlayGameScene : BaseGameScene
 		{
 			webViewIconLoading = MyUtilities.FindChildObject(webviewFeedback, "IconLoading");
 		}
-		if ((bool)_webviewManager)
+		if (_webviewManager)
 		{
 			_webviewManager.onEnableIconLoading = OnEnableIconLoading;
 		}
