@@ -419,7 +419,7 @@ public class PlayGameScene : BaseGameScene
 
 	public void OnBtnEmailClicked()
 	{
-		DialogSendMessage dialogSendMessage = (DialogSendMessage)gameManager.DIALOG_OPENER.OpenDialog(prefabEmail);
+		gameManager.DIALOG_OPENER.OpenDialog(prefabEmail);
 	}
 
 	public int GetGenesisHighScore()
