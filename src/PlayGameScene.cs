@@ -314,13 +314,12 @@ public class PlayGameScene : BaseGameScene
 
 	private bool SkipAdOnResume()
 	{
-		bool flag = false;
 		// The ad is skipped when any one of these holds. The offline, paid and under-age checks
 		// are made again here because they can change between pause and resume. The
 		// !shouldShowAdOnResume term makes this return true whenever no pause armed an ad.
-		flag = (!NetworkManager.Instance.IsConnect || AccountManager.Instance.IsNoAdsVersion || AccountManager.Instance.IsLocalPaidUser || AccountManager.Instance.IsUnderAge || global::GameManager.mLoadingDialog != null || _adManager.skipShowingAdOnResume || !shouldShowAdOnResume);
-		PhoenixDebug.LogError("#ADS - Check SkipAdOnResume\n!NetworkManager.Instance.IsConnect = " + !NetworkManager.Instance.IsConnect + "\nAccountManager.Instance.IsNoAdsVersion = " + AccountManager.Instance.IsNoAdsVersion + "\nAccountManager.Instance.IsLocalPaidUser = " + AccountManager.Instance.IsLocalPaidUser + "\nAccountManager.Instance.IsUnderAge = " + AccountManager.Instance.IsUnderAge + "\n(GameManager.mLoadingDialog != null) = " + (global::GameManager.mLoadingDialog != null) + "\n_adManager.skipShowingAdOnResume = " + _adManager.skipShowingAdOnResume + "\n!shouldShowAdOnResume = " + !shouldShowAdOnResume + "\nwillSkip = " + flag);
-		return flag;
+		bool willSkip = (!NetworkManager.Instance.IsConnect || AccountManager.Instance.IsNoAdsVersion || AccountManager.Instance.IsLocalPaidUser || AccountManager.Instance.IsUnderAge || global::GameManager.mLoadingDialog != null || _adManager.skipShowingAdOnResume || !shouldShowAdOnResume);
+		PhoenixDebug.LogError("#ADS - Check SkipAdOnResume\n!NetworkManager.Instance.IsConnect = " + !NetworkManager.Instance.IsConnect + "\nAccountManager.Instance.IsNoAdsVersion = " + AccountManager.Instance.IsNoAdsVersion + "\nAccountManager.Instance.IsLocalPaidUser = " + AccountManager.Instance.IsLocalPaidUser + "\nAccountManager.Instance.IsUnderAge = " + AccountManager.Instance.IsUnderAge + "\n(GameManager.mLoadingDialog != null) = " + (global::GameManager.mLoadingDialog != null) + "\n_adManager.skipShowingAdOnResume = " + _adManager.skipShowingAdOnResume + "\n!shouldShowAdOnResume = " + !shouldShowAdOnResume + "\nwillSkip = " + willSkip);
+		return willSkip;
 	}
 
 	public void ReturnToGame(string data = "")
