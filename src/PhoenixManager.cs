@@ -285,7 +285,7 @@ public class PhoenixManager : MonoBehaviour
     var savedROM = Resources.Load<TextAsset>("RevengeOfShinobi");
     var rom = savedROM.bytes;
     Debug.Log("Data: " + rom.Length);
-    var isStart = StartGameJenesis(rom, rom.Length);
+    StartGameJenesis(rom, rom.Length);
 
     // A pending save path is used once and then cleared, so a scene reload does not load the same
     // save again.
@@ -418,8 +418,7 @@ public class PhoenixManager : MonoBehaviour
   }
 
   public void SaveGame(string filePath, SaveStateCompleted callback) {
-    var status = false;
-    status = SaveGameJenesis(filePath);
+    var status = SaveGameJenesis(filePath);
     if (callback != null) {
       callback(status);
     }
