@@ -501,6 +501,6 @@ public class PhoenixManager : MonoBehaviour
   }
 
   public void SetButtonLayout(int buttonLayout) {
-    EnableSixButtonControllJenesis(buttonLayout == 6 ? true : false);
+    EnableSixButtonControllJenesis(buttonLayout == Controller_ButtonLayout_6 ? true : false);
   }
 }
