@@ -205,7 +205,7 @@ public class PhoenixManager : MonoBehaviour
       oldFpsCounter = 0;
       // 1000 / 60 ms is about 16.67 ms, or 166666 ticks per emulated frame.
       long updateDuration = (long)((1000f / PHOENIX_TARGET_FPS) * TimeSpan.TicksPerMillisecond);
-      long slowDowmDuration = (long)((1000f / (PHOENIX_TARGET_FPS + 2)) * TimeSpan.TicksPerMillisecond);
+      long slowDownDuration = (long)((1000f / (PHOENIX_TARGET_FPS + 2)) * TimeSpan.TicksPerMillisecond);
       long lastOverTime = 0;
       int continuousOverTime = 0;
       int continuousOnTimeTick = 0;
@@ -485,8 +485,8 @@ public class PhoenixManager : MonoBehaviour
 
     if (State == ConsoleState.Playing) {
       try {
-        var gm = GetByteAtJenesis(System.Convert.ToUInt32(GameConfigs.gameModeAddress));
-        var useOnlyMode = GameConfigs.actionModeList.IndexOf(gm) < 0;
+        var gameMode = GetByteAtJenesis(System.Convert.ToUInt32(GameConfigs.gameModeAddress));
+        var useOnlyMode = GameConfigs.actionModeList.IndexOf(gameMode) < 0;
         inputController.UpdateStartButton(useOnlyMode);
       }
       catch (System.Exception) {
