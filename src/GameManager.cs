@@ -146,8 +146,8 @@ public class GameManager : MonoBehaviour
     {
         // Defaults to 1 so a first launch starts with sound on; any stored value other than 1
         // counts as off.
-        int id = PlayerPrefs.GetInt(soundPref, 1);
-        soundSetting = (id == 1 ? true : false);
+        int storedValue = PlayerPrefs.GetInt(soundPref, 1);
+        soundSetting = (storedValue == 1 ? true : false);
 
         EnableAudioLib(soundSetting);
     }
