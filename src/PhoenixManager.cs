@@ -205,7 +205,7 @@ public class PhoenixManager : MonoBehaviour
       oldFpsCounter = 0;
       // 1000 / 60 ms is about 16.67 ms, or 166666 ticks per emulated frame.
       long updateDuration = (long)((1000f / PHOENIX_TARGET_FPS) * TimeSpan.TicksPerMillisecond);
-      long slowDowmDuration = (long)((1000f / (PHOENIX_TARGET_FPS + 2)) * TimeSpan.TicksPerMillisecond);
+      long slowDownDuration = (long)((1000f / (PHOENIX_TARGET_FPS + 2)) * TimeSpan.TicksPerMillisecond);
       long lastOverTime = 0;
       int continuousOverTime = 0;
       int continuousOnTimeTick = 0;
@@ -285,7 +285,7 @@ public class PhoenixManager : MonoBehaviour
     var savedROM = Resources.Load<TextAsset>("RevengeOfShinobi");
     var rom = savedROM.bytes;
     Debug.Log("Data: " + rom.Length);
-    var isStart = StartGameJenesis(rom, rom.Length);
+    StartGameJenesis(rom, rom.Length);
 
     // A pending save path is used once and then cleared, so a scene reload does not load the same
     // save again.
@@ -418,8 +418,7 @@ public class PhoenixManager : MonoBehaviour
   }
 
   public void SaveGame(string filePath, SaveStateCompleted callback) {
-    var status = false;
-    status = SaveGameJenesis(filePath);
+    var status = SaveGameJenesis(filePath);
     if (callback != null) {
       callback(status);
     }
@@ -486,8 +485,8 @@ public class PhoenixManager : MonoBehaviour
 
     if (State == ConsoleState.Playing) {
       try {
-        var gm = GetByteAtJenesis(System.Convert.ToUInt32(GameConfigs.gameModeAddress));
-        var useOnlyMode = GameConfigs.actionModeList.IndexOf(gm) < 0;
+        var gameMode = GetByteAtJenesis(System.Convert.ToUInt32(GameConfigs.gameModeAddress));
+        var useOnlyMode = GameConfigs.actionModeList.IndexOf(gameMode) < 0;
         inputController.UpdateStartButton(useOnlyMode);
       }
       catch (System.Exception) {
@@ -502,6 +501,6 @@ public class PhoenixManager : MonoBehaviour
   }
 
   public void SetButtonLayout(int buttonLayout) {
-    EnableSixButtonControllJenesis(buttonLayout == 6 ? true : false);
+    EnableSixButtonControllJenesis(buttonLayout == Controller_ButtonLayout_6 ? true : false);
   }
 }
