@@ -36,7 +36,7 @@ namespace Player
             { "prefabDorbetorForever", typeof(DialogDorbetorForever) }, { "prefabSubscribeNews", typeof(DialogSubscribeNews) },
             { "prefabDialogControl", typeof(DialogControls) }, { "prefabDialog2Buttons", typeof(Dialog2Buttons) },
             { "prefabDialogPause", typeof(DialogPause) }, { "prefabDialogMultiplayer", typeof(DialogMultiplayer) },
-            { "prefabDialogCreateJoin", typeof(DiaLogCreateJoinHost) }, { "prefabRemoveAdsDescDialog", typeof(DialogRemoveDescAds) },
+            { "prefabDialogCreateJoin", typeof(DialogCreateJoinHost) }, { "prefabRemoveAdsDescDialog", typeof(DialogRemoveDescAds) },
             { "mPrefabRemoveAdsDescDialog", typeof(DialogRemoveDescAds) },
         };
         static readonly Dictionary<Type, GameObject> dialogAssets = new Dictionary<Type, GameObject>();

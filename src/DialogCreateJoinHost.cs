@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// The same dialog serves two modes. The data string "Join" shows the join panel, and any other
 /// string shows the create panel with that string as its content.
 /// </summary>
-public class DiaLogCreateJoinHost : BaseGameDialog
+public class DialogCreateJoinHost : BaseGameDialog
 {
     enum DialogHostType
     {
