@@ -59,10 +59,7 @@ public class AndroidPermissionGranter : MonoBehaviour {
 		if (noodlePermissionGranterClass == null)
 			initialize();
 			
-		bool isGranted = false;
-		isGranted = noodlePermissionGranterClass.CallStatic<bool>("isCoarseLocationPermissionGranted", new object[]{((int)permission)});
-		
-		return isGranted;
+		return noodlePermissionGranterClass.CallStatic<bool>("isCoarseLocationPermissionGranted", new object[]{((int)permission)});
 	}
 	
 	/// <summary>
