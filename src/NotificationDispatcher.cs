@@ -21,7 +21,7 @@ public class NotificationDispatcher
     /// <summary>
     /// 1 hour, 2 days, 3 days, 7 days, 14 days, 30 days, 45 days
     /// </summary>
-    private static int[] repeatIntervals_RELEASE = new int[] { 3600, 2 * 24 * 3600, 3 * 24 * 3600, 7 * 24 * 3600, 14 * 24 * 3600, 30 * 24 * 3600, 45 * 24 * 3600 };
+    private static int[] repeatIntervals_RELEASE = new int[] { HOUR, 2 * DAY, 3 * DAY, 7 * DAY, 14 * DAY, 30 * DAY, 45 * DAY };
 
     const int HOUR = 3600;
     const int DAY = 24 * HOUR;
