@@ -93,9 +93,7 @@ public class NotificationDispatcher
         if(testMode == NOTIFICATION_MODE.RELEASE && seconds > HOUR)
         {
             // Seconds are replaced by the given second, and the kind is set to local time.
-            DateTime newTime = new DateTime(deployedTime.Year, deployedTime.Month, deployedTime.Day, hour, minute, second, DateTimeKind.Local);
-
-            return newTime;
+            return new DateTime(deployedTime.Year, deployedTime.Month, deployedTime.Day, hour, minute, second, DateTimeKind.Local);
         }
 
         return deployedTime;
