@@ -170,13 +170,12 @@ public class DialogSubscribeNews : BaseGameDialog
         {
             return false;
         }
-        int num = email.IndexOf('@');
-        if (num <= 0)
+        int atIndex = email.IndexOf('@');
+        if (atIndex <= 0)
         {
             return false;
         }
         // The search starts at the '@' itself, which is never '.', so only dots after it count.
-        int num2 = email.IndexOf('.', num);
-        return num2 >= 0;
+        return email.IndexOf('.', atIndex) >= 0;
     }
 }
