@@ -149,8 +149,7 @@ public class DialogSubscribeNews : BaseGameDialog
         // The toggle writes straight to PlayerPrefs, then reads the flag back to set the tick
         // mark.
         DialogSubscribeNews.HideSubscribeDialog = !DialogSubscribeNews.HideSubscribeDialog;
-        bool active = DialogSubscribeNews.HideSubscribeDialog;
-        this.doNotShowThisAgainCheck.SetActive(active);
+        this.doNotShowThisAgainCheck.SetActive(DialogSubscribeNews.HideSubscribeDialog);
     }
 
     /// <summary>
