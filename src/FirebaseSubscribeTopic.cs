@@ -101,8 +101,8 @@ public class FirebaseSubscribeTopic
 		// line, indexing [1] throws.
 		TextAsset buildVersion = Resources.Load ("Configs/build_version") as TextAsset;
 		if (buildVersion != null) {
-			string[] sizes = buildVersion.text.Split('\n');
-			return sizes [0].Split ('=')[1];
+			string[] lines = buildVersion.text.Split('\n');
+			return lines [0].Split ('=')[1];
 		}
 		return string.Empty;
 	}
