@@ -424,7 +424,7 @@ public class DialogLeaderBoards : BaseGameDialog {
 
 	void AddPlayerToLeaderBoard(int a_rank,string a_name,string a_score,bool ismine = false)
 	{
-		GameObject newPlayer = Instantiate(prefabPlayer,obList.transform) as GameObject;
+		GameObject newPlayer = Instantiate(prefabPlayer,obList.transform);
 		newPlayer.transform.localScale = Vector3.one;
 		newPlayer.transform.localPosition = Vector3.zero;
 		newPlayer.GetComponent<PlayerLeaderboards>().SetInfo(a_rank,a_name,a_score,ismine);
