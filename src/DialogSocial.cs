@@ -116,7 +116,7 @@ public class DialogSocial : BaseGameDialog
                     {
                         // The last argument marks the row of the signed-in Play Games user so it
                         // is highlighted.
-                        userController.Init(score.rank, profile.userName, score.value, (GooglePlayGames.PlayGamesPlatform.Instance.localUser as IUserProfile).id == profile.id);
+                        userController.Init(score.rank, profile.userName, score.value, GooglePlayGames.PlayGamesPlatform.Instance.localUser.id == profile.id);
                     }
                 }
             }
