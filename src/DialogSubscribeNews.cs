@@ -149,8 +149,7 @@ public class DialogSubscribeNews : BaseGameDialog
         // The toggle writes straight to PlayerPrefs, then reads the flag back to set the tick
         // mark.
         DialogSubscribeNews.HideSubscribeDialog = !DialogSubscribeNews.HideSubscribeDialog;
-        bool active = DialogSubscribeNews.HideSubscribeDialog;
-        this.doNotShowThisAgainCheck.SetActive(active);
+        this.doNotShowThisAgainCheck.SetActive(DialogSubscribeNews.HideSubscribeDialog);
     }
 
     /// <summary>
@@ -170,13 +169,12 @@ public class DialogSubscribeNews : BaseGameDialog
         {
             return false;
         }
-        int num = email.IndexOf('@');
-        if (num <= 0)
+        int atIndex = email.IndexOf('@');
+        if (atIndex <= 0)
         {
             return false;
         }
         // The search starts at the '@' itself, which is never '.', so only dots after it count.
-        int num2 = email.IndexOf('.', num);
-        return num2 >= 0;
+        return email.IndexOf('.', atIndex) >= 0;
     }
 }
