@@ -340,7 +340,7 @@ public abstract class BaseGameScene : MonoBehaviour {
 				UpdateOverlay (-1);
 				OnBecomeForeground ();
 			}
-			Destroy ((GameObject)dialog.gameObject,0.5f);
+			Destroy (dialog.gameObject,0.5f);
 		}
 	}
 
@@ -373,7 +373,7 @@ public abstract class BaseGameScene : MonoBehaviour {
 					UpdateOverlay(-1);
 					OnBecomeForeground();
 				}
-				Destroy((GameObject)dialog.gameObject, 0.5f);
+				Destroy(dialog.gameObject, 0.5f);
 
 				// Any pending loading dialog is finished and released whenever a pop dialog
 				// closes.
@@ -400,7 +400,7 @@ public abstract class BaseGameScene : MonoBehaviour {
 			dialog.OnClose (data);
 			// The top dialog is closed and popped here, so the loop below neither closes it a
 			// second time nor pushes it back.
-			Destroy ((GameObject)dialog.gameObject,0.5f);
+			Destroy (dialog.gameObject,0.5f);
 			dStack.Pop ();
 
 			while (dStack.Count > 0) {
@@ -408,7 +408,7 @@ public abstract class BaseGameScene : MonoBehaviour {
 
 				if (dialog.CanBeClosedIndirectly) {
 					dialog.OnClose (data);
-					Destroy ((GameObject)dialog.gameObject,0.5f);
+					Destroy (dialog.gameObject,0.5f);
 				} else {
 					restoredDialogs.Add (dialog);
 				}
@@ -498,7 +498,7 @@ public abstract class BaseGameScene : MonoBehaviour {
 				UpdateOverlay (-1);
 				OnBecomeForeground ();
 			}
-			Destroy ((GameObject)top.gameObject, 0.5f);
+			Destroy (top.gameObject, 0.5f);
 		}
 
 	}
