@@ -40,7 +40,7 @@ public class SplashScene : BaseGameScene
 		gameManager.SplashScene = this;
 
 		// The key defaults to 1, so the user is asked unless the stored value is something else.
-		shouldAskForLocationPermission = PlayerPrefs.GetInt(GameConfigs.KEY_SHOULD_ASK_FOR_LOCATION_PERMISSION, (int)1) == 1;		
+		shouldAskForLocationPermission = PlayerPrefs.GetInt(GameConfigs.KEY_SHOULD_ASK_FOR_LOCATION_PERMISSION, 1) == 1;		
 
 		// Hide debug and show button temporarily
 		showLog.SetActive(false);
@@ -91,7 +91,7 @@ public class SplashScene : BaseGameScene
 		PhoenixDebug.Log("PHX - SHOW INSTRUCTION");
 		string helpMessage = string.Format(MyLocalizationManager.LoadKey("_LOCATION_ENABLE_PERMISSIONS"), Application.productName);
 
-		DialogConfirmation dialog = gameManager.CreateConfirmationDialog(string.Empty, helpMessage, false, ContinueToMainMenu);
+		gameManager.CreateConfirmationDialog(string.Empty, helpMessage, false, ContinueToMainMenu);
 	}
 
 	public void StartScene(string data = "")
