@@ -7,7 +7,6 @@ public class CountryDetectoriOS : MonoBehaviour {
 	
 	public static string GetCountryCode ()
 	{
-		string ret = string.Empty;
-		return ret;
+		return string.Empty;
 	}
 }
