@@ -28,7 +28,7 @@ public class ConsoleLogoLocalizer : MonoBehaviour
         // wins.
         for (int i = 0; i < region.Length; i++)
         {
-            if (myCountryCode.ToLower().ToString().Equals(region[i].countryCode.ToLower()))
+            if (myCountryCode.ToLower().Equals(region[i].countryCode.ToLower()))
             {
                 consoleLogo.sprite = region[i].logo;
             }
