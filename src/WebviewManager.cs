@@ -211,9 +211,9 @@ public class WebviewManager : MonoBehaviour
 		_Init();
 		if (hideNativeBannerOnOpen)
 		{
-			var mMainMenu = FindObjectOfType<MainMenuScene>();
-			if (mMainMenu != null)
-				mMainMenu.HideNativeBanner();
+			var mainMenu = FindObjectOfType<MainMenuScene>();
+			if (mainMenu != null)
+				mainMenu.HideNativeBanner();
 		}
 		mIsShowTopBar = isShowTopBar;
 		willShowNativeBannerOnClose = showNativeBannerOnClose;
