@@ -243,19 +243,18 @@ public class WebviewManager : MonoBehaviour
 			mRectWebview = new Rect(0, 0, Screen.width, Screen.height);
 			// Top bar height is 9% of screen height, e.g. 1920 gives 172 px; each of the three
 			// buttons is 1.25 times that wide (215 px), packed from the right edge.
-			int d = isShowTopBar ? (int)(Screen.height * 0.09F) : 0;
-			mRectTopBar = new Rect(mRectWebview.xMin, mRectWebview.yMin, Screen.width, d);
-			int anchorLen = d;
-			int padding = (int)(anchorLen * 1.25F);
-			mRectClose = new Rect(mRectWebview.xMax - padding, mRectWebview.yMin, padding, anchorLen);
-			mRectForward = new Rect(mRectWebview.xMax - padding * 2, mRectWebview.yMin, padding, anchorLen);
-			mRectBack = new Rect(mRectWebview.xMax - padding * 3, mRectWebview.yMin, padding, anchorLen);
+			int barHeight = isShowTopBar ? (int)(Screen.height * 0.09F) : 0;
+			mRectTopBar = new Rect(mRectWebview.xMin, mRectWebview.yMin, Screen.width, barHeight);
+			int buttonWidth = (int)(barHeight * 1.25F);
+			mRectClose = new Rect(mRectWebview.xMax - buttonWidth, mRectWebview.yMin, buttonWidth, barHeight);
+			mRectForward = new Rect(mRectWebview.xMax - buttonWidth * 2, mRectWebview.yMin, buttonWidth, barHeight);
+			mRectBack = new Rect(mRectWebview.xMax - buttonWidth * 3, mRectWebview.yMin, buttonWidth, barHeight);
 			
 			// Font grows with the bar: 13 + 172 / 3 = 70 at 1920 px height.
-			mStyleTopBar.fontSize = 13 + d / 3;
+			mStyleTopBar.fontSize = 13 + barHeight / 3;
 						
 			// The top margin equals the bar height so the page starts below the IMGUI bar.
-			mWebViewObject.SetMargins((int)mRectWebview.xMin, (int)mRectWebview.yMin + d, Screen.width - (int)mRectWebview.xMax, Screen.height - (int)mRectWebview.yMax);
+			mWebViewObject.SetMargins((int)mRectWebview.xMin, (int)mRectWebview.yMin + barHeight, Screen.width - (int)mRectWebview.xMax, Screen.height - (int)mRectWebview.yMax);
 		}
 		mWebViewObject.useGUILayout = true;
 		
