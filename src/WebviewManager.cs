@@ -107,8 +107,7 @@ public class WebviewManager : MonoBehaviour
 			// English-family columns only: GB maps to 0, US to 1, AU to 2, CA to 8. Any other
 			// country keeps the current index, so a device that is neither keeps 1.
 			if (mLastLanguageIndex == 0 || mLastLanguageIndex == 1 || mLastLanguageIndex == 2 || mLastLanguageIndex == 8) {
-				string countryCode = String.Empty;
-				countryCode = CountryDetectorAndroid.GetCountryCode();
+				string countryCode = CountryDetectorAndroid.GetCountryCode();
 				switch (countryCode) {
 				case "GB":
 					mLastLanguageIndex = 0;
