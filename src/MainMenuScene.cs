@@ -1188,8 +1188,7 @@ public class MainMenuScene : BaseGameScene
 
     IEnumerator SubscribeNews(string email)
     {
-        var loadingDialog = gameManager.CreateLoadingDialog(string.Empty, MyLocalizationManager.LoadKey("_DIALOG_PURCHASE_NO_ADS_PROCESSING"));
-        GameManager.mLoadingDialog = loadingDialog;
+        GameManager.mLoadingDialog = gameManager.CreateLoadingDialog(string.Empty, MyLocalizationManager.LoadKey("_DIALOG_PURCHASE_NO_ADS_PROCESSING"));
         GameManager.mLoadingDialog.SetActiveButton(false);
 
         string basicAuthentication = "apiuser:MAILCHIMP_API_KEY" + "-" + "us10";
