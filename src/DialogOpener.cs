@@ -31,7 +31,7 @@ public class DialogOpener : MonoBehaviour
         {
             return null;
         }
-        GameObject dialog = Instantiate(this.dialogPrefab.gameObject) as GameObject;
+        GameObject dialog = Instantiate(this.dialogPrefab.gameObject);
         dialog.SetActive(true);
         // Zero scale keeps the dialog invisible until something scales it up.
         dialog.transform.localScale = Vector3.zero;
