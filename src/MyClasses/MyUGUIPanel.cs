@@ -54,11 +54,11 @@ namespace MyClasses
             // In order to adjust position and scale by pivot of RectTransform component, the "Panels" game object should be placed right under its parent
             GameObject parent = mIsHUD ? MyUGUIManager.Instance.CanvasOnTop : MyUGUIManager.Instance.Canvas;
             // The container is created once per canvas and reused by every later panel.
-            GameObject panelContatiner = MyUtilities.FindChildObject(parent, "Panels");
-            if (panelContatiner == null)
+            GameObject panelContainer = MyUtilities.FindChildObject(parent, "Panels");
+            if (panelContainer == null)
             {
-                panelContatiner = new GameObject("Panels");
-                RectTransform rectTransform = panelContatiner.AddComponent<RectTransform>();
+                panelContainer = new GameObject("Panels");
+                RectTransform rectTransform = panelContainer.AddComponent<RectTransform>();
                 // Anchors at 0 and 1 with zero offsets stretch the container over the whole
                 // canvas, and its pivot sits at the centre.
                 rectTransform.offsetMin = Vector2.zero;
@@ -66,15 +66,15 @@ namespace MyClasses
                 rectTransform.anchorMin = Vector2.zero;
                 rectTransform.anchorMax = Vector2.one;
                 rectTransform.pivot = Vector2.one * 0.5f;
-                panelContatiner.AddComponent<CanvasRenderer>();
-                panelContatiner.transform.SetParent(parent.transform, false);
+                panelContainer.AddComponent<CanvasRenderer>();
+                panelContainer.transform.SetParent(parent.transform, false);
                 // Earlier siblings draw first, so the other children of the canvas render on top
                 // of the panels.
-                panelContatiner.transform.SetAsFirstSibling();
+                panelContainer.transform.SetAsFirstSibling();
             }
             // An existing child with the prefab name is reused, so initialising again does not
             // create a duplicate.
-            Root = MyUtilities.FindChildObject(panelContatiner, PrefabName);
+            Root = MyUtilities.FindChildObject(panelContainer, PrefabName);
             if (Root == null)
             {
                 // Loads Resources/Prefabs/UGUI/Panels/<PrefabName>.
@@ -83,8 +83,8 @@ namespace MyClasses
                 // PrefabName below.
                 panelRoot.name = PrefabName;
                 // Passing false keeps the prefab's local layout under the container.
-                panelRoot.transform.SetParent(panelContatiner.transform, false);
-                Root = MyUtilities.FindChildObject(panelContatiner, PrefabName);
+                panelRoot.transform.SetParent(panelContainer.transform, false);
+                Root = MyUtilities.FindChildObject(panelContainer, PrefabName);
             }
             // Panels are left inactive after init.
             Root.SetActive(false);
