@@ -524,51 +524,51 @@ namespace MyClasses
 			return stream;
 		}
 		
-		static private StringBuilder mStringBuilerConvert = new StringBuilder();
+		static private StringBuilder mStringBuilderConvert = new StringBuilder();
 		/// <summary>
 		/// Shares a builder with ConvertArrayFloatToString, so these must not run concurrently.
 		/// Returns "" for an empty array.
 		/// </summary>
 		public static string ConvertArrayIntToString(int[] content, char mergeChar)
 		{
-			if (mStringBuilerConvert == null)
+			if (mStringBuilderConvert == null)
 			
-				mStringBuilerConvert = new StringBuilder();
+				mStringBuilderConvert = new StringBuilder();
 			
-			mStringBuilerConvert.Length = 0;
+			mStringBuilderConvert.Length = 0;
 			
 			for(int i=0; i<content.Length; i++)
 			{
 				if (i > 0)
 				{
-					mStringBuilerConvert.Append(mergeChar);
+					mStringBuilderConvert.Append(mergeChar);
 				}
 				
-				mStringBuilerConvert.Append(content[i]);
+				mStringBuilderConvert.Append(content[i]);
 			}
 			
-			return mStringBuilerConvert.ToString();
+			return mStringBuilderConvert.ToString();
 		}
 		
 		public static string ConvertArrayFloatToString(float[] content, char mergeChar)
 		{
-			if (mStringBuilerConvert == null)
+			if (mStringBuilderConvert == null)
 			
-				mStringBuilerConvert = new StringBuilder();
+				mStringBuilderConvert = new StringBuilder();
 			
-			mStringBuilerConvert.Length = 0;
+			mStringBuilderConvert.Length = 0;
 			
 			for(int i=0; i<content.Length; i++)
 			{
 				if (i > 0)
 				{
-					mStringBuilerConvert.Append(mergeChar);
+					mStringBuilderConvert.Append(mergeChar);
 				}
 				
-				mStringBuilerConvert.Append(content[i]);
+				mStringBuilderConvert.Append(content[i]);
 			}
 			
-			return mStringBuilerConvert.ToString();
+			return mStringBuilderConvert.ToString();
 		}
 		
 		public static string[] ConvertListObjectToArrayString(List<object> list)
