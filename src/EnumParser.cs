@@ -13,16 +13,16 @@ public class EnumParser
 	/// </summary>
 	public static object ConvertToEnum(Type enumType, string key)
 	{
-		string keyValue = enumType.Name + "." + key.ToLower();
-		if (EnumDB.ContainsKey(keyValue))
+		string cacheKey = enumType.Name + "." + key.ToLower();
+		if (EnumDB.ContainsKey(cacheKey))
 		{
-			return EnumDB[keyValue];
+			return EnumDB[cacheKey];
 		}
 		else
 		{
 			// Enum.Parse throws for an unknown name, and nothing is cached then.
-			EnumDB[keyValue] = Enum.Parse(enumType, key);
-			return EnumDB[keyValue];
+			EnumDB[cacheKey] = Enum.Parse(enumType, key);
+			return EnumDB[cacheKey];
 		}
 	}
 }
