@@ -53,18 +53,18 @@ public class Dialog2Buttons : BaseGameDialog
         {
             if (!string.IsNullOrEmpty(data))
             {
-                IDictionary iDictionary = (IDictionary)Json.Deserialize(data);
-                if (iDictionary != null)
+                IDictionary dict = (IDictionary)Json.Deserialize(data);
+                if (dict != null)
                 {
-                    if (iDictionary.Contains("positiveColor"))
+                    if (dict.Contains("positiveColor"))
                     {
-                        Dialog2Buttons.BackgroundColor color = (Dialog2Buttons.BackgroundColor)Enum.Parse(typeof(Dialog2Buttons.BackgroundColor), (string)iDictionary["positiveColor"]);
-                        this.UpdateBackground(this.bgPositiveButton, color);
+                        Dialog2Buttons.BackgroundColor positiveColor = (Dialog2Buttons.BackgroundColor)Enum.Parse(typeof(Dialog2Buttons.BackgroundColor), (string)dict["positiveColor"]);
+                        this.UpdateBackground(this.bgPositiveButton, positiveColor);
                     }
-                    if (iDictionary.Contains("negativeColor"))
+                    if (dict.Contains("negativeColor"))
                     {
-                        Dialog2Buttons.BackgroundColor color2 = (Dialog2Buttons.BackgroundColor)Enum.Parse(typeof(Dialog2Buttons.BackgroundColor), (string)iDictionary["negativeColor"]);
-                        this.UpdateBackground(this.bgNegativeButton, color2);
+                        Dialog2Buttons.BackgroundColor negativeColor = (Dialog2Buttons.BackgroundColor)Enum.Parse(typeof(Dialog2Buttons.BackgroundColor), (string)dict["negativeColor"]);
+                        this.UpdateBackground(this.bgNegativeButton, negativeColor);
                     }
                 }
             }
@@ -136,11 +136,11 @@ public class Dialog2Buttons : BaseGameDialog
         }
         // The enum value indexes backgroundSprites. An index past the end falls back to sprite 0,
         // e.g. Blue (2) with two sprites shows sprite 0.
-        int num = (int)color;
-        if (num >= this.backgroundSprites.Length)
+        int index = (int)color;
+        if (index >= this.backgroundSprites.Length)
         {
-            num = 0;
+            index = 0;
         }
-        image.sprite = this.backgroundSprites[num];
+        image.sprite = this.backgroundSprites[index];
     }
 }
