@@ -148,8 +148,8 @@ public class AdvancedControlEditor : MonoBehaviour
 	{
 		// The result of ScreenToWorldPoint is assigned to localPosition. This only matches the
 		// intended spot while the dragger's parent sits at the world origin.
-		dPad.side = ((PlayerPrefs.GetString(dPad.keyName + "_side", "L") != "L") ? global::ButtonDragger.Side.RIGHT : global::ButtonDragger.Side.LEFT);
-		if (dPad.side == global::ButtonDragger.Side.LEFT)
+		dPad.side = ((PlayerPrefs.GetString(dPad.keyName + "_side", "L") != "L") ? ButtonDragger.Side.RIGHT : ButtonDragger.Side.LEFT);
+		if (dPad.side == ButtonDragger.Side.LEFT)
 		{
 			dPad.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * PlayerPrefs.GetFloat(dPad.keyName + "_offset_x", controlLayoutManager.DPAD_DEF.x), Screen.height * PlayerPrefs.GetFloat(dPad.keyName + "_offset_y", controlLayoutManager.DPAD_DEF.y), 0f));
 		}
@@ -158,8 +158,8 @@ public class AdvancedControlEditor : MonoBehaviour
 			// Right side: an offset of 0.1 at width 1920 gives pixel x 1920 * (1 - 0.1) = 1728.
 			dPad.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * (1f - PlayerPrefs.GetFloat(dPad.keyName + "_offset_x", controlLayoutManager.DPAD_DEF.x)), Screen.height * PlayerPrefs.GetFloat(dPad.keyName + "_offset_y", controlLayoutManager.DPAD_DEF.y), 0f));
 		}
-		buttonA.side = ((PlayerPrefs.GetString(buttonA.keyName + "_side", "R") != "L") ? global::ButtonDragger.Side.RIGHT : global::ButtonDragger.Side.LEFT);
-		if (buttonA.side == global::ButtonDragger.Side.LEFT)
+		buttonA.side = ((PlayerPrefs.GetString(buttonA.keyName + "_side", "R") != "L") ? ButtonDragger.Side.RIGHT : ButtonDragger.Side.LEFT);
+		if (buttonA.side == ButtonDragger.Side.LEFT)
 		{
 			buttonA.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * PlayerPrefs.GetFloat(buttonA.keyName + "_offset_x", controlLayoutManager.BTNA_DEF.x), Screen.height * PlayerPrefs.GetFloat(buttonA.keyName + "_offset_y", controlLayoutManager.BTNA_DEF.y), 0f));
 		}
@@ -167,8 +167,8 @@ public class AdvancedControlEditor : MonoBehaviour
 		{
 			buttonA.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * (1f - PlayerPrefs.GetFloat(buttonA.keyName + "_offset_x", controlLayoutManager.BTNA_DEF.x)), Screen.height * PlayerPrefs.GetFloat(buttonA.keyName + "_offset_y", controlLayoutManager.BTNA_DEF.y), 0f));
 		}
-		buttonB.side = ((PlayerPrefs.GetString(buttonB.keyName + "_side", "R") != "L") ? global::ButtonDragger.Side.RIGHT : global::ButtonDragger.Side.LEFT);
-		if (buttonB.side == global::ButtonDragger.Side.LEFT)
+		buttonB.side = ((PlayerPrefs.GetString(buttonB.keyName + "_side", "R") != "L") ? ButtonDragger.Side.RIGHT : ButtonDragger.Side.LEFT);
+		if (buttonB.side == ButtonDragger.Side.LEFT)
 		{
 			buttonB.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * PlayerPrefs.GetFloat(buttonB.keyName + "_offset_x", controlLayoutManager.BTNB_DEF.x), Screen.height * PlayerPrefs.GetFloat(buttonB.keyName + "_offset_y", controlLayoutManager.BTNB_DEF.y), 0f));
 		}
@@ -176,8 +176,8 @@ public class AdvancedControlEditor : MonoBehaviour
 		{
 			buttonB.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * (1f - PlayerPrefs.GetFloat(buttonB.keyName + "_offset_x", controlLayoutManager.BTNB_DEF.x)), Screen.height * PlayerPrefs.GetFloat(buttonB.keyName + "_offset_y", controlLayoutManager.BTNB_DEF.y), 0f));
 		}
-		buttonC.side = ((PlayerPrefs.GetString(buttonC.keyName + "_side", "R") != "L") ? global::ButtonDragger.Side.RIGHT : global::ButtonDragger.Side.LEFT);
-		if (buttonC.side == global::ButtonDragger.Side.LEFT)
+		buttonC.side = ((PlayerPrefs.GetString(buttonC.keyName + "_side", "R") != "L") ? ButtonDragger.Side.RIGHT : ButtonDragger.Side.LEFT);
+		if (buttonC.side == ButtonDragger.Side.LEFT)
 		{
 			buttonC.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * PlayerPrefs.GetFloat(buttonC.keyName + "_offset_x", controlLayoutManager.BTNC_DEF.x), Screen.height * PlayerPrefs.GetFloat(buttonC.keyName + "_offset_y", controlLayoutManager.BTNC_DEF.y), 0f));
 		}
@@ -185,8 +185,8 @@ public class AdvancedControlEditor : MonoBehaviour
 		{
 			buttonC.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * (1f - PlayerPrefs.GetFloat(buttonC.keyName + "_offset_x", controlLayoutManager.BTNC_DEF.x)), Screen.height * PlayerPrefs.GetFloat(buttonC.keyName + "_offset_y", controlLayoutManager.BTNC_DEF.y), 0f));
 		}
-		buttonX.side = ((PlayerPrefs.GetString(buttonX.keyName + "_side", "R") != "L") ? global::ButtonDragger.Side.RIGHT : global::ButtonDragger.Side.LEFT);
-		if (buttonX.side == global::ButtonDragger.Side.LEFT)
+		buttonX.side = ((PlayerPrefs.GetString(buttonX.keyName + "_side", "R") != "L") ? ButtonDragger.Side.RIGHT : ButtonDragger.Side.LEFT);
+		if (buttonX.side == ButtonDragger.Side.LEFT)
 		{
 			buttonX.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * PlayerPrefs.GetFloat(buttonX.keyName + "_offset_x", controlLayoutManager.BTNX_DEF.x), Screen.height * PlayerPrefs.GetFloat(buttonX.keyName + "_offset_y", controlLayoutManager.BTNX_DEF.y), 0f));
 		}
@@ -194,8 +194,8 @@ public class AdvancedControlEditor : MonoBehaviour
 		{
 			buttonX.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * (1f - PlayerPrefs.GetFloat(buttonX.keyName + "_offset_x", controlLayoutManager.BTNX_DEF.x)), Screen.height * PlayerPrefs.GetFloat(buttonX.keyName + "_offset_y", controlLayoutManager.BTNX_DEF.y), 0f));
 		}
-		buttonY.side = ((PlayerPrefs.GetString(buttonY.keyName + "_side", "R") != "L") ? global::ButtonDragger.Side.RIGHT : global::ButtonDragger.Side.LEFT);
-		if (buttonY.side == global::ButtonDragger.Side.LEFT)
+		buttonY.side = ((PlayerPrefs.GetString(buttonY.keyName + "_side", "R") != "L") ? ButtonDragger.Side.RIGHT : ButtonDragger.Side.LEFT);
+		if (buttonY.side == ButtonDragger.Side.LEFT)
 		{
 			buttonY.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * PlayerPrefs.GetFloat(buttonY.keyName + "_offset_x", controlLayoutManager.BTNY_DEF.x), Screen.height * PlayerPrefs.GetFloat(buttonY.keyName + "_offset_y", controlLayoutManager.BTNY_DEF.y), 0f));
 		}
@@ -203,8 +203,8 @@ public class AdvancedControlEditor : MonoBehaviour
 		{
 			buttonY.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * (1f - PlayerPrefs.GetFloat(buttonY.keyName + "_offset_x", controlLayoutManager.BTNY_DEF.x)), Screen.height * PlayerPrefs.GetFloat(buttonY.keyName + "_offset_y", controlLayoutManager.BTNY_DEF.y), 0f));
 		}
-		buttonZ.side = ((PlayerPrefs.GetString(buttonZ.keyName + "_side", "R") != "L") ? global::ButtonDragger.Side.RIGHT : global::ButtonDragger.Side.LEFT);
-		if (buttonZ.side == global::ButtonDragger.Side.LEFT)
+		buttonZ.side = ((PlayerPrefs.GetString(buttonZ.keyName + "_side", "R") != "L") ? ButtonDragger.Side.RIGHT : ButtonDragger.Side.LEFT);
+		if (buttonZ.side == ButtonDragger.Side.LEFT)
 		{
 			buttonZ.transform.localPosition = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * PlayerPrefs.GetFloat(buttonZ.keyName + "_offset_x", controlLayoutManager.BTNZ_DEF.x), Screen.height * PlayerPrefs.GetFloat(buttonZ.keyName + "_offset_y", controlLayoutManager.BTNZ_DEF.y), 0f));
 		}
