@@ -270,9 +270,9 @@ public class AdvancedControlEditor : MonoBehaviour
 	/// </summary>
 	public void ShowLayout(int layoutType)
 	{
-		if (layoutType == 6)
+		if (layoutType == PhoenixManager.Controller_ButtonLayout_6)
 		{
-			currentButtonLayout = 6;
+			currentButtonLayout = PhoenixManager.Controller_ButtonLayout_6;
 			buttonX.gameObject.SetActive(true);
 			buttonY.gameObject.SetActive(true);
 			buttonZ.gameObject.SetActive(true);
@@ -282,7 +282,7 @@ public class AdvancedControlEditor : MonoBehaviour
 			buttonX.gameObject.SetActive(false);
 			buttonY.gameObject.SetActive(false);
 			buttonZ.gameObject.SetActive(false);
-			currentButtonLayout = 3;
+			currentButtonLayout = PhoenixManager.Controller_ButtonLayout_3;
 		}
 	}
 }
