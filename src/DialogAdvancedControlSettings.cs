@@ -60,7 +60,7 @@ public class DialogAdvancedControlSettings : BaseGameDialog
         opacitySettingButton.transform.localPosition = Vector3.zero;
         // Every time the dialog opens it starts in 3-button view. No sound plays on the first open
         // because initialised is still false.
-        SetButtonLayout(3);
+        SetButtonLayout(PhoenixManager.Controller_ButtonLayout_3);
     }
 
     // Use this for initialization

@@ -44,7 +44,7 @@ public class DialogControls : BaseGameDialog
         // have no effect.
         mIsUIReady = true;
         // Every time the dialog is enabled, the 3-button layout is shown again.
-        SetButtonLayout(3);
+        SetButtonLayout(PhoenixManager.Controller_ButtonLayout_3);
     }
 
     public void OnClickDPad()
@@ -77,7 +77,7 @@ public class DialogControls : BaseGameDialog
 
     void SetButtonLayout(int layout)
     {
-        if (layout == 3)
+        if (layout == PhoenixManager.Controller_ButtonLayout_3)
         {
             layout3.SetActive(true);
             layout6.SetActive(false);

@@ -27,7 +27,7 @@ public class DialogControlsHandheld : BaseGameDialog
 
     void SetButtonLayout(int layout)
     {
-        if (layout == 6)
+        if (layout == PhoenixManager.Controller_ButtonLayout_6)
         {
             secondLine.SetActive(true);
         }
