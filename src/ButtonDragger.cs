@@ -209,7 +209,7 @@ public class ButtonDragger : MonoBehaviour
 	public void CalculateBoundaries()
 	{
 		Vector3 screenOrigin = Camera.main.ScreenToWorldPoint(Vector3.zero);
-		Vector3 innerCorner = Camera.main.ScreenToWorldPoint(new Vector3((float)Screen.width * 0.45f, (float)Screen.height * 0.6f, 0f));
+		Vector3 innerCorner = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width * 0.45f, Screen.height * 0.6f, 0f));
 		if (side == Side.LEFT)
 		{
 			XOutterLimit = screenOrigin.x;
