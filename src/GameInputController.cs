@@ -384,7 +384,7 @@ public class GameInputController : MonoBehaviour
 		    {
 		        mIsPlayerAction = true;
 		        keys[playerIndex][0x06] = 1;
-		        PhoenixDebug.Log("#CT - Control Command pressed - " + InputControlType.Command + "=" + 300);
+		        PhoenixDebug.Log("#CT - Control Command pressed - " + InputControlType.Command + "=" + (int)InputControlType.Command);
 		    }
 			if (inputDevice.GetControl(ControllerConfig.Instance.CurrentController.X).IsPressed)
 			{
