@@ -62,8 +62,8 @@ public class DialogSettings : BaseGameDialog {
         if (mWebviewDorbetor == null) {
             var parent = MyUtilities.FindRootObject("Canvas");
             mWebviewDorbetor = MyUtilities.FindChildObject(parent, "WebviewDorbetor");
-            var o = MyUtilities.FindChildObject(mWebviewDorbetor, "NewsWebview");
-            mWebviewRectTrans = o.GetComponent<RectTransform>();
+            var newsWebview = MyUtilities.FindChildObject(mWebviewDorbetor, "NewsWebview");
+            mWebviewRectTrans = newsWebview.GetComponent<RectTransform>();
             mIconLoading = MyUtilities.FindChildObject(mWebviewDorbetor, "IconLoading");
             if (mIconLoading != null)
             {
