@@ -101,7 +101,7 @@ public class CloudSaveManager : MonoBehaviour
         }
     }
 
-    public CaldeZa.CloudCellUploadResult ConvertUploadResultToCellDataResult(CaldeZa.CloudCellDataResult data)
+    public CaldeZa.CloudCellUploadResult ConvertCellDataResultToUploadResult(CaldeZa.CloudCellDataResult data)
     {
         return new CloudCellUploadResult { id = data._id, datePlayUpdate = data.datePlayUpdate, fileUrl = data.fileUrl };
     }
@@ -239,7 +239,7 @@ public class CloudSaveManager : MonoBehaviour
                         {
                             PhoenixDebug.Log("[GameSave] Iterate cell [" + i + " ]", String.Empty);
                             CloudCellDataResult cellData = cellList[i];
-                            slotToCellUploadResult[i] = ConvertUploadResultToCellDataResult(cellList[i]);
+                            slotToCellUploadResult[i] = ConvertCellDataResultToUploadResult(cellList[i]);
 
                             if (saveManager.SlotFilePaths[i].Equals(string.Empty))
                             {
@@ -520,7 +520,7 @@ public class CloudSaveManager : MonoBehaviour
             currentOnSuccess = onSuccess;
             // The slot's listed cell, so a save made before any sync still overwrites it.
             if (slot < cellList.Count)
-                slotToCellUploadResult[slot] = ConvertUploadResultToCellDataResult(cellList[slot]);
+                slotToCellUploadResult[slot] = ConvertCellDataResultToUploadResult(cellList[slot]);
 
             PhoenixDebug.Log("[GameSave] Get save list successfully", string.Empty);
 
