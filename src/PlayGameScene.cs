@@ -317,8 +317,8 @@ public class PlayGameScene : BaseGameScene
 		// The ad is skipped when any one of these holds. The offline, paid and under-age checks
 		// are made again here because they can change between pause and resume. The
 		// !shouldShowAdOnResume term makes this return true whenever no pause armed an ad.
-		bool willSkip = (!NetworkManager.Instance.IsConnect || AccountManager.Instance.IsNoAdsVersion || AccountManager.Instance.IsLocalPaidUser || AccountManager.Instance.IsUnderAge || global::GameManager.mLoadingDialog != null || _adManager.skipShowingAdOnResume || !shouldShowAdOnResume);
-		PhoenixDebug.LogError("#ADS - Check SkipAdOnResume\n!NetworkManager.Instance.IsConnect = " + !NetworkManager.Instance.IsConnect + "\nAccountManager.Instance.IsNoAdsVersion = " + AccountManager.Instance.IsNoAdsVersion + "\nAccountManager.Instance.IsLocalPaidUser = " + AccountManager.Instance.IsLocalPaidUser + "\nAccountManager.Instance.IsUnderAge = " + AccountManager.Instance.IsUnderAge + "\n(GameManager.mLoadingDialog != null) = " + (global::GameManager.mLoadingDialog != null) + "\n_adManager.skipShowingAdOnResume = " + _adManager.skipShowingAdOnResume + "\n!shouldShowAdOnResume = " + !shouldShowAdOnResume + "\nwillSkip = " + willSkip);
+		bool willSkip = (!NetworkManager.Instance.IsConnect || AccountManager.Instance.IsNoAdsVersion || AccountManager.Instance.IsLocalPaidUser || AccountManager.Instance.IsUnderAge || GameManager.mLoadingDialog != null || _adManager.skipShowingAdOnResume || !shouldShowAdOnResume);
+		PhoenixDebug.LogError("#ADS - Check SkipAdOnResume\n!NetworkManager.Instance.IsConnect = " + !NetworkManager.Instance.IsConnect + "\nAccountManager.Instance.IsNoAdsVersion = " + AccountManager.Instance.IsNoAdsVersion + "\nAccountManager.Instance.IsLocalPaidUser = " + AccountManager.Instance.IsLocalPaidUser + "\nAccountManager.Instance.IsUnderAge = " + AccountManager.Instance.IsUnderAge + "\n(GameManager.mLoadingDialog != null) = " + (GameManager.mLoadingDialog != null) + "\n_adManager.skipShowingAdOnResume = " + _adManager.skipShowingAdOnResume + "\n!shouldShowAdOnResume = " + !shouldShowAdOnResume + "\nwillSkip = " + willSkip);
 		return willSkip;
 	}
 
@@ -493,7 +493,7 @@ public class PlayGameScene : BaseGameScene
 
 	private void CheckAndShowRateUsDialog(string data = null)
 	{
-		if (gameManager.ShouldShowRateUsDialog(global::GameManager.RateUsPlacement.CloudSave))
+		if (gameManager.ShouldShowRateUsDialog(GameManager.RateUsPlacement.CloudSave))
 		{
 			Dialog2Buttons dialog2Buttons = gameManager.CreateRateUsDialog(gameManager.OpenAppStore, OpenFeedbackDialog, null);
 			// Closing the rate dialog leaves the other open dialogs in place.
